@@ -1,0 +1,15 @@
+/// <summary>
+/// Byte-backed, and values follow declaration order from zero, so append new members at the end.
+/// </summary>
+public enum KickMessage : byte
+{
+	Kick_Timeout1,
+	Kick_Timeout15,
+	Kick_Ban,
+	Kick_Cache_Timeout,
+	Kick_Cache_Invalid,
+	Kick_Auth_Invalid,
+	Kick_Agent_Turned_Off,
+	Kick_FirstTimeUsingThisCheat,
+	Kick_FirstTimeUsingThisCheat_After
+}

@@ -1,0 +1,7 @@
+namespace Landfall.Network
+{
+    public class DeceptionGameModeTask
+    {
+
+    }
+}

@@ -1,0 +1,23 @@
+namespace Landfall.Network
+{
+    using Steamworks;
+    using UnityEngine;
+
+    /// <summary>
+    /// Fills the three gravestone text fields. All three TextMeshPro references must be assigned in
+    /// the inspector before Init is called.
+    /// </summary>
+    public class GraveStoneInfoHandler : MonoBehaviour
+    {
+        [SerializeField] private TMPro.TextMeshPro m_PlayerNameText;
+        [SerializeField] private TMPro.TextMeshPro m_PlayerDeathPhraseText;
+        [SerializeField] private TMPro.TextMeshPro m_PlayerStatsText;
+
+        public void Init(string playerName, string deathPhrase, string statsText)
+        {
+            m_PlayerNameText.text = playerName;
+            m_PlayerDeathPhraseText.text = deathPhrase;
+            m_PlayerStatsText.text = statsText;
+        }
+    }
+}

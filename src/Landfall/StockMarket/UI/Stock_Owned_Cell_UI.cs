@@ -1,0 +1,31 @@
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI;
+
+namespace Landfall.StockMarket.UI
+{
+    /// <summary>
+    /// Handles the logic and UI shown in the stock owned cell.
+    /// </summary>
+    public class Stock_Owned_Cell_UI : MonoBehaviour
+    {
+        [SerializeField] TextMeshProUGUI m_StockNameText;
+
+        string m_StockName;
+        public void Init(string stockName)
+        {
+            m_StockName = stockName;
+            m_StockNameText.text = m_StockName;
+
+            InitListeners();
+        }
+
+        private void InitListeners()
+        {
+            GetComponent<Button>().onClick.AddListener(() =>
+            {
+               PlayFabStockMarketManager.SelectCurrentStock(m_StockName);
+            });
+        }
+    }
+}

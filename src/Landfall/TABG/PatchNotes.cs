@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace Landfall.TABG
+{
+    [CreateAssetMenu(fileName = "PN_NewPatchNotes", menuName = "TABG/ClientData/Patch Notes", order = 999999)]
+    public class PatchNotes : ScriptableObject
+    {
+        public string HeaderText;
+        [Space(10f)]
+        public Sprite Icon;
+
+        public string PatchTimestamp; // ISO 
+        public string ReadMoreURL;
+
+        [Space(10f)]
+        public string[] Notes = new string[0];
+    }
+}
