@@ -170,6 +170,10 @@ public class MatchmakingHandler : MonoBehaviour
         {
             m_UnityMatchmaker.OnFindMatch(matchMakeRequest, OnUnityMatchMakingResponse, OnUnityMatchMakingError);
         }
+        else
+        {
+            CommunityBackendAPI.MatchMake(matchMakeRequest, OnMatchMakingResponse, OnMatchMakingError);
+        }
 
         PhotonServerConnector.m_SteamLobby.SendSearchStatus();
     }

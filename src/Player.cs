@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Landfall.Network;
+using Landfall.TABG.UI;
 using Sirenix.Serialization;
 using TABG;
 using UnityEngine;

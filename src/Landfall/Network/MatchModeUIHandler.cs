@@ -122,7 +122,7 @@ namespace Landfall.Network
             var size = m_MatchModeDropdown.template.sizeDelta;
             // The template height is one Content row height times the option count, e.g. 30 units
             // per row with 3 modes gives 90.
-            size.y = (m_MatchModeDropdown.template.FindChildRecursive("Content") as RectTransform).sizeDelta.y * matchModeNames.Length;
+            size.y = (m_MatchModeDropdown.template.FindChildRecursively("Content") as RectTransform).sizeDelta.y * matchModeNames.Length;
             m_MatchModeDropdown.template.sizeDelta = size;
 
             RefreshMatchModeDropdown();
@@ -226,7 +226,7 @@ namespace Landfall.Network
             }
 
             var size = m_MatchModeDropdown.template.sizeDelta;
-            size.y = (m_MatchModeDropdown.template.FindChildRecursive("Content") as RectTransform).sizeDelta.y * newMatchModeOptions.Count;
+            size.y = (m_MatchModeDropdown.template.FindChildRecursively("Content") as RectTransform).sizeDelta.y * newMatchModeOptions.Count;
             m_MatchModeDropdown.template.sizeDelta = size;
         }
 

@@ -13,7 +13,7 @@ using JetBrains.Annotations;
 using PlayFab;
 using PlayFab.ClientModels;
 using Steamworks;
-using Battlepass;
+using static Battlepass;
 using Landfall.TABG.GameMode;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,7 @@
 using Epic.OnlineServices;
 using FMODUnity;
 using JetBrains.Annotations;
+using Landfall.TABG.UI;
 using Sirenix.Serialization;
 using System;
 using System.Collections;
@@ -760,7 +761,7 @@ namespace Landfall.Network
             //Network Player
             NetworkPlayer comp = newPlayer.FetchComponent<NetworkPlayer>();
 
-            comp.GetControl(this, localPlayer: true, LocalPlayer);
+            comp.GetControl(this, isMine: true, LocalPlayer);
 
             PlayerMaterialSwapper swapper = newPlayer.GetComponent<PlayerMaterialSwapper>();
             if(this.CurrentGameMode == GameMode.Deception)

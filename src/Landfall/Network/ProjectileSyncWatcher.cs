@@ -153,7 +153,7 @@ namespace Landfall.Network
 			}
             if (m_HasControl)
             {
-                m_ServerHandler.ClientRequestProjectileSyncEvent(WatcherIndex, destroyOnly: false, new byte[0], everyone, includeSelf, isStatic);
+                m_ServerHandler.ClientRequestProjectileSyncEvent(WatcherIndex, removed: false, new byte[0], everyone, includeSelf, isStatic);
             }
         }
 		
@@ -190,7 +190,7 @@ namespace Landfall.Network
 		{
 			if (m_HasControl || anyoneCanCall)
 			{
-				m_ServerHandler.ClientRequestProjectileSyncEvent(WatcherIndex, destroyOnly: false, addData, everyone, includeSelf, isStatic);
+				m_ServerHandler.ClientRequestProjectileSyncEvent(WatcherIndex, removed: false, addData, everyone, includeSelf, isStatic);
 			}
 		}
 

@@ -270,6 +270,7 @@ namespace Landfall.Network
             }
             byte[] epicProductUserId = new byte[1];
             epicProductUserId = outString.Bytes;
+            m_MatchModeHandler = MatchModeUIHandler.Instance;
             MatchmakingSettings matchmakingSettings = m_MatchModeHandler.GetMatchmakingSettings();
             PhotonServerConnector.Instance.OnAddedGear();
             string username = m_clientNetworker.GetPlayerName();
@@ -639,7 +640,7 @@ namespace Landfall.Network
         }
 
         /// <summary>
-        /// Classic loads build index 1, Brawl loads the first scene from BrawlSceneDatabase, and
+        /// BattleRoyale loads build index 1, Brawl loads the first scene from BrawlSceneDatabase, and
         /// the other modes load by scene name. An unlisted mode loads nothing, while m_Inited is
         /// already true.
         /// </summary>
@@ -647,7 +648,7 @@ namespace Landfall.Network
         {
             switch (gameMode)
             {
-                case GameMode.Classic:
+                case GameMode.BattleRoyale:
                     UnityEngine.SceneManagement.SceneManager.LoadScene(1);
                     return;
                 case GameMode.Brawl:
@@ -795,6 +796,14 @@ namespace Landfall.Network
 
         public void Connect(string ip, ushort port)
         {
+            m_serverIdentifer = ip + ":" + port.ToString();
+            LandLog.Log(string.Format("CONNECTING TO: {0} : {1}", ip, port));
+            Address address = new Address();
+            address.SetHost(ip);
+            address.Port = port;
+            m_host = new Host();
+            m_host.Create();
+            m_peer = m_host.Connect(address);
         }
     }
 }

@@ -5,7 +5,7 @@ namespace Landfall.TABG
 {
     public static class CommunityBackendAPI 
     {
-        private static string RegionURL = "https://community-backend.example";
+        private static string RegionURL = System.Environment.GetEnvironmentVariable("COMMUNITY_BACKEND_URL") ?? "https://community-backend.example";
 
         private static string GetServersURL => "GetServerList";
         private static string GetServerInfoURL => "GetServerInfo";

@@ -20,7 +20,7 @@ namespace Landfall.TABG.UI.Tooltip
             if (piclup)
             {
                 var desc = piclup.currentBlessing.statDescriptions;
-                for (int i = 0; i < desc.Length; i++)
+                for (int i = 0; i < desc.Count; i++)
                 {
                     // A newline goes between lines only, never before the first or after the last.
                     if (i > 0) text.text += Environment.NewLine;

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// The blessing menu counts as open while its object is enabled; Player.IsInterface
+/// reads the flag to hold back gameplay input.
+/// </summary>
+public class BlessingsMenu : MonoBehaviour
+{
+    public static bool IsOpen { get; private set; }
+
+    private void OnEnable()
+    {
+        IsOpen = true;
+    }
+
+    private void OnDisable()
+    {
+        IsOpen = false;
+    }
+}

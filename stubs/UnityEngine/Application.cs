@@ -1,0 +1,26 @@
+// Stand-in for Unity's UnityEngine.Application (engine core): Quit is recorded for the host, not obeyed.
+using System;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        static Application()
+        {
+            EngineHost.Resetting += () => isQuitRequested = false;
+        }
+
+        public static int targetFrameRate { get; set; } = -1;
+
+        // Host side: set once the game asks to quit; the host decides whether to stop.
+        public static bool isQuitRequested { get; private set; }
+
+        public static event Action quitting;
+
+        public static void Quit()
+        {
+            isQuitRequested = true;
+            quitting?.Invoke();
+        }
+    }
+}

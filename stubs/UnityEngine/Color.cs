@@ -1,0 +1,42 @@
+// Stand-in for Unity's UnityEngine.Color (engine core): an RGBA colour of floats.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Color : IEquatable<Color>
+    {
+        public float r;
+        public float g;
+        public float b;
+        public float a;
+
+        public Color(float r, float g, float b, float a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+
+        public Color(float r, float g, float b) : this(r, g, b, 1f)
+        {
+        }
+
+        public static Color white => new Color(1f, 1f, 1f, 1f);
+
+        public static Color green => new Color(0f, 1f, 0f, 1f);
+
+        public static bool operator ==(Color lhs, Color rhs) => lhs.Equals(rhs);
+
+        public static bool operator !=(Color lhs, Color rhs) => !lhs.Equals(rhs);
+
+        public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
+
+        public override bool Equals(object other) => other is Color c && Equals(c);
+
+        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
+
+        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
+    }
+}

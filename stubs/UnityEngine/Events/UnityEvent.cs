@@ -1,0 +1,55 @@
+// Stand-in for Unity's UnityEngine.Events (engine core): UnityAction delegates and UnityEvent listener lists.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        [NonSerialized]
+        readonly List<UnityAction> calls = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) => calls.Add(call);
+
+        public void RemoveListener(UnityAction call) => calls.Remove(call);
+
+        public void RemoveAllListeners() => calls.Clear();
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in calls.ToArray())
+                call();
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        [NonSerialized]
+        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => calls.Add(call);
+
+        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
+
+        public void RemoveAllListeners() => calls.Clear();
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in calls.ToArray())
+                call(arg0);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for Unity's UnityEngine.Windows namespace (Windows-only helpers): src only imports it.
+namespace UnityEngine.Windows
+{
+    public static class Crypto
+    {
+        public static byte[] ComputeMD5Hash(byte[] buffer)
+        {
+            return System.Security.Cryptography.MD5.HashData(buffer);
+        }
+    }
+}
