@@ -8,8 +8,6 @@ using UnityEngine;
 [DisallowMultipleComponent]
 public class SteamManager : MonoBehaviour
 {
-    private static readonly AppId_t TABG_APPID = new AppId_t(823130u);
-
     private static SteamManager s_Instance;
     private bool m_Initialized;
 
@@ -25,12 +23,6 @@ public class SteamManager : MonoBehaviour
         s_Instance = this;
         DontDestroyOnLoad(gameObject);
 
-        // Steam relaunches the game through its client when it was not started from there.
-        if (SteamAPI.RestartAppIfNecessary(TABG_APPID))
-        {
-            Application.Quit();
-            return;
-        }
         m_Initialized = SteamAPI.Init();
         if (!m_Initialized)
         {

@@ -17,11 +17,6 @@ namespace Steamworks
         }
 
         // Not launched through a Steam client here, and none is needed: the app keeps running.
-        public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
-        {
-            return false;
-        }
-
         // Delivers what was posted before this call; what the handlers post waits for the next one.
         public static void RunCallbacks()
         {
