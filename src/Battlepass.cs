@@ -21,11 +21,12 @@ public class Battlepass : ScriptableObject
     public BattlePassLevel[] Levels;
 
     /// <summary>
-    /// Level 0 is the first entry of the title data.
+    /// Level 0 is the first entry of the title data. Stats keep levelling past the last entry; such
+    /// a level is reached like any other but rewards nothing.
     /// </summary>
     public BattlePassLevel GetLevel(uint level)
     {
-        return Levels[level];
+        return level < Levels.Length ? Levels[level] : new BattlePassLevel { free = true, Items = new Item[0] };
     }
 
     /// <summary>

@@ -260,6 +260,7 @@ public class MatchmakingHandler : MonoBehaviour
         LandLog.Log("Matchmaking response ERROR: " + err);
 
         GlobalCanvasSingleton.Instance.UIMessageBox.QueueMessage(err);
+        OnCancelSearch();
         m_MatchmakingUIHandler.Hide();
         PlayFabManager.SendMatchmakingErrorEvent(err, ServerConnector.LastRoom, AuthenticationService.Instance.PlayerId, ServerConnector.PlayerName);
     }

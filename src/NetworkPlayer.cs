@@ -44,6 +44,7 @@ public class NetworkPlayer : MonoBehaviour
     private Seat m_Seat;
     private float m_ChatTime;
     private float m_InputLock;
+    private float m_AppliedHealth;
     private Coroutine m_Reviving;
     private readonly List<Curse> m_Curses = new List<Curse>();
     private readonly Curse[] m_Blessings = new Curse[3];
@@ -75,6 +76,7 @@ public class NetworkPlayer : MonoBehaviour
         {
             owner.Init(player.PlayerIndex, transform);
         }
+        m_AppliedHealth = m_Character.m_playerDeath.health;
         HealthChanged();
     }
 
@@ -191,11 +193,13 @@ public class NetworkPlayer : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts the player's health on the body.
+    /// Puts the change in the player's health since the last one on the body, so damage the body
+    /// took locally (the ring's) stays.
     /// </summary>
     public void HealthChanged()
     {
-        m_Character.m_playerDeath.health = m_Player.Health;
+        m_Character.m_playerDeath.health += m_Player.Health - m_AppliedHealth;
+        m_AppliedHealth = m_Player.Health;
     }
 
     /// <summary>

@@ -185,16 +185,16 @@ public static class PlayFabManager
 
 	private static void SetupSteamCallbacks()
 	{
-		m_SteamMicroTxnResponse = Callback<MicroTxnAuthorizationResponse_t>.Create(OnSteamMicroTransactionResponse);
+		// Registered once: a later login (WakeUpPlayFab logs in on each menu load) must not confirm each order twice.
+		m_SteamMicroTxnResponse ??= Callback<MicroTxnAuthorizationResponse_t>.Create(OnSteamMicroTransactionResponse);
 	}
 
 	private static Callback<MicroTxnAuthorizationResponse_t> m_SteamMicroTxnResponse;
 
 	static void OnSteamMicroTransactionResponse(MicroTxnAuthorizationResponse_t param)
 	{
-		// The stored purchase callback is cleared before ConfirmPurchase, so a purchase confirmed
-		// along this Steam path never reports back to the caller that started it.
-		m_cachedPurchageCallback = null;
+		// The stored purchase callback stays set, so the confirm below reports back to the caller
+		// that started the purchase, paid or not.
 		var orderID = param.m_ulOrderID;
 		LandLog.Log("OnSteamMicroTransactionResponse isOK? " + param.m_bAuthorized.ToString() + " " +
 								"STEAM Order ID: " + orderID.ToString() + " " +
@@ -1020,7 +1020,7 @@ public static class PlayFabManager
 			LandLog.Log("Failed to get parrot data");
 			LandLog.Log("Setting default parrot value because no parrot data got");
 			SendTitleData(PlayfabKeys.EQUIPED_PARROT_KEY, PlayfabKeys.STANDARD_PARROT);
-			m_OnKeyUpdatedAction[PlayfabKeys.EQUIPED_PARROT_KEY].Invoke();
+			InvokeKeyAction(PlayfabKeys.EQUIPED_PARROT_KEY);
 		}
 		if (!dripGot && !m_CurrentPlayerTitleData.ContainsKey(PlayfabKeys.EQUIPED_DRIP_KEY))
 		{
@@ -1040,7 +1040,7 @@ public static class PlayFabManager
 		{
 			LandLog.Log("Failed to get music data");
 			SendTitleData(PlayfabKeys.EQUIPED_MUSIC_KEY, PlayfabKeys.STANDARD_MUSIC);
-			m_OnKeyUpdatedAction[PlayfabKeys.EQUIPED_MUSIC_KEY].Invoke();
+			InvokeKeyAction(PlayfabKeys.EQUIPED_MUSIC_KEY);
 		}
 	}
 

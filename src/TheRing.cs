@@ -28,13 +28,14 @@ public class TheRing : MonoBehaviour
     private float m_Size;
 
     /// <summary>
-    /// Called once at spawn, after the sizes and speeds are set.
+    /// Called once at spawn, after the sizes and speeds are set. With no ring states the ring
+    /// never closes: it is endless and hurts no one.
     /// </summary>
     public void SetBaseTime(float baseTime)
     {
         m_BaseTime = baseTime;
         m_Center = m_StartCenter = m_TargetCenter = transform.position;
-        m_Size = m_StartSize = m_TargetSize = ringSizes[0];
+        m_Size = m_StartSize = m_TargetSize = ringSizes.Length > 0 ? ringSizes[0] : float.PositiveInfinity;
         ApplyCircle();
     }
 

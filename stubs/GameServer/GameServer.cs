@@ -142,6 +142,9 @@ namespace StandInServers
             EventCode code = (EventCode)data[0];
             byte[] payload = data.AsSpan(1).ToArray();
             m_log.WriteLine($"<- player {player.Index}: {code} ({payload.Length} bytes) {Hex(payload)}");
+            string fields = Requests.Describe(code, payload);
+            if (!string.IsNullOrEmpty(fields))
+                m_log.WriteLine("   " + fields);
             switch (code)
             {
                 case EventCode.RoomInit:

@@ -177,14 +177,32 @@ namespace Steamworks
         public static CSteamID AddTestLobbyMember(string name)
         {
             Lobby lobby = s_Lobbies.FindLast(IsIn);
+            CSteamID member = TestUser(name);
+            lobby.Members.Add(member);
+            SteamAPI.Post(new LobbyChatUpdate_t { m_ulSteamIDLobby = lobby.Id.m_SteamID, m_rgfChatMemberStateChange = 1 });
+            return member;
+        }
+
+        // Test-only: a user of this name owns a lobby holding this lobby data, and the local user picks
+        // "Join game" on them in the overlay (GameLobbyJoinRequested_t); returns that user.
+        public static CSteamID AddTestLobbyJoinRequest(string ownerName, string key, string value)
+        {
+            Lobby lobby = new Lobby { Id = new CSteamID(CSteamID.LobbyBase | ++s_LastLobby), Owner = TestUser(ownerName), MaxMembers = 4 };
+            lobby.Members.Add(lobby.Owner);
+            lobby.Data[key] = value;
+            s_Lobbies.Add(lobby);
+            SteamAPI.Post(new GameLobbyJoinRequested_t { m_steamIDLobby = lobby.Id });
+            return lobby.Owner;
+        }
+
+        private static CSteamID TestUser(string name)
+        {
             ulong id = SteamFriends.s_Names.FirstOrDefault(p => p.Value == name).Key;
             if (id == 0)
             {
                 id = CSteamID.IndividualBase | (0xF0000000u + (uint)SteamFriends.s_Names.Count);
                 SteamFriends.s_Names[id] = name;
             }
-            lobby.Members.Add(new CSteamID(id));
-            SteamAPI.Post(new LobbyChatUpdate_t { m_ulSteamIDLobby = lobby.Id.m_SteamID, m_rgfChatMemberStateChange = 1 });
             return new CSteamID(id);
         }
 

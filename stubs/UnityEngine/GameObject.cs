@@ -92,7 +92,10 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var found = new List<T>();
-            Collect(found, includeInactive);
+            // A prefab, which the host keeps under an inactive root holder, is queried as the root it
+            // is, as Unity queries a prefab asset.
+            Transform holder = transformComponent.parentTransform;
+            Collect(found, includeInactive, !(holder is null) && holder.parentTransform is null && !holder.gameObject.active);
             return found.ToArray();
         }
 
@@ -109,15 +112,15 @@ namespace UnityEngine
             return default;
         }
 
-        void Collect<T>(List<T> found, bool includeInactive)
+        void Collect<T>(List<T> found, bool includeInactive, bool prefab)
         {
-            if (!includeInactive && !activeInHierarchy)
+            if (!includeInactive && !(prefab ? active && !destroyed : activeInHierarchy))
                 return;
             foreach (Component c in components)
                 if (c is T t)
                     found.Add(t);
             foreach (Transform child in transformComponent.children.ToArray())
-                child.gameObject.Collect(found, includeInactive);
+                child.gameObject.Collect(found, includeInactive, prefab);
         }
     }
 }

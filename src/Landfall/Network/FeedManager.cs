@@ -20,7 +20,8 @@ namespace Landfall.Network
 
         public FeedMessage(string msgBody)
         {
-            
+            Message = msgBody;
+            Life = FeedManager.FEED_MSG_LIFE;
         }
 
         public void Tick(float tick)
@@ -34,7 +35,7 @@ namespace Landfall.Network
     /// </summary>
     public class FeedManager : MonoBehaviour
     {
-        private const float FEED_MSG_LIFE = 5f;
+        internal const float FEED_MSG_LIFE = 5f;
 
         private List<FeedMessage> m_FeedMessages;
 
@@ -88,9 +89,21 @@ namespace Landfall.Network
 
         private void FeedUpdated()
         {
+            // One text row under the grid per message, newest last; spare rows are hidden.
+            int row = 0;
             foreach (var model in m_FeedMessages)
             {
-           
+                if (row == m_FeedGrid.childCount)
+                {
+                    new GameObject("FeedMessage", typeof(RectTransform), typeof(TextMeshProUGUI)).transform.SetParent(m_FeedGrid, false);
+                }
+                Transform line = m_FeedGrid.GetChild(row++);
+                line.GetComponent<TextMeshProUGUI>().text = model.Message;
+                line.gameObject.SetActive(true);
+            }
+            for (; row < m_FeedGrid.childCount; row++)
+            {
+                m_FeedGrid.GetChild(row).gameObject.SetActive(false);
             }
         }
     }

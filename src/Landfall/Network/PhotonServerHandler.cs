@@ -603,6 +603,8 @@ namespace Landfall.Network
 
         private void SpawnGraveStone(string playerName, Vector3 position, string deathPhrase, int kills)
         {
+            GameObject graveStone = GameObject.Instantiate(m_PlayerGraveStone, position, Quaternion.identity);
+            graveStone.GetComponentInChildren<GraveStoneInfoHandler>().Init(playerName, deathPhrase, "KILLS: " + kills);
         }
 
         /// <summary>
@@ -1801,11 +1803,11 @@ namespace Landfall.Network
                     killerPlayer.AddKill();
                 }
             }
-            // In Brawl a teamkill only adds a death to the victim's team. A kill of an enemy also
-            // adds a kill to the killer's team.
+            // In Brawl a teamkill, or a death with no killer (255), only adds a death to the
+            // victim's team. A kill of an enemy also adds a kill to the killer's team.
             if (this.CurrentGameMode == GameMode.Brawl)
             {
-                if (killerPlayer.GroupIndex == deadPlayer.GroupIndex)
+                if (killerPlayer == null || killerPlayer.GroupIndex == deadPlayer.GroupIndex)
                 {
                     this.m_TeamsAlive.GetTeamWithIndex(deadPlayer.GroupIndex).AddDeath();
                 }
@@ -2827,6 +2829,7 @@ namespace Landfall.Network
                     pos.z = reader.ReadSingle();
                 }
             }
+            this.SpawnWeapon(identifier, index, 1, pos);
         }
 
         public void HandlePlayerRespawnFromBoss(ClientPackage data)
@@ -3875,7 +3878,7 @@ namespace Landfall.Network
                                 RespawnPlayer(playerInside, 100f, Vector3.zero, playerInside.PlayerIndex);
                             }
                             TABGClientSeat seat = car.GetSeat(i);
-                            player.UpdateDrivingState(driving: seat.DriverSeat, car);
+                            playerInside.UpdateDrivingState(driving: seat.DriverSeat, car);
                             Seat s = seat.SeatReference;
                             playerInside.NetworkPlayerHandler.Sit(s, SeatAction.GetIn, car.CarReference.mainRig.position, car.CarReference.mainRig.rotation);
 

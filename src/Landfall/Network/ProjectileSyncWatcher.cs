@@ -37,6 +37,7 @@ namespace Landfall.Network
 		public System.Action<float> DoStuffWithFloatAction;
 		public System.Action<Vector3> DoStuffWithVector3Action;
 		public System.Action<Vector3, Vector3> DoStuffWithTwoVector3Action;
+		public System.Action<Rigidbody> DoStuffWithRigAction;
 		public System.Action<Rigidbody, Vector3> DoStuffWithRigAndVector3Action;
 
 		private void Start()
@@ -383,7 +384,7 @@ namespace Landfall.Network
 		}
 		public void DoStuffWithRig(Rigidbody syncedRigidbody)
 		{
-			
+			DoStuffWithRigAction?.Invoke(syncedRigidbody);
 		}
 
 		public void CallDoStuffWithRigAndVector3(Rigidbody syncedRigidbody, Vector3 syncedVector2, bool everyone = false, bool includeSelf = true, bool isStatic = false)

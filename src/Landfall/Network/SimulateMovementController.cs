@@ -17,7 +17,7 @@ namespace Landfall.Network
         /// <summary>
         /// Messages per second; m_SendRate is derived from it in Awake as its reciprocal.
         /// </summary>
-        private readonly int MSG_PER_SECOND;
+        private readonly int MSG_PER_SECOND = 10;
         private float m_SendRate;
         private float m_Counter;
 

@@ -1,0 +1,70 @@
+// The game scenes that ServerConnector.LoadGameScene and ReloadScene load: the server handler with
+// its prefabs (blank placeholders carrying the components the code looks up on their copies) and
+// the match's UI handlers.
+using System;
+using Landfall.Network;
+using Landfall.TABG;
+using Landfall.TABG.UI;
+using TMPro;
+using UnityEngine;
+
+public static class GameScene
+{
+    public static void Build()
+    {
+        SceneBuilder b = new SceneBuilder();
+        Transform hud = b.Add(null, "HUD", true, typeof(Canvas)).transform;
+        foreach (Type type in new[] { typeof(GameUIHandler), typeof(MarkerHandler), typeof(FeedManager), typeof(ScoreboardUIHandler),
+            typeof(Game.HealthBarHandler), typeof(SpecialRoundUI) })
+        {
+            b.Add(hud, type.Name, type);
+        }
+        // The squad's portraits go under its first child, one copy of the portrait prefab each.
+        TeamPortraitsHandler portraits = b.Add<TeamPortraitsHandler>(hud, nameof(TeamPortraitsHandler));
+        b.Add(portraits.transform, "Portraits");
+        portraits.portraitPrefab = b.Prefab("Portrait", (own, root) =>
+        {
+            own.Add(root, "HealthBar", typeof(Game.HealthBarHandler));
+            own.Add(root, "Name", typeof(TextMeshProUGUI));
+            own.Add(root, "Death").SetActive(false);
+        });
+
+        PhotonServerHandler handler = b.Add<PhotonServerHandler>(null, nameof(PhotonServerHandler));
+        SceneBuilder.Set(handler, "m_PlayerObject", PlayerPrefab(b));
+        SceneBuilder.Set(handler, "m_SoulDrop", b.Prefab("SoulDrop", typeof(Pickup)).GetComponent<Pickup>());
+        SceneBuilder.Set(handler, "m_BombDrop", b.Prefab("BombDrop", typeof(Pickup)).GetComponent<Pickup>());
+        SceneBuilder.Set(handler, "m_BombPlantedDrop", b.Prefab("BombPlantedDrop", typeof(Pickup)));
+        SceneBuilder.Set(handler, "m_SpellDrop", b.Prefab("SpellDrop", typeof(WorldDrop)));
+        SceneBuilder.Set(handler, "m_TheRing", b.Prefab("TheRing", typeof(TheRing)));
+        SceneBuilder.Set(handler, "m_Plane", b.Prefab("Plane", typeof(Dropper)));
+        SceneBuilder.Set(handler, "m_PlayerGraveStone", b.Prefab("GraveStone", typeof(GraveStoneInfoHandler)));
+        SceneBuilder.Set(handler, "m_SpectatorScreen", b.Prefab("SpectatorScreen"));
+        SceneBuilder.Set(handler, "m_BombExplosion", b.Prefab("BombExplosion"));
+        b.Fill();
+    }
+
+    // The character: the components the code fetches on it, and the body parts and cameras it
+    // finds in its children.
+    public static GameObject PlayerPrefab(SceneBuilder b)
+    {
+        GameObject player = b.Prefab("Player", (own, root) =>
+        {
+            own.FillObjects = false;
+            Transform hip = own.Add(own.Add(root, "TabsUnit").transform, "Hip", typeof(Hip)).transform;
+            own.Add(hip, "Torso", typeof(Torso));
+            own.Add(hip, "Head", typeof(Head));
+            own.Add(hip, "HandRight", typeof(HandRight));
+            Transform look = own.Add(own.Add(root, "RotateByMouseInput", typeof(TABG.RotateByMouseInput)).transform, "MouseYLook", typeof(TABG.MouseYLook)).transform;
+            own.Add(look, "PlayerCamera", typeof(PlayerCamera), typeof(Camera), typeof(FMODUnity.StudioListener));
+            own.Add(look, "UICharacterCamera", typeof(UICharacterCamera), typeof(Camera));
+            // The local player's own HUD comes with it: the inventory and the name tags over the others.
+            GameObject inventory = b.Prefab("Inventory", (_, inv) => inv.GetComponent<TeamMateNames>().playerNamePrefab = b.Prefab("PlayerName", typeof(Game.TeamMateNameUI)),
+                typeof(InventoryUI), typeof(TeamMateNames));
+            SceneBuilder.Set(root.GetComponent<Player>(), "m_inventoryPrefab", inventory);
+            SceneBuilder.Set(root.GetComponent<NetworkPlayer>(), "m_ThrownChatPrefab", b.Prefab("ThrownChat", typeof(TextMeshPro)));
+            SceneBuilder.Set(root.GetComponent<NetworkPlayer>(), "m_ChatBubble", own.Add<TextMeshPro>(root, "ChatBubble"));
+        }, typeof(Player), typeof(NetworkPlayer), typeof(HasControl), typeof(InputHandler), typeof(PlayerDeath), typeof(WeaponHandler),
+            typeof(InteractionHandler), typeof(Skydiving), typeof(CharacterGearHandler), typeof(PlayerMaterialSwapper));
+        return player;
+    }
+}

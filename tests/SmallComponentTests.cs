@@ -1,0 +1,282 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Landfall.Network;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Xunit;
+
+public class SmallComponentTests
+{
+    public SmallComponentTests()
+    {
+        EngineHost.Reset();
+        Player.localPlayer = null;
+    }
+
+    private static GameObject Prefab(string name)
+    {
+        GameObject holder = new GameObject("prefabs");
+        holder.SetActive(false);
+        return CoreRig.Child(holder, name, Vector3.zero);
+    }
+
+    [Fact]
+    public void EyesBlinkUntilDeathAndDeathSticks()
+    {
+        EyeObjects eyes = new GameObject("eyes").AddComponent<EyeObjects>();
+        GameObject open = new GameObject("open"), closed = new GameObject("closed"), dead = new GameObject("dead");
+        closed.SetActive(false);
+        dead.SetActive(false);
+        eyes.disableOnDeath = new[] { open };
+        eyes.blinkObjects = new[] { closed };
+        eyes.enableOnDeath = new[] { dead };
+        eyes.Blink(false);
+        Assert.False(open.activeSelf);
+        Assert.True(closed.activeSelf);
+        eyes.Blink(true);
+        Assert.True(open.activeSelf);
+        Assert.False(closed.activeSelf);
+
+        eyes.Die();
+        eyes.Blink(true);
+        Assert.True(dead.activeSelf);
+        Assert.False(open.activeSelf);
+        Assert.False(closed.activeSelf);
+    }
+
+    [Fact]
+    public void FadeFollowsItsCurveInCappedStepsThenHidesAndReplaysFromZero()
+    {
+        FadeToBlack fade = new GameObject("fade", typeof(RectTransform)).AddComponent<FadeToBlack>();
+        fade.img = fade.gameObject.AddComponent<Image>();
+        fade.img.color = new Color(0f, 0f, 0f, 1f);
+        fade.img.enabled = false;
+        fade.curve = new AnimationCurve(new Keyframe(0f, 0f, 10f, 10f), new Keyframe(0.1f, 1f, 10f, 10f));
+        fade.Play();
+        Assert.True(fade.img.enabled);
+        Assert.Equal(0f, fade.img.color.a);
+        EngineHost.RunFrame(1f);
+        Assert.Equal(0.3f, fade.img.color.a, 3);
+        CoreRig.Frames(2, 1f);
+        Assert.Equal(0.9f, fade.img.color.a, 3);
+        Assert.True(fade.img.enabled);
+        EngineHost.RunFrame(1f);
+        Assert.False(fade.img.enabled);
+        Assert.Equal(1f, fade.img.color.a, 3);
+
+        fade.Play();
+        Assert.True(fade.img.enabled);
+        Assert.Equal(0f, fade.img.color.a);
+    }
+
+    [Fact]
+    public void FakeGunHoldsFireThenShootsWithShorteningDelays()
+    {
+        GameObject bullet = Prefab("bullet");
+        bullet.AddComponent<Rigidbody>();
+        FakeGun gun = new GameObject("gun").AddComponent<FakeGun>();
+        gun.transform.position = new Vector3(0f, 1f, 0f);
+        gun.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
+        ParticleSystem flash = CoreRig.Child(gun.gameObject, "flash", Vector3.zero).AddComponent<ParticleSystem>();
+        gun.bullet = bullet;
+        gun.shootRandomCurve = new AnimationCurve(new Keyframe(0f, 0f));
+        List<float> shots = new List<float>();
+        for (int i = 0; i < 200; i++)
+        {
+            EngineHost.RunFrame(0.01f);
+            if (Object.FindObjectsOfType<Rigidbody>().Length > shots.Count)
+                shots.Add(Time.time);
+            Assert.Equal(shots.Count > 0, flash.isPlaying);
+        }
+        Assert.InRange(shots[0], 1.3f, 1.33f);
+        float[] gaps = { 0.2f, 0.15f, 0.1f, 0.1f };
+        for (int i = 0; i < gaps.Length; i++)
+            Assert.InRange(shots[i + 1] - shots[i], gaps[i] - 0.015f, gaps[i] + 0.015f);
+        Transform first = Object.FindObjectsOfType<Rigidbody>()[0].transform;
+        CoreRig.Near(gun.transform.position, first.position);
+        CoreRig.Near(gun.transform.forward, first.forward);
+    }
+
+    [Fact]
+    public void FixLootTurnsEveryLootTagInItsChildrenIntoALootTagPos()
+    {
+        GameObject level = new GameObject("level");
+        level.AddComponent<FixLoot>();
+        GameObject crate = CoreRig.Child(level, "crate", Vector3.zero);
+        GameObject shelf = CoreRig.Child(crate, "shelf", Vector3.zero);
+        crate.AddComponent<LootTAG>();
+        shelf.AddComponent<LootTAG>();
+        EngineHost.RunFrame();
+        foreach (GameObject spot in new[] { crate, shelf })
+        {
+            Assert.True(spot.GetComponent<LootTAG>() == null);
+            Assert.True(spot.GetComponent<LootTagPos>() != null);
+        }
+    }
+
+    [Fact]
+    public void FixUniformityGivesEachChildTheMeanOfItsAbsoluteScalesInPlace()
+    {
+        FixUniformity rocks = new GameObject("rocks").AddComponent<FixUniformity>();
+        Transform rock = CoreRig.Child(rocks.gameObject, "rock", new Vector3(1f, 0f, 0f)).transform;
+        rock.gameObject.AddComponent<MeshRenderer>();
+        rock.localScale = new Vector3(1f, 2f, -3f);
+        typeof(FixUniformity).GetMethod("Fix", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(rocks, null);
+        CoreRig.Near(new Vector3(2f, 2f, 2f), rock.localScale);
+        CoreRig.Near(new Vector3(1f, 0f, 0f), rock.position);
+    }
+
+    [Fact]
+    public void EventToTriggerInvokesItsListenersEveryFrameWhileEnabled()
+    {
+        EventToTrigger trigger = new GameObject("trigger").AddComponent<EventToTrigger>();
+        trigger.eventsToTrigger = new UnityEvent();
+        int calls = 0;
+        trigger.eventsToTrigger.AddListener(() => calls++);
+        CoreRig.Frames(3);
+        trigger.enabled = false;
+        CoreRig.Frames(2);
+        Assert.Equal(3, calls);
+    }
+
+    [Fact]
+    public void ExplosionGoesOffEveryFifthOfASecondNearTheLocalPlayerAndKeepsItsCountAway()
+    {
+        Player player = CoreRig.Character(new Vector3(0f, 0f, 5f));
+        GameObject effect = Prefab("boom");
+        effect.AddComponent<ParticleSystem>();
+        GameObject mine = new GameObject("mine");
+        mine.SetActive(false);
+        mine.transform.position = new Vector3(0f, 0f, 1f);
+        CoreRig.Set(mine.AddComponent<Explosion>(), "m_Effect", effect);
+        mine.AddComponent<ExplosionIfClose>().range = 10f;
+        mine.SetActive(true);
+        CoreRig.Frames(3, 0.06f);
+        player.transform.position = new Vector3(0f, 0f, 50f);
+        CoreRig.Frames(10, 0.06f);
+        Assert.Empty(Object.FindObjectsOfType<ParticleSystem>());
+
+        player.transform.position = new Vector3(0f, 0f, 5f);
+        EngineHost.RunFrame(0.06f);
+        ParticleSystem[] booms = Object.FindObjectsOfType<ParticleSystem>();
+        Assert.Single(booms);
+        CoreRig.Near(mine.transform.position, booms[0].transform.position);
+        CoreRig.Frames(4, 0.06f);
+        Assert.Equal(2, Object.FindObjectsOfType<ParticleSystem>().Length);
+    }
+
+    [Fact]
+    public void FloatyButtonSpringsUnderItsCapInUnscaledTimeAndDrawsItsLine()
+    {
+        FloatyButton floaty = new GameObject("floaty").AddComponent<FloatyButton>();
+        LineRenderer line = floaty.gameObject.AddComponent<LineRenderer>();
+        floaty.target = new GameObject("target").transform;
+        floaty.target.position = new Vector3(0f, 5f, 0f);
+        floaty.buttonTarget = new GameObject("anchor").transform;
+        floaty.button = new GameObject("button").transform;
+        floaty.buttonOffset = Vector3.up;
+        floaty.capY = 3f;
+        Time.timeScale = 0f;
+        EngineHost.RunFrame(0.1f);
+        Assert.InRange(floaty.button.position.y, 3f, 5.99f);
+        CoreRig.Frames(300, 0.1f);
+        CoreRig.Near(new Vector3(0f, 3f, 0f), floaty.button.position);
+        Assert.True(floaty.isTooHighUp);
+        CoreRig.Near(new Vector3(0f, 4.8f, 0f), line.GetPosition(0));
+        CoreRig.Near(floaty.button.position, line.GetPosition(1));
+    }
+
+    [Fact]
+    public void DoorOpensBySwingingToItsEndRotation()
+    {
+        GameObject door = new GameObject("door");
+        CodeAnimationTABG swing = door.AddComponent<CodeAnimationTABG>();
+        CoreRig.Set(swing, "m_EndRotation", new Vector3(0f, 90f, 0f));
+        CoreRig.Set(swing, "m_Duration", 0.5f);
+        door.AddComponent<MapDoorTAG>().OpenDoor();
+        CoreRig.Frames(3, 0.1f);
+        Assert.InRange(door.transform.forward.x, 0.1f, 0.9f);
+        CoreRig.Frames(5, 0.1f);
+        CoreRig.Near(Vector3.right, door.transform.forward);
+    }
+
+    private static E_Knowledge Knowledge(Player player)
+    {
+        GameObject tag = CoreRig.Child(player.gameObject, "Knowledge", new Vector3(0f, 2f, 0f));
+        tag.AddComponent<Canvas>();
+        E_Knowledge knowledge = tag.AddComponent<E_Knowledge>();
+        knowledge.hpText = CoreRig.Child(tag, "hp", Vector3.zero).AddComponent<TextMeshProUGUI>();
+        knowledge.nameText = CoreRig.Child(tag, "name", Vector3.zero).AddComponent<TextMeshProUGUI>();
+        knowledge.levelText = CoreRig.Child(tag, "level", Vector3.zero).AddComponent<TextMeshProUGUI>();
+        return knowledge;
+    }
+
+    [Fact]
+    public void KnowledgeTagNamesThePlayerShowsScaledHealthAndHidesOnDeath()
+    {
+        Player ann = CoreRig.Character(Vector3.zero);
+        NetworkPlayer network = ann.gameObject.AddComponent<NetworkPlayer>();
+        network.GetControl(null, false, new TABGPlayerClient("Ann", 1, 0, false, 0));
+        ann.stats.healthAdd = 100;
+        ann.m_playerDeath.health = 75f;
+        E_Knowledge tag = Knowledge(ann);
+        E_Knowledge bot = Knowledge(CoreRig.Character(new Vector3(5f, 0f, 0f), false));
+        EngineHost.RunFrame();
+        Assert.Equal("Ann", tag.nameText.text);
+        Assert.Equal("150 / 200", tag.hpText.text);
+        Assert.Equal("Enemy", bot.nameText.text);
+
+        network.Die();
+        EngineHost.RunFrame();
+        Assert.Equal("0 / 200", tag.hpText.text);
+        Assert.False(tag.GetComponent<Canvas>().enabled);
+        Assert.True(bot.GetComponent<Canvas>().enabled);
+    }
+
+    private static F2P_PopUpHandler PopUp(out GameObject[] pages)
+    {
+        GameObject root = new GameObject("F2P");
+        GameObject window = CoreRig.Child(root, "window", Vector3.zero);
+        window.AddComponent<CurveAnimation>();
+        pages = new[] { CoreRig.Child(window, "p0", Vector3.zero), CoreRig.Child(window, "p1", Vector3.zero), CoreRig.Child(window, "p2", Vector3.zero) };
+        pages[1].SetActive(false);
+        pages[2].SetActive(false);
+        window.SetActive(false);
+        F2P_PopUpHandler popUp = root.AddComponent<F2P_PopUpHandler>();
+        popUp.objs = pages;
+        return popUp;
+    }
+
+    [Fact]
+    public void FoundersPopUpShowsOnceWhenTheMenuIsInAndPagesOnPresses()
+    {
+        new GameObject("menuCam").AddComponent<MenuCamSequence>();
+        F2P_PopUpHandler popUp = PopUp(out GameObject[] pages);
+        F2P_PopUpHandler.FounderType shown = F2P_PopUpHandler.FounderType.None;
+        popUp.showAction = type => shown = type;
+        CoreRig.Frames(150);
+        Assert.False(pages[0].activeInHierarchy);
+        popUp.SetFounderType(PlayerType.TABG_Premium_Pack);
+        EngineHost.RunFrame();
+        Assert.True(pages[0].activeInHierarchy);
+        Assert.Equal(F2P_PopUpHandler.FounderType.PayedFounder, shown);
+
+        popUp.PressButton();
+        popUp.PressButton();
+        CoreRig.Frames(12);
+        Assert.False(pages[0].activeSelf);
+        Assert.True(pages[1].activeSelf);
+        Assert.False(pages[2].activeSelf);
+        popUp.PressButton();
+        CoreRig.Frames(12);
+        Assert.False(pages[1].activeSelf);
+        Assert.True(pages[2].activeSelf);
+
+        F2P_PopUpHandler later = PopUp(out GameObject[] laterPages);
+        later.SetFounderType(PlayerType.TABG_Founders_Pack);
+        CoreRig.Frames(2);
+        Assert.False(laterPages[0].activeInHierarchy);
+    }
+}
