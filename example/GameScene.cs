@@ -15,10 +15,13 @@ public static class GameScene
         SceneBuilder b = new SceneBuilder();
         Transform hud = b.Add(null, "HUD", true, typeof(Canvas)).transform;
         foreach (Type type in new[] { typeof(GameUIHandler), typeof(MarkerHandler), typeof(FeedManager), typeof(ScoreboardUIHandler),
-            typeof(Game.HealthBarHandler), typeof(SpecialRoundUI) })
+            typeof(Game.HealthBarHandler) })
         {
             b.Add(hud, type.Name, type);
         }
+        // The round's banner is part of the game UI, where the game state finds it.
+        b.Add(hud.Find(nameof(GameUIHandler)), nameof(SpecialRoundUI), typeof(SpecialRoundUI));
+        MenuScreens.Admin(b, hud);
         // The squad's portraits go under its first child, one copy of the portrait prefab each.
         TeamPortraitsHandler portraits = b.Add<TeamPortraitsHandler>(hud, nameof(TeamPortraitsHandler));
         b.Add(portraits.transform, "Portraits");
@@ -31,15 +34,13 @@ public static class GameScene
 
         PhotonServerHandler handler = b.Add<PhotonServerHandler>(null, nameof(PhotonServerHandler));
         SceneBuilder.Set(handler, "m_PlayerObject", PlayerPrefab(b));
-        SceneBuilder.Set(handler, "m_SoulDrop", b.Prefab("SoulDrop", typeof(Pickup)).GetComponent<Pickup>());
-        SceneBuilder.Set(handler, "m_BombDrop", b.Prefab("BombDrop", typeof(Pickup)).GetComponent<Pickup>());
         SceneBuilder.Set(handler, "m_BombPlantedDrop", b.Prefab("BombPlantedDrop", typeof(Pickup)));
         SceneBuilder.Set(handler, "m_SpellDrop", b.Prefab("SpellDrop", typeof(WorldDrop)));
         SceneBuilder.Set(handler, "m_TheRing", b.Prefab("TheRing", typeof(TheRing)));
         SceneBuilder.Set(handler, "m_Plane", b.Prefab("Plane", typeof(Dropper)));
         SceneBuilder.Set(handler, "m_PlayerGraveStone", b.Prefab("GraveStone", typeof(GraveStoneInfoHandler)));
         SceneBuilder.Set(handler, "m_SpectatorScreen", b.Prefab("SpectatorScreen"));
-        SceneBuilder.Set(handler, "m_BombExplosion", b.Prefab("BombExplosion"));
+        MatchContent.Build(b, handler, hud);
         b.Fill();
     }
 
@@ -50,16 +51,31 @@ public static class GameScene
         GameObject player = b.Prefab("Player", (own, root) =>
         {
             own.FillObjects = false;
-            Transform hip = own.Add(own.Add(root, "TabsUnit").transform, "Hip", typeof(Hip)).transform;
-            own.Add(hip, "Torso", typeof(Torso));
-            own.Add(hip, "Head", typeof(Head));
-            own.Add(hip, "HandRight", typeof(HandRight));
+            own.Add(root, "TabsUnit");
+            // The body's parts, each a rigidbody the network knows by its index.
+            Transform body = own.Add(own.Add(own.Add(root, "Animation").transform, "Body(Clone)").transform, "Rigidbodies").transform;
+            foreach (Type part in new[] { typeof(Hip), typeof(Torso), typeof(Head), typeof(HandRight) })
+            {
+                own.Add(body, part.Name, part, typeof(Rigidbody), typeof(RigidBodyIndex));
+            }
+            // What rides along: the health tag over it, and bits that follow its hip, head and ground.
+            E_Knowledge knowledge = own.Add<E_Knowledge>(root, "Knowledge");
+            own.Add(knowledge.transform, "Canvas", typeof(Canvas));
+            knowledge.nameText = own.Add<TextMeshProUGUI>(knowledge.transform, "Name");
+            knowledge.hpText = own.Add<TextMeshProUGUI>(knowledge.transform, "Health");
+            own.Add(root, "HipFollower", typeof(FollowParentPlayer));
+            own.Add<FeatureFindAndFollowHead>(root, "HeadFeature").speed = 10f;
+            own.Add(root, "Raycast", typeof(Raycast));
+            own.Add(root, "UpNormal", typeof(FollowUpNormal));
             Transform look = own.Add(own.Add(root, "RotateByMouseInput", typeof(TABG.RotateByMouseInput)).transform, "MouseYLook", typeof(TABG.MouseYLook)).transform;
             own.Add(look, "PlayerCamera", typeof(PlayerCamera), typeof(Camera), typeof(FMODUnity.StudioListener));
             own.Add(look, "UICharacterCamera", typeof(UICharacterCamera), typeof(Camera));
             // The local player's own HUD comes with it: the inventory and the name tags over the others.
-            GameObject inventory = b.Prefab("Inventory", (_, inv) => inv.GetComponent<TeamMateNames>().playerNamePrefab = b.Prefab("PlayerName", typeof(Game.TeamMateNameUI)),
-                typeof(InventoryUI), typeof(TeamMateNames));
+            GameObject inventory = b.Prefab("Inventory", (_, inv) =>
+            {
+                inv.GetComponent<TeamMateNames>().playerNamePrefab = b.Prefab("PlayerName", typeof(Game.TeamMateNameUI));
+                SceneBuilder.Set(inv.GetComponent<InventoryUI>(), "m_LockedOutScreenPrefab", b.Prefab("LockedOutScreen", typeof(UILockedOutScreen)));
+            }, typeof(InventoryUI), typeof(TeamMateNames));
             SceneBuilder.Set(root.GetComponent<Player>(), "m_inventoryPrefab", inventory);
             SceneBuilder.Set(root.GetComponent<NetworkPlayer>(), "m_ThrownChatPrefab", b.Prefab("ThrownChat", typeof(TextMeshPro)));
             SceneBuilder.Set(root.GetComponent<NetworkPlayer>(), "m_ChatBubble", own.Add<TextMeshPro>(root, "ChatBubble"));

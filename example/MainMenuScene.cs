@@ -27,8 +27,9 @@ public static class MainMenuScene
         SceneBuilder.Set(messageBox, "m_DismissButton", Label(b.Add<Button>(box.transform, "m_DismissButton"), "OK"));
 
         Transform menu = b.Add(null, Name, true, typeof(Canvas)).transform;
-        // The connector clears PlayFab's key actions in Awake, before the others register theirs.
-        foreach (Type type in new[] { typeof(PhotonServerConnector), typeof(EOSSDKComponent), typeof(WakeUpPlayFab), typeof(ReloadScene), typeof(MessageOfTheDayHandler),
+        // The connector clears PlayFab's key actions in Awake, before the others register theirs; it
+        // signs in, so WakeUpPlayFab (which signs in again) sits on the stock market's owned page.
+        foreach (Type type in new[] { typeof(PhotonServerConnector), typeof(EOSSDKComponent), typeof(ReloadScene), typeof(MessageOfTheDayHandler),
             typeof(CharacterGearHandler), typeof(PlayerVisibility), typeof(DripMenu), typeof(CatchPhraseUI), typeof(MatchModeUIHandler),
             typeof(MatchmakingHandler), typeof(EnetServerConnectorUI) })
         {

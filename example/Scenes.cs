@@ -22,5 +22,13 @@ public static class Scenes
         {
             Resources.Register(type.Name, ScriptableObject.CreateInstance(type));
         }
+        // The patch this build ships, dated the day it runs so its notes count as new.
+        PatchNotes notes = ScriptableObject.CreateInstance<PatchNotes>();
+        notes.name = "PN_CurrentPatch";
+        notes.HeaderText = "WHAT'S NEW";
+        notes.PatchTimestamp = DateTime.UtcNow.ToString("o");
+        notes.Notes = new[] { "New items in the thrift shop", "Monthly leaderboards" };
+        Resources.Register(notes.name, notes);
+        ((ClientInformation)Resources.Load(nameof(ClientInformation))).m_LatestPatchNotes = notes;
     }
 }

@@ -260,9 +260,9 @@ public class MatchmakingHandler : MonoBehaviour
         LandLog.Log("Matchmaking response ERROR: " + err);
 
         GlobalCanvasSingleton.Instance.UIMessageBox.QueueMessage(err);
-        OnCancelSearch();
         m_MatchmakingUIHandler.Hide();
         PlayFabManager.SendMatchmakingErrorEvent(err, ServerConnector.LastRoom, AuthenticationService.Instance.PlayerId, ServerConnector.PlayerName);
+        OnCancelSearch();
     }
 
     public void ServerJoinError()

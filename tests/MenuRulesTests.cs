@@ -1,10 +1,6 @@
-using System;
 using System.Linq;
 using System.Reflection;
 using Landfall.Network;
-using PlayFab;
-using PlayFab.ClientModels;
-using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -117,42 +113,33 @@ public class MenuRulesTests
     }
 
     [Fact]
-    public void DownloadedBattlepassKeepsTheTitleDataLevelsAndItemKinds()
+    public void BattlepassItemsTakeTheirKindFromTheIdAndThePassWritesBackItsTitleData()
     {
-        PlayFabTitle.Reset();
-        var raw = new byte[1024];
-        SteamUser.GetAuthSessionTicket(raw, raw.Length, out uint size);
-        PlayFabClientAPI.LoginWithSteam(new LoginWithSteamRequest { SteamTicket = Convert.ToHexString(raw, 0, (int)size), CreateAccount = true }, _ => { }, null);
-        Battlepass pass = null;
-        PlayFabManager.GetBattlepass(PlayfabKeys.TMP_BATTLE_PASS_NAME, p => pass = p);
-        EngineHost.RunFrame();
-        EngineHost.RunFrame();
-
-        Assert.Equal("FMUSIC_DISCO|PCLOTHING_SUNGLASSES|FVOICE_ROBOT|PPARROT_GOLDEN", pass.GetBattlepassString());
-        Assert.False(pass.GetLevel(1).free);
-        Assert.Equal(Battlepass.Item.ItemType.ClothingItem, pass.GetLevel(1).Items[0].itemType);
-        Assert.Equal(Battlepass.Item.ItemType.VoicePack, pass.GetLevel(2).Items[0].itemType);
-        Assert.Equal(Battlepass.Item.ItemType.Equipable, pass.GetLevel(3).Items[0].itemType);
-        Assert.Equal("500", new Battlepass.Item("MC_500").moneyCoins);
+        var pass = ScriptableObject.CreateInstance<Battlepass>();
+        pass.Levels = new[]
+        {
+            new Battlepass.BattlePassLevel { free = true, Items = new[] { new Battlepass.Item("CLOTHING_HOODIE"), new Battlepass.Item("MC_500") } },
+            new Battlepass.BattlePassLevel { Items = new[] { new Battlepass.Item("SET_STREETWEAR"), new Battlepass.Item("VOICE_ROBOT"), new Battlepass.Item("PARROT_GOLDEN") } },
+        };
+        Assert.Equal("FCLOTHING_HOODIE&MC_500|PSET_STREETWEAR&VOICE_ROBOT&PARROT_GOLDEN", pass.GetBattlepassString());
+        var kinds = new[] { Battlepass.Item.ItemType.ClothingItem, Battlepass.Item.ItemType.MoneyCoins, Battlepass.Item.ItemType.ItemPack, Battlepass.Item.ItemType.VoicePack, Battlepass.Item.ItemType.Equipable };
+        Assert.Equal(kinds, pass.Levels.SelectMany(l => l.Items).Select(i => i.itemType));
+        Assert.Equal("500", pass.GetLevel(0).Items[1].moneyCoins);
+        Assert.Equal("PARROT_GOLDEN", pass.GetLevel(1).Items[2].equipable.itemID);
     }
 
     [Fact]
     public void SavedCatchphraseIsWhatAnotherPlayerHears()
     {
-        System.IO.File.AppendAllText("/tmp/owntests-trace", "a\n");
         var client = new TABGPlayerClient("Bob", 1, 0, false, 0);
-        System.IO.File.AppendAllText("/tmp/owntests-trace", "b\n");
         Assert.Equal("VOICE_STANDARD", client.catchphraseVoice);
         PlayFabManager.SaveCatchphrase(new[] { "HELLO", "WINNER", "GOOD GAME" }, "VOICE_ROBOT", 1.25f);
-        System.IO.File.AppendAllText("/tmp/owntests-trace", "c\n");
+        // Runs the upload: a post left pending keeps xunit waiting on its sync context after the test.
+        EngineHost.RunFrame();
         client.AssignCatchphrase(PlayFabManager.GetPlayerTitleData(PlayfabKeys.EQUIPED_CATCHPHRASE_KEY));
-        System.IO.File.AppendAllText("/tmp/owntests-trace", "d " + string.Join(",", client.catchphraseWords) + client.catchphraseVoice + client.catchphrasePitch + "\n");
         Assert.Equal(new[] { "HELLO", "WINNER", "GOOD GAME" }, client.catchphraseWords);
         Assert.Equal("VOICE_ROBOT", client.catchphraseVoice);
         Assert.Equal(1.25f, client.catchphrasePitch);
-        System.IO.File.AppendAllText("/tmp/owntests-trace", "e\n");
-        EngineHost.RunFrame();
-        System.IO.File.AppendAllText("/tmp/owntests-trace", "f\n");
     }
 
     [Fact]

@@ -126,6 +126,12 @@ namespace Landfall.Network
 			WatcherIndex = index;
 			m_HasControl = control;
 
+			// A watcher made and inited at once (a spawned pickup) has not started yet, so the
+			// handler may still have to be looked up.
+			if (m_ServerHandler == null)
+			{
+				m_ServerHandler = PhotonServerHandler.instance;
+			}
 			m_ServerHandler.AddSyncWatcher(this);
 			m_Inited = true;
 		}
