@@ -46,9 +46,12 @@ public static class MatchContent
         {
             b.Add(hud, type.Name, type);
         }
-        // The scoreboard: a box per team holding a row per player, in a vertical grid.
+        // The scoreboard: its goal over a box per team holding a row per player, in a vertical grid.
         ScoreboardUIHandler scoreboard = hud.GetComponentInChildren<ScoreboardUIHandler>();
-        SceneBuilder.Set(scoreboard, "m_BoxGridObject", b.Add(scoreboard.transform, "Grid", typeof(VerticalLayoutGroup)).transform);
+        Transform board = b.Add(scoreboard.transform, "Board").transform;
+        SceneBuilder.Set(scoreboard, "m_ScoreBoardObject", board.gameObject);
+        SceneBuilder.Set(scoreboard, "m_GoalText", b.Add<TextMeshProUGUI>(board, "Goal"));
+        SceneBuilder.Set(scoreboard, "m_BoxGridObject", b.Add(board, "Grid", typeof(VerticalLayoutGroup)).transform);
         SceneBuilder.Set(scoreboard, "m_TeamBoxCell", b.Prefab("TeamBox", (own, root) => SceneBuilder.Set(root.GetComponent<TeamStandingScoreboardUIHandler>(), "m_PlayerRowPrefab",
             b.Prefab("PlayerRow", typeof(PlayerStandingScoreboardHandler), typeof(Image))), typeof(TeamStandingScoreboardUIHandler), typeof(Image)));
         // The kill and global feeds show in the feed.

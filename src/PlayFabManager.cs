@@ -185,7 +185,7 @@ public static class PlayFabManager
 
 	private static void SetupSteamCallbacks()
 	{
-		// Registered once: a later login (WakeUpPlayFab logs in on each menu load) must not confirm each order twice.
+		// Registered once: a later sign-in (WakeUpPlayFab signs in again) must not confirm each order twice.
 		m_SteamMicroTxnResponse ??= Callback<MicroTxnAuthorizationResponse_t>.Create(OnSteamMicroTransactionResponse);
 	}
 

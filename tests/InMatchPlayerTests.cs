@@ -1,3 +1,4 @@
+extern alias StandIn;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -150,6 +151,26 @@ public class InMatchPlayerTests
             Input.Press(KeyCode.RightArrow);
             m.Frames(1);
             Assert.Contains("player=5", m.Request("SpectatorRequest"));
+        }
+    }
+
+    [Fact]
+    public void BrawlDeathsCountForTheTeamsWithOrWithoutAKiller()
+    {
+        using (Match m = new Match(17635, StandIn::GameMode.Brawl))
+        {
+            TABGPlayerClient bob = m.Join(5, 0, "Bob");
+            m.Join(6, 1, "Eve");
+            TeamWrapper mine = m.Handler.GetPlayersInTeam(0), theirs = m.Handler.GetPlayersInTeam(1);
+            Assert.Equal(1, mine.LivesLeft);
+            m.Send(EventCode.PlayerDead, w => Dead(w, 6, 0, 255, "Eve"));
+            Assert.Equal(1, mine.Kills);
+            Assert.Equal(-1, theirs.LivesLeft);
+            // Bob falls to the ring: nobody killed him, and his team loses the life.
+            m.Send(EventCode.PlayerDead, w => Dead(w, 5, 255, 255, "Bob", true));
+            Assert.True(bob.IsDead);
+            Assert.Equal(0, mine.LivesLeft);
+            Assert.Equal(1, mine.Kills);
         }
     }
 

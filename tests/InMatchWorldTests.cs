@@ -24,6 +24,10 @@ public class InMatchWorldTests
             Assert.Equal("10", Text(ui, "m_CountdownText"));
             m.Frames(60);
             Assert.Equal("9", Text(ui, "m_CountdownText"));
+            // Opening the doors swings those of the local team's spawn house.
+            m.Send(EventCode.GameStateChanged, w => w.Write((byte)GameState.OpenDoors));
+            m.Frames(70);
+            Assert.Equal(90f, Object.FindObjectOfType<MapDoorTAG>().transform.localRotation.eulerAngles.y, 1);
 
             // Flying: the plane's path, the time of day and the round's modifier; the state goes on to Started.
             m.Send(EventCode.GameStateChanged, w =>
@@ -49,6 +53,10 @@ public class InMatchWorldTests
             m.Send(EventCode.PlayerLand, w => { w.Write((byte)0); Match.Vector(w, new Vector3(100f, 0f, 0f)); });
             Assert.False(Player.localPlayer.GetComponent<Skydiving>().enabled);
             Assert.Equal(new Vector3(100f, 0f, 0f), Player.localPlayer.m_hip.transform.position);
+            // What follows the local player has come along.
+            m.Frames(1);
+            Assert.Equal(new Vector3(100f, 0f, 0f), Object.FindObjectOfType<FollowLocalPlayer>().transform.position);
+            Assert.Equal(new Vector3(100f, 0f, 0f), Player.localPlayer.GetComponentInChildren<FollowParentPlayer>().transform.position);
 
             // The ring closes on its next circle in base time over speed, and kills the local
             // player outside it, which the client reports.

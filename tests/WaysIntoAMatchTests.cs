@@ -42,7 +42,6 @@ public class WaysIntoAMatchTests : IDisposable
     {
         Console.SetOut(m_Out);
         Console.SetError(m_Error);
-        File.AppendAllText("/tmp/waysin-log.txt", "\n======== TEST\n" + m_Log.ToString()); // DEBUG
         m_Backend?.Stop();
         m_Registry?.Stop();
         m_Game?.Stop();

@@ -96,11 +96,19 @@ namespace StandInServers
                 entry.GameMode = Encoding.ASCII.GetString(reader.ReadBytes(reader.ReadInt32()));
                 entry.Password = Encoding.ASCII.GetString(reader.ReadBytes(reader.ReadInt32()));
             }
+            if (!Add(entry))
+            {
+                peer.Disconnect(BadWordsData);
+            }
+        }
+
+        // Lists the server (one entry per address and port), unless its name has a bad word.
+        public bool Add(Entry entry)
+        {
             if (Regex.Split(entry.Name.ToLowerInvariant(), @"\P{L}+").Any(BadWords.Contains))
             {
                 m_log.WriteLine($"registry: refused '{entry.Name}' from {entry.Ip}:{entry.Port} (bad words)");
-                peer.Disconnect(BadWordsData);
-                return;
+                return false;
             }
             lock (m_entries)
             {
@@ -110,6 +118,7 @@ namespace StandInServers
                 m_entries.Add(entry);
             }
             m_log.WriteLine($"registry: server {entry.Id} '{entry.Name}' at {entry.Ip}:{entry.Port}, version {entry.Version}, {entry.Mode} {entry.GameMode}, max {entry.MaxPlayers}{(entry.Password.Length > 0 ? ", passworded" : "")}");
+            return true;
         }
     }
 }

@@ -31,6 +31,7 @@ namespace StandInServers
         public const string HelpText =
             "send <all|N> <EventName|number> [type:value ...]  send a server event to every client or to player N\n" +
             "list                                               the connected players\n" +
+            "register <name> [SOLO|SQUAD|DUO] [password]        list this server in the server browser\n" +
             "help                                               this text\n" +
             Fields.Help + "\n" +
             "  e.g. send all ChatMessage byte:0 string:hello";

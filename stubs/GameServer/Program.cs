@@ -2,6 +2,7 @@
 // the community backend to the environment and the console.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Threading;
 using ENet;
 
@@ -9,6 +10,9 @@ namespace StandInServers
 {
     public static class Program
     {
+        // ServerConnector.APP_VERSION: the browser and quick match list servers of the client's own build.
+        private const string ClientVersion = "693fa81cb14a5bc46bf18456d161a7c6";
+
         public static void Main()
         {
             ushort gamePort = ushort.Parse(Setting("GAME_SERVER_PORT", "7777"));
@@ -47,7 +51,7 @@ namespace StandInServers
                 registry.Poll();
                 while (lines.TryDequeue(out string line))
                 {
-                    string answer = game.Execute(line);
+                    string answer = line.StartsWith("register", StringComparison.OrdinalIgnoreCase) ? Register(registry, game, line) : game.Execute(line);
                     if (answer.Length > 0)
                         Console.WriteLine(answer);
                 }
@@ -57,6 +61,22 @@ namespace StandInServers
             registry.Stop();
             game.Stop();
             Library.Deinitialize();
+        }
+
+        // "register <name> [SOLO|SQUAD|DUO] [password]": the game server lists itself in the server browser,
+        // as a dedicated server of the client's build does through ServerBrowserRegisterClient.
+        private static string Register(BrowserRegistry registry, GameServer game, string line)
+        {
+            List<string> parts = Fields.Split(line);
+            MatchMode mode = MatchMode.SOLO;
+            if (parts.Count < 2 || parts.Count > 2 && !Enum.TryParse(parts[2], true, out mode))
+                return "usage: register <name> [SOLO|SQUAD|DUO] [password]";
+            BrowserRegistry.Entry entry = new BrowserRegistry.Entry
+            {
+                Ip = "127.0.0.1", Port = game.Port, MaxPlayers = GameServer.MaxPeers, Name = parts[1], Version = ClientVersion, Description = "",
+                Mode = mode, GameMode = game.Mode.ToString(), Password = parts.Count > 3 ? parts[3] : ""
+            };
+            return registry.Add(entry) ? "registered '" + entry.Name + "'" : "refused: bad words";
         }
 
         private static string Setting(string name, string fallback)
