@@ -147,6 +147,7 @@ public static class PlayFabManager
 
 		GetTitleData();
 		GetPlayerTitleData();
+		GetPlayerTitleReadOnlyData();
 		ShowCatalog();
 		// Battle pass work waits for the inventory, because HasPremiumBattlepass reads owned
 		// passes that only OnPlayerGetInventory fills in.
@@ -1008,7 +1009,10 @@ public static class PlayFabManager
 		AttemptToAddTitleData(PlayfabKeys.COLOUR_KEY);
 		AttemptToAddTitleData(PlayfabKeys.GEAR_KEY);
 		AttemptToAddTitleData(PlayfabKeys.OWNED_STOCK_KEY);
-		AttemptToAddTitleData(PlayfabKeys.PLAYER_TYPE_KEY);
+		if (AttemptToAddTitleData(PlayfabKeys.PLAYER_TYPE_KEY))
+		{
+			SetPlayerTypeStuff((PlayerType)byte.Parse(m_CurrentPlayerTitleData[PlayfabKeys.PLAYER_TYPE_KEY]));
+		}
 		var parrotGot = AttemptToAddTitleData(PlayfabKeys.EQUIPED_PARROT_KEY);
 		var dripGot = AttemptToAddTitleData(PlayfabKeys.EQUIPED_DRIP_KEY);
 		var catchphraseGot = AttemptToAddTitleData(PlayfabKeys.EQUIPED_CATCHPHRASE_KEY);

@@ -45,7 +45,10 @@ public class WaysIntoAMatchTests : IDisposable
         m_Backend?.Stop();
         m_Registry?.Stop();
         m_Game?.Stop();
-        Environment.SetEnvironmentVariable("USE_UNITY_MATCHMAKER", null);
+        foreach (string setting in new[] { "USE_UNITY_MATCHMAKER", "MATCHMAKER_SERVER", "RELAY_JOIN_CODES" })
+        {
+            Environment.SetEnvironmentVariable(setting, null);
+        }
     }
 
     private bool RunUntil(Func<bool> done, int frames = 600)
@@ -69,7 +72,7 @@ public class WaysIntoAMatchTests : IDisposable
     private void StartBackend(bool listen = true)
     {
         string url = Environment.GetEnvironmentVariable("COMMUNITY_BACKEND_URL");
-        m_Registry ??= new BrowserRegistry(24124, TextWriter.Null);
+        m_Registry = new BrowserRegistry(24124, TextWriter.Null);
         m_Registry.Start();
         m_Backend = new CommunityBackend((ushort)new Uri(url).Port, m_Registry, m_Game, TextWriter.Null);
         if (listen)
@@ -157,10 +160,10 @@ public class WaysIntoAMatchTests : IDisposable
         GameServer.Player player = Assert.Single(m_Game.Players);
         Assert.True(player.Relay && player.InGame);
         // The owner tells the lobby the room it joined, for the members to follow.
-        byte[] entry = new byte[60];
+        byte[] room = RoomMessage("K7Q2X9"), entry = new byte[60];
         SteamMatchmaking.GetLobbyChatEntry(Lobby.CurrentLobby, 0, out CSteamID sender, entry, entry.Length, out _);
         Assert.Equal(SteamUser.GetSteamID(), sender);
-        Assert.Equal(RoomMessage("K7Q2X9"), entry.Take(RoomMessage("K7Q2X9").Length));
+        Assert.Equal(room, entry.Take(room.Length));
     }
 
     [Fact]
