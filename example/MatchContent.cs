@@ -1,6 +1,7 @@
 // What the game scenes' assets and objects hold for a match: the loot, car, curse and round-modifier
 // databases with blank placeholder prefabs, the game modes' objects (timer, money, score, bomb site,
-// spawn-house door, walls, loot spawns) and the scene objects that follow the local player.
+// spawn-house door, walls, loot spawns), the scene objects that follow the local player, and the
+// end of a match: the podium with its camera and the boss arena.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,7 +43,8 @@ public static class MatchContent
         CarDatabase.Instance.items[Car] = new CarDataEntry { prefab = car, Index = Car };
         TABGLootPresetDatabase.Instance.matchModifiers = new List<MatchModifier> { new MatchModifier { Index = 1, ModifierTitle = "LOW GRAVITY", ModifierDescription = "Everyone falls slowly" } };
 
-        foreach (Type type in new[] { typeof(GM_Timer), typeof(GM_Money), typeof(GM_PointCounter) })
+        foreach (Type type in new[] { typeof(GM_Timer), typeof(GM_Money), typeof(GM_PointCounter), typeof(GM_WinRound), typeof(GM_LoseRound),
+            typeof(GM_WinGame), typeof(GM_LoseGame) })
         {
             b.Add(hud, type.Name, type);
         }
@@ -69,6 +71,28 @@ public static class MatchContent
         FollowLocalPlayerCamera sky = b.Add<FollowLocalPlayerCamera>(null, "SkyCamera");
         sky.pos = sky.rot = true;
         b.Add(null, "CameraRig", typeof(FollowLocalPlayerCameraSpring));
+
+        // The podium: a place per winner, each with its name plate; the battle camera's view of it
+        // stands apart, since every child of the podium is a place.
+        Transform podium = b.Add(null, "Podium", typeof(ScorePodiumHandler)).transform;
+        for (int i = 0; i < 3; i++)
+        {
+            Transform place = b.Add(podium, "Place" + (i + 1)).transform;
+            place.position = new Vector3(2f * i, 500f, 0f);
+            b.Add(place, "Name", typeof(TextMeshPro));
+        }
+        Transform view = b.Add(null, "PodiumView").transform;
+        view.position = new Vector3(0f, 502f, -10f);
+        BattleCameraTAG battleCamera = b.Add(null, "BattleCamera", typeof(BattleCameraTAG), typeof(Camera)).GetComponent<BattleCameraTAG>();
+        battleCamera.GetComponent<Camera>().enabled = false;
+        SceneBuilder.Set(battleCamera, "m_PodiumView", view);
+        // The boss arena, off until a player is sent to the boss fight, spawns them at its spawn point.
+        GameObject arena = b.Add(null, "BossArena", typeof(BossFightHandler));
+        arena.SetActive(false);
+        Transform spawn = b.Add(arena.transform, "PlayerSpawn").transform;
+        spawn.position = new Vector3(0f, 900f, 0f);
+        SceneBuilder.Set(arena.GetComponent<BossFightHandler>(), "m_PlayerSpawn", spawn);
+        SceneBuilder.Set(b.Add<BossParent>(null, "BossParent"), "m_Boss", arena);
     }
 
     private static Curse Spell(SceneBuilder b, string name, params Type[] more)

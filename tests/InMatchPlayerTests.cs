@@ -263,7 +263,7 @@ public class InMatchPlayerTests
         w.Write(new byte[] { 127, 127, 254 });
     }
 
-    static void Dead(BinaryWriter w, byte victim, byte killer, byte spectate, string name, bool ring = false)
+    internal static void Dead(BinaryWriter w, byte victim, byte killer, byte spectate, string name, bool ring = false)
     {
         byte[] nameBytes = Encoding.Unicode.GetBytes(name);
         w.Write(victim);

@@ -37,7 +37,7 @@ namespace Landfall.Network
                 GameObject go = m_Podiums[i];
                 TABGPlayerClient p = players[i];
                 p = players[i];
-                go.GetComponentInChildren<TextMeshPro>().text = p.PlayerName.ToUpper();
+                go.GetComponentInChildren<TextMeshPro>(true).text = p.PlayerName.ToUpper();
                 go.SetActive(true);
                 SpawnPodiumPlayer(m_ServerHandler, players[i], go.transform.position, go.transform.rotation);
             }
