@@ -56,10 +56,6 @@ public static class MatchContent
         SceneBuilder.Set(scoreboard, "m_BoxGridObject", b.Add(board, "Grid", typeof(VerticalLayoutGroup)).transform);
         SceneBuilder.Set(scoreboard, "m_TeamBoxCell", b.Prefab("TeamBox", (own, root) => SceneBuilder.Set(root.GetComponent<TeamStandingScoreboardUIHandler>(), "m_PlayerRowPrefab",
             b.Prefab("PlayerRow", typeof(PlayerStandingScoreboardHandler), typeof(Image))), typeof(TeamStandingScoreboardUIHandler), typeof(Image)));
-        // The kill and global feeds show in the feed.
-        FeedManager feed = hud.GetComponentInChildren<FeedManager>();
-        handler.AddOnKillEvent((text, kills) => feed.AddMessage(text));
-        handler.AddOnGlobalFeedChangedAction(feed.AddMessage);
 
         b.Add(null, "Sun", typeof(DayAndNightCycle));
         b.Add(null, "BombSite", typeof(BombSiteInteractable));

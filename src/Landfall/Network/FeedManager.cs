@@ -46,6 +46,12 @@ namespace Landfall.Network
             m_FeedMessages = new List<FeedMessage>();
         }
 
+        private void Start()
+        {
+            PhotonServerHandler.instance.AddOnKillEvent((message, kills) => AddMessage(message));
+            PhotonServerHandler.instance.AddOnGlobalFeedChangedAction(AddMessage);
+        }
+
         private void Update()
         {
             TickFeed();
