@@ -19,11 +19,7 @@ public class CarDatabase : ScriptableObject
         {
             if (instance == null)
             {
-                instance = Resources.Load("CarDatabase") as CarDatabase;
-                if (instance == null)
-                {
-                    instance = ScriptableObject.CreateInstance<CarDatabase>();
-                }
+                instance = Extensions.LoadAssetOrCreate<CarDatabase>();
             }
             return instance;
         }

@@ -18,11 +18,7 @@ public class CurseDatabase : ScriptableObject
         {
             if (instance == null)
             {
-                instance = Resources.Load("CurseDatabase") as CurseDatabase;
-                if (instance == null)
-                {
-                    instance = ScriptableObject.CreateInstance<CurseDatabase>();
-                }
+                instance = Extensions.LoadAssetOrCreate<CurseDatabase>();
             }
             return instance;
         }

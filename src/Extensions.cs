@@ -3,6 +3,15 @@ using UnityEngine;
 public static class Extensions
 {
     /// <summary>
+    /// The asset in Resources named after the type, or a new empty one when there is none.
+    /// </summary>
+    public static T LoadAssetOrCreate<T>() where T : ScriptableObject
+    {
+        T asset = Resources.Load(typeof(T).Name) as T;
+        return asset != null ? asset : ScriptableObject.CreateInstance<T>();
+    }
+
+    /// <summary>
     /// Returns the component of that type on the object, adding one if it has none.
     /// </summary>
     public static T FetchComponent<T>(this GameObject go) where T : Component

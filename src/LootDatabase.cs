@@ -17,11 +17,7 @@ public class LootDatabase : ScriptableObject
         {
             if (instance == null)
             {
-                instance = Resources.Load("LootDatabase") as LootDatabase;
-                if (instance == null)
-                {
-                    instance = ScriptableObject.CreateInstance<LootDatabase>();
-                }
+                instance = Extensions.LoadAssetOrCreate<LootDatabase>();
             }
             return instance;
         }

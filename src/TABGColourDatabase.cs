@@ -16,11 +16,7 @@ public class TABGColourDatabase : ScriptableObject
         {
             if (instance == null)
             {
-                instance = Resources.Load("TABGColourDatabase") as TABGColourDatabase;
-                if (instance == null)
-                {
-                    instance = ScriptableObject.CreateInstance<TABGColourDatabase>();
-                }
+                instance = Extensions.LoadAssetOrCreate<TABGColourDatabase>();
             }
             return instance;
         }

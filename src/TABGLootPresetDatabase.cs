@@ -18,11 +18,7 @@ public class TABGLootPresetDatabase : ScriptableObject
         {
             if (instance == null)
             {
-                instance = Resources.Load("TABGLootPresetDatabase") as TABGLootPresetDatabase;
-                if (instance == null)
-                {
-                    instance = ScriptableObject.CreateInstance<TABGLootPresetDatabase>();
-                }
+                instance = Extensions.LoadAssetOrCreate<TABGLootPresetDatabase>();
             }
             return instance;
         }

@@ -16,11 +16,7 @@ public class TABGMaterialDatabase : ScriptableObject
         {
             if (instance == null)
             {
-                instance = Resources.Load("TABGMaterialDatabase") as TABGMaterialDatabase;
-                if (instance == null)
-                {
-                    instance = ScriptableObject.CreateInstance<TABGMaterialDatabase>();
-                }
+                instance = Extensions.LoadAssetOrCreate<TABGMaterialDatabase>();
             }
             return instance;
         }
