@@ -136,12 +136,6 @@ namespace PlayFab.ClientModels
         public int Value;
     }
 
-    public class StatisticUpdate
-    {
-        public string StatisticName;
-        public int Value;
-    }
-
     public class GetPlayerStatisticsRequest : PlayFabRequestCommon
     {
     }
@@ -149,15 +143,6 @@ namespace PlayFab.ClientModels
     public class GetPlayerStatisticsResult : PlayFabResultCommon
     {
         public List<StatisticValue> Statistics;
-    }
-
-    public class UpdatePlayerStatisticsRequest : PlayFabRequestCommon
-    {
-        public List<StatisticUpdate> Statistics;
-    }
-
-    public class UpdatePlayerStatisticsResult : PlayFabResultCommon
-    {
     }
 
     public class PlayerProfileViewConstraints

@@ -109,16 +109,6 @@ namespace PlayFab
             });
         }
 
-        public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            PlayFabTitle.Call("/Client/UpdatePlayerStatistics", resultCallback, errorCallback, () =>
-            {
-                foreach (var update in request.Statistics)
-                    PlayFabTitle.Current.Statistics[update.StatisticName] = update.Value;
-                return new UpdatePlayerStatisticsResult();
-            });
-        }
-
         public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
             PlayFabTitle.Call("/Client/GetLeaderboard", resultCallback, errorCallback, () => new GetLeaderboardResult
