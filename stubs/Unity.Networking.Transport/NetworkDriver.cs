@@ -22,7 +22,6 @@ namespace Unity.Networking.Transport
         {
             public Host Host;
             public RelayServerData? Relay;
-            public int Pipelines;
             // A connection's id is its index here plus one.
             public readonly List<Connection> Connections = new List<Connection>();
         }
@@ -40,7 +39,7 @@ namespace Unity.Networking.Transport
         // Every pipeline is delivered reliably and in order by ENet.
         public NetworkPipeline CreatePipeline(params Type[] stages)
         {
-            return new NetworkPipeline { m_Id = ++m_State.Pipelines };
+            return default(NetworkPipeline);
         }
 
         public int Bind(NetworkEndPoint endpoint)

@@ -37,7 +37,6 @@ namespace Unity.Networking.Transport
 
     public struct NetworkPipeline
     {
-        internal int m_Id;
     }
 
     public struct FragmentationPipelineStage
