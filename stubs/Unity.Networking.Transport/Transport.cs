@@ -8,7 +8,7 @@ using Unity.Networking.Transport.Relay;
 
 namespace Unity.Networking.Transport
 {
-    public struct NetworkConnection : IEquatable<NetworkConnection>
+    public struct NetworkConnection
     {
         internal int m_Id;
 
@@ -18,10 +18,6 @@ namespace Unity.Networking.Transport
         {
             return driver.PopEventForConnection(this, out stream, out pipeline);
         }
-
-        public bool Equals(NetworkConnection other) => m_Id == other.m_Id;
-        public override bool Equals(object obj) => obj is NetworkConnection other && Equals(other);
-        public override int GetHashCode() => m_Id;
     }
 
     public struct NetworkEvent
