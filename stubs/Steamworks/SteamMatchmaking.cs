@@ -28,12 +28,19 @@ namespace Steamworks
 
         private static bool IsOwner(Lobby lobby) => IsIn(lobby) && lobby.Owner == SteamUser.GetSteamID();
 
+        // A new lobby with its owner as its one member.
+        private static Lobby NewLobby(CSteamID owner, int maxMembers)
+        {
+            Lobby lobby = new Lobby { Id = new CSteamID(CSteamID.LobbyBase | ++s_LastLobby), Owner = owner, MaxMembers = maxMembers };
+            lobby.Members.Add(owner);
+            s_Lobbies.Add(lobby);
+            return lobby;
+        }
+
         // STEAM_LOBBY_EXTRA_MEMBER, when set, names a second user who enters each lobby created.
         public static SteamAPICall_t CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
         {
-            Lobby lobby = new Lobby { Id = new CSteamID(CSteamID.LobbyBase | ++s_LastLobby), Owner = SteamUser.GetSteamID(), MaxMembers = cMaxMembers };
-            lobby.Members.Add(lobby.Owner);
-            s_Lobbies.Add(lobby);
+            Lobby lobby = NewLobby(SteamUser.GetSteamID(), cMaxMembers);
             SteamAPICall_t call = SteamAPI.PostCallResult(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = lobby.Id.m_SteamID });
             string extra = Environment.GetEnvironmentVariable("STEAM_LOBBY_EXTRA_MEMBER");
             if (!string.IsNullOrEmpty(extra))
@@ -187,10 +194,8 @@ namespace Steamworks
         // "Join game" on them in the overlay (GameLobbyJoinRequested_t); returns that user.
         public static CSteamID AddTestLobbyJoinRequest(string ownerName, string key, string value)
         {
-            Lobby lobby = new Lobby { Id = new CSteamID(CSteamID.LobbyBase | ++s_LastLobby), Owner = TestUser(ownerName), MaxMembers = 4 };
-            lobby.Members.Add(lobby.Owner);
+            Lobby lobby = NewLobby(TestUser(ownerName), 4);
             lobby.Data[key] = value;
-            s_Lobbies.Add(lobby);
             SteamAPI.Post(new GameLobbyJoinRequested_t { m_steamIDLobby = lobby.Id });
             return lobby.Owner;
         }
