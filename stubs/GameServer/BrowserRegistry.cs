@@ -56,13 +56,10 @@ namespace StandInServers
 
         public void Poll()
         {
-            while (m_host.CheckEvents(out Event netEvent) > 0 || m_host.Service(0, out netEvent) > 0)
+            GameServer.Drain(m_host, (netEvent, data) =>
             {
                 if (netEvent.Type != EventType.Receive)
-                    continue;
-                byte[] data = new byte[netEvent.Packet.Length];
-                netEvent.Packet.CopyTo(data);
-                netEvent.Packet.Dispose();
+                    return;
                 try
                 {
                     Register(netEvent.Peer, data);
@@ -71,8 +68,7 @@ namespace StandInServers
                 {
                     m_log.WriteLine("registry: bad package: " + e.Message);
                 }
-            }
-            m_host.Flush();
+            });
         }
 
         public void Stop()

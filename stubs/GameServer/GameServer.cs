@@ -91,9 +91,27 @@ namespace StandInServers
             }
         }
 
-        private void Service(Host host, bool relay)
+        // Hands each event waiting on the host to handle, with a received packet's bytes (null for other
+        // events), then sends what was queued.
+        public static void Drain(Host host, Action<Event, byte[]> handle)
         {
             while (host.CheckEvents(out Event netEvent) > 0 || host.Service(0, out netEvent) > 0)
+            {
+                byte[] data = null;
+                if (netEvent.Type == EventType.Receive)
+                {
+                    data = new byte[netEvent.Packet.Length];
+                    netEvent.Packet.CopyTo(data);
+                    netEvent.Packet.Dispose();
+                }
+                handle(netEvent, data);
+            }
+            host.Flush();
+        }
+
+        private void Service(Host host, bool relay)
+        {
+            Drain(host, (netEvent, data) =>
             {
                 IntPtr key = netEvent.Peer.NativeData;
                 switch (netEvent.Type)
@@ -109,9 +127,6 @@ namespace StandInServers
                             Leave(gone);
                         break;
                     case EventType.Receive:
-                        byte[] data = new byte[netEvent.Packet.Length];
-                        netEvent.Packet.CopyTo(data);
-                        netEvent.Packet.Dispose();
                         try
                         {
                             if (relay)
@@ -124,8 +139,7 @@ namespace StandInServers
                         }
                         break;
                 }
-            }
-            host.Flush();
+            });
         }
 
         private void Leave(Player player)
