@@ -5,11 +5,6 @@ namespace UnityEngine
 {
     public static class Application
     {
-        static Application()
-        {
-            EngineHost.Resetting += () => isQuitRequested = false;
-        }
-
         public static int targetFrameRate { get; set; } = -1;
 
         // Host side: set once the game asks to quit; the host decides whether to stop.
@@ -21,6 +16,11 @@ namespace UnityEngine
         {
             isQuitRequested = true;
             quitting?.Invoke();
+        }
+
+        internal static void Clear()
+        {
+            isQuitRequested = false;
         }
     }
 }

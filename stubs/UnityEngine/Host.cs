@@ -34,9 +34,6 @@ namespace UnityEngine
 
         static readonly FrameContext context = new FrameContext();
 
-        // Other engine stand-ins clear their statics here.
-        internal static event Action Resetting;
-
         internal static void EnsureContext()
         {
             if (SynchronizationContext.Current != context)
@@ -97,7 +94,7 @@ namespace UnityEngine
             Input.Clear();
             Time.Clear();
             Random.InitState(Environment.TickCount);
-            Resetting?.Invoke();
+            Application.Clear();
         }
     }
 }
