@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
-        static readonly List<(Object obj, float time)> pendingDestroy = new List<(Object, float)>();
+        static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly List<Component> deferred = new List<Component>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly Dictionary<Type, FieldInfo[]> fields = new Dictionary<Type, FieldInfo[]>();
@@ -141,18 +141,18 @@ namespace UnityEngine
                 RefreshTree(child.gameObject);
         }
 
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
             if (obj is null || obj.destroyed)
                 return;
-            pendingDestroy.Add((obj, Time.time + delay));
+            pendingDestroy.Add(obj);
         }
 
         internal static void FlushDestroys()
         {
-            List<(Object obj, float time)> due = pendingDestroy.FindAll(p => p.time <= Time.time);
-            pendingDestroy.RemoveAll(p => p.time <= Time.time);
-            foreach ((Object obj, float _) in due)
+            Object[] due = pendingDestroy.ToArray();
+            pendingDestroy.Clear();
+            foreach (Object obj in due)
                 DestroyNow(obj);
         }
 
@@ -232,7 +232,6 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray())
                 if (!go.destroyed && go.transformComponent.parentTransform is null && (all || !go.keepOnLoad))
                     DestroyNow(go);
-            pendingDestroy.RemoveAll(p => p.obj.destroyed);
         }
 
         internal static T[] FindAll<T>() where T : Object

@@ -38,9 +38,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Clone(original, parent, true, position, rotation);
 
-        public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
-
-        public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
+        public static void Destroy(Object obj) => Engine.Destroy(obj);
 
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
