@@ -320,7 +320,7 @@ namespace UnityEngine
             return copy;
         }
 
-        static object Create(Type type)
+        internal static object Create(Type type)
         {
             return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(type, true)

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json;
 
@@ -83,15 +82,6 @@ namespace UnityEngine
             return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
         }
 
-        private static object Create(Type type)
-        {
-            if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null)
-            {
-                return Activator.CreateInstance(type, true);
-            }
-            return RuntimeHelpers.GetUninitializedObject(type);
-        }
-
         private static void WriteObject(Utf8JsonWriter writer, object obj, Type type)
         {
             writer.WriteStartObject();
@@ -141,13 +131,13 @@ namespace UnityEngine
             else
             {
                 // Unity has no null for serialized objects: a missing one is written as a fresh instance.
-                WriteObject(writer, value ?? Create(type), type);
+                WriteObject(writer, value ?? Engine.Create(type), type);
             }
         }
 
         private static object ReadObject(JsonElement json, Type type)
         {
-            object obj = Create(type);
+            object obj = Engine.Create(type);
             if (json.ValueKind != JsonValueKind.Object)
             {
                 return obj;
