@@ -129,7 +129,7 @@ namespace UnityEngine
                 Send(c, "OnDisable");
             }
             if (!active && c is MonoBehaviour mb)
-                Coroutines.Stop(mb, null);
+                Coroutines.Stop(mb);
         }
 
         internal static void RefreshTree(GameObject go)
@@ -213,7 +213,7 @@ namespace UnityEngine
                 Send(c, "OnDisable");
             }
             if (c is MonoBehaviour mb)
-                Coroutines.Stop(mb, null);
+                Coroutines.Stop(mb);
             if (c.awoken)
                 Send(c, "OnDestroy");
             c.destroyed = true;

@@ -19,9 +19,5 @@ namespace UnityEngine
             if (!(routine is null))
                 routine.done = true;
         }
-
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
-
-        public void StopAllCoroutines() => Coroutines.Stop(this, null);
     }
 }
