@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.Application (engine core): Quit is recorded for the host, not obeyed.
-using System;
-
 namespace UnityEngine
 {
     public static class Application
@@ -10,12 +8,9 @@ namespace UnityEngine
         // Host side: set once the game asks to quit; the host decides whether to stop.
         public static bool isQuitRequested { get; private set; }
 
-        public static event Action quitting;
-
         public static void Quit()
         {
             isQuitRequested = true;
-            quitting?.Invoke();
         }
 
         internal static void Clear()

@@ -69,7 +69,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap(float angle) => angle < 0f ? angle + 360f : angle >= 360f ? angle - 360f : angle;

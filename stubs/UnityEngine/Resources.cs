@@ -12,8 +12,6 @@ namespace UnityEngine
 
         public static Object Load(string path) => assets.TryGetValue(path, out Object asset) ? asset : null;
 
-        public static T Load<T>(string path) where T : Object => Load(path) as T;
-
         internal static void Clear() => assets.Clear();
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
     [Serializable]
     public abstract class UnityEventBase
     {
@@ -22,10 +20,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => calls.Add(call);
-
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-
-        public void RemoveAllListeners() => calls.Clear();
 
         public void Invoke()
         {
@@ -41,10 +35,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-
-        public void RemoveAllListeners() => calls.Clear();
 
         public void Invoke(T0 arg0)
         {

@@ -1,10 +1,9 @@
 // Stand-in for Unity's UnityEngine.Networking upload, download and certificate handlers (UnityWebRequest module).
-using System;
 using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         public byte[] data { get; private set; }
 
@@ -14,25 +13,17 @@ namespace UnityEngine.Networking
         {
             data = received;
         }
-
-        public void Dispose()
-        {
-        }
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
     }
 
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         public byte[] data { get; protected set; }
 
         public string contentType { get; set; }
-
-        public void Dispose()
-        {
-        }
     }
 
     public sealed class UploadHandlerRaw : UploadHandler
@@ -43,15 +34,11 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class CertificateHandler : IDisposable
+    public class CertificateHandler
     {
         protected virtual bool ValidateCertificate(byte[] certificateData)
         {
             return false;
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public enum Result
         {
@@ -97,12 +97,6 @@ namespace UnityEngine.Networking
                 error = e.Message;
                 result = Result.ConnectionError;
             }
-        }
-
-        public void Dispose()
-        {
-            uploadHandler?.Dispose();
-            downloadHandler?.Dispose();
         }
     }
 

@@ -1,16 +1,9 @@
 // Stand-in for Unity's UnityEngine.SceneManagement (engine core): scenes are builders the host registers.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode
-    {
-        Single,
-        Additive
-    }
-
     public struct Scene
     {
         internal Scene(string name, int buildIndex)
@@ -29,8 +22,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<(Scene scene, Action build)> scenes = new List<(Scene, Action)>();
         static Scene active;
         static (Scene scene, Action build)? pending;
-
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         // Host side: the builder creates the scene's objects; their Awake and OnEnable run after it returns.
         public static void RegisterScene(string name, int buildIndex, Action build)
@@ -71,7 +62,6 @@ namespace UnityEngine.SceneManagement
             {
                 Engine.EndDefer();
             }
-            sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
         }
 
         internal static void Clear()
@@ -79,7 +69,6 @@ namespace UnityEngine.SceneManagement
             scenes.Clear();
             pending = null;
             active = default;
-            sceneLoaded = null;
         }
     }
 }

@@ -3,9 +3,5 @@ namespace UnityEngine.Windows
 {
     public static class Crypto
     {
-        public static byte[] ComputeMD5Hash(byte[] buffer)
-        {
-            return System.Security.Cryptography.MD5.HashData(buffer);
-        }
     }
 }
