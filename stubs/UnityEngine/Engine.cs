@@ -135,8 +135,7 @@ namespace UnityEngine
         internal static void RefreshTree(GameObject go)
         {
             foreach (Component c in go.components.ToArray())
-                if (!c.destroyed && ReferenceEquals(c.owner, go))
-                    Refresh(c);
+                Refresh(c);
             foreach (Transform child in go.transformComponent.children.ToArray())
                 RefreshTree(child.gameObject);
         }
@@ -277,7 +276,7 @@ namespace UnityEngine
             }
             GameObject copy = CopyTree(source, map);
             copy.objectName = source.objectName + "(Clone)";
-            foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
+            foreach (KeyValuePair<object, object> pair in map)
                 if (pair.Key is Component)
                     CopyFields(pair.Key, pair.Value, map);
             Transform root = copy.transformComponent;
