@@ -1,31 +1,17 @@
-// Stand-in for Unity's UnityEngine.ColorUtility (engine core): HTML colour strings.
+// Stand-in for Unity's UnityEngine.ColorUtility (engine core): HTML colour strings in hex.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace UnityEngine
 {
     public static class ColorUtility
     {
-        static readonly Dictionary<string, string> named = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
-        {
-            ["red"] = "FF0000", ["cyan"] = "00FFFF", ["blue"] = "0000FF", ["darkblue"] = "0000A0", ["lightblue"] = "ADD8E6",
-            ["purple"] = "800080", ["yellow"] = "FFFF00", ["lime"] = "00FF00", ["fuchsia"] = "FF00FF", ["white"] = "FFFFFF",
-            ["silver"] = "C0C0C0", ["grey"] = "808080", ["black"] = "000000", ["orange"] = "FFA500", ["brown"] = "A52A2A",
-            ["maroon"] = "800000", ["green"] = "008000", ["olive"] = "808000", ["navy"] = "000080", ["teal"] = "008080",
-            ["aqua"] = "00FFFF", ["magenta"] = "FF00FF",
-        };
-
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = new Color(0f, 0f, 0f, 1f);
-            if (string.IsNullOrEmpty(htmlString))
+            if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#')
                 return false;
-            string hex;
-            if (htmlString[0] == '#')
-                hex = htmlString.Substring(1);
-            else if (!named.TryGetValue(htmlString, out hex))
-                return false;
+            string hex = htmlString.Substring(1);
             if (hex.Length == 3 || hex.Length == 4)
             {
                 string wide = "";
