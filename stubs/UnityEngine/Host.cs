@@ -1,4 +1,4 @@
-// Stand-in for the Unity player loop (engine core): the host-side entry that runs frames and resets the engine.
+// Stand-in for the Unity player loop (engine core): the host-side entry that runs frames, resets the engine and sends the quit.
 // Named EngineHost, not Host, because src files import both UnityEngine and ENet (which has ENet.Host).
 using System;
 using System.Collections;
@@ -71,6 +71,14 @@ namespace UnityEngine
             Pass("LateUpdate");
             Engine.FlushDestroys();
             Input.EndFrame();
+        }
+
+        // As Unity does on quitting.
+        public static void Quit()
+        {
+            foreach (Component c in Engine.components.ToArray())
+                if (c.live && !c.destroyed && c is MonoBehaviour)
+                    Engine.Send(c, "OnApplicationQuit");
         }
 
         static void Pass(string message)
