@@ -17,11 +17,6 @@ public static class Scenes
         {
             SceneManager.RegisterScene(GameScenes[i], i + 1, GameScene.Build);
         }
-        foreach (Type type in new[] { typeof(LootDatabase), typeof(CarDatabase), typeof(CurseDatabase), typeof(TABGMaterialDatabase),
-            typeof(ClientInformation), typeof(TABGLootPresetDatabase), typeof(TABGColourDatabase) })
-        {
-            Resources.Register(type.Name, ScriptableObject.CreateInstance(type));
-        }
         // The patch this build ships, dated the day it runs so its notes count as new.
         PatchNotes notes = ScriptableObject.CreateInstance<PatchNotes>();
         notes.name = "PN_CurrentPatch";
@@ -29,6 +24,8 @@ public static class Scenes
         notes.PatchTimestamp = DateTime.UtcNow.ToString("o");
         notes.Notes = new[] { "New items in the thrift shop", "Monthly leaderboards" };
         Resources.Register(notes.name, notes);
-        ((ClientInformation)Resources.Load(nameof(ClientInformation))).m_LatestPatchNotes = notes;
+        ClientInformation info = ScriptableObject.CreateInstance<ClientInformation>();
+        info.m_LatestPatchNotes = notes;
+        Resources.Register(nameof(ClientInformation), info);
     }
 }
