@@ -57,8 +57,8 @@ public static class MenuScreens
         {
             b.Add(screen.transform, type.Name, type);
         }
-        MainMenuScene.Label(b.Add<Button>(buttons, name), name.ToUpperInvariant()).onClick.AddListener(() => screen.SetActive(true));
-        MainMenuScene.Label(b.Add<Button>(screen.transform, "Back"), "BACK").onClick.AddListener(() => screen.SetActive(false));
+        Button(b, buttons, name, () => screen.SetActive(true));
+        Button(b, screen.transform, "Back", () => screen.SetActive(false));
         return screen;
     }
 
