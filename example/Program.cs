@@ -86,10 +86,10 @@ internal static class Program
                 Send<IPointerExitHandler>(parts, h => h.OnPointerExit(new PointerEventData()));
                 break;
             case "type":
-                Find(parts[1]).GetComponent<TMP_InputField>().text = parts.Length > 2 ? parts[2] : "";
+                SceneBuilder.Find(parts[1]).GetComponent<TMP_InputField>().text = parts.Length > 2 ? parts[2] : "";
                 break;
             case "pick":
-                Find(parts[1]).GetComponent<TMP_Dropdown>().value = int.Parse(parts[2]);
+                SceneBuilder.Find(parts[1]).GetComponent<TMP_Dropdown>().value = int.Parse(parts[2]);
                 break;
             case "key":
                 KeyCode key = Enum.Parse<KeyCode>(parts[1], true);
@@ -110,7 +110,7 @@ internal static class Program
                 }
                 break;
             case "tree":
-                foreach (Transform root in parts.Length > 1 ? new List<Transform> { Find(parts[1]).transform } : Roots())
+                foreach (Transform root in parts.Length > 1 ? new List<Transform> { SceneBuilder.Find(parts[1]).transform } : SceneBuilder.Roots())
                 {
                     Tree(root, "");
                 }
@@ -124,7 +124,7 @@ internal static class Program
 
     private static void Send<T>(string[] parts, Action<T> send)
     {
-        GameObject target = Find(parts[1]);
+        GameObject target = SceneBuilder.Find(parts[1]);
         List<Component> handlers = SceneBuilder.Components(target).FindAll(c => c is T);
         if (handlers.Count == 0)
         {
@@ -134,26 +134,6 @@ internal static class Program
         {
             send((T)(object)handler);
         }
-    }
-
-    // An active object by its path from a root.
-    private static GameObject Find(string path)
-    {
-        string[] names = path.Split('/', 2);
-        foreach (Transform root in Roots())
-        {
-            Transform found = root.name != names[0] ? null : names.Length == 1 ? root : root.Find(names[1]);
-            if (found != null && found.gameObject.activeInHierarchy)
-            {
-                return found.gameObject;
-            }
-        }
-        throw new ArgumentException("no active object at " + path);
-    }
-
-    private static List<Transform> Roots()
-    {
-        return new List<Transform>(UnityEngine.Object.FindObjectsOfType<Transform>()).FindAll(t => t.parent == null);
     }
 
     private static void Tree(Transform t, string indent)

@@ -73,6 +73,26 @@ public class SceneBuilder
         return prefab;
     }
 
+    // An active object by its path from a root.
+    public static GameObject Find(string path)
+    {
+        string[] names = path.Split('/', 2);
+        foreach (Transform root in Roots())
+        {
+            Transform found = root.name != names[0] ? null : names.Length == 1 ? root : root.Find(names[1]);
+            if (found != null && found.gameObject.activeInHierarchy)
+            {
+                return found.gameObject;
+            }
+        }
+        throw new ArgumentException("no active object at " + path);
+    }
+
+    public static List<Transform> Roots()
+    {
+        return new List<Transform>(UnityEngine.Object.FindObjectsOfType<Transform>()).FindAll(t => t.parent == null);
+    }
+
     // The components on the object itself.
     public static List<Component> Components(GameObject go)
     {
