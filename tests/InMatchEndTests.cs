@@ -1,4 +1,3 @@
-extern alias StandIn;
 using System.Linq;
 using Landfall.Network;
 using TMPro;
@@ -13,7 +12,7 @@ public class InMatchEndTests
     [Fact]
     public void RoundOverBossFightEndGameAndPodium()
     {
-        using (Match m = new Match(17700, StandIn::GameMode.Brawl))
+        using (Match m = new Match(17700, GameMode.Brawl))
         {
             m.Join(5, 1, "Bob");
             m.Spawn(5, Vector3.zero);

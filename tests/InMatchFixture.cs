@@ -1,4 +1,3 @@
-extern alias StandIn;
 using System;
 using System.IO;
 using System.Linq;
@@ -6,10 +5,10 @@ using System.Text;
 using System.Threading;
 using ENet;
 using Landfall.Network;
+using StandInServers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using GameServer = StandIn::StandInServers.GameServer;
 
 // A match as the program plays it: the main menu signs in, the client joins the in-process stand-in
 // game server on loopback, the server's world state builds the game scene, and the test then
@@ -20,7 +19,7 @@ sealed class Match : IDisposable
     public readonly StringWriter ServerLog = new StringWriter();
 
     // world, when given, is the world state the test sends in place of the server's answer.
-    public Match(ushort port, StandIn::GameMode mode = StandIn::GameMode.BattleRoyale, Action<BinaryWriter> world = null)
+    public Match(ushort port, GameMode mode = GameMode.BattleRoyale, Action<BinaryWriter> world = null)
     {
         EngineHost.Reset();
         Library.Initialize();

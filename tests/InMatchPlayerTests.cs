@@ -1,4 +1,3 @@
-extern alias StandIn;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -157,7 +156,7 @@ public class InMatchPlayerTests
     [Fact]
     public void BrawlDeathsCountForTheTeamsWithOrWithoutAKiller()
     {
-        using (Match m = new Match(17635, StandIn::GameMode.Brawl))
+        using (Match m = new Match(17635, GameMode.Brawl))
         {
             TABGPlayerClient bob = m.Join(5, 0, "Bob");
             m.Join(6, 1, "Eve");

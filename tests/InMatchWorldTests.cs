@@ -1,4 +1,3 @@
-extern alias StandIn;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -287,7 +286,7 @@ public class InMatchWorldTests
     [Fact]
     public void BombModePlantsDefusesBuysPaysAndExplodes()
     {
-        using (Match m = new Match(17690, StandIn::GameMode.Bomb))
+        using (Match m = new Match(17690, GameMode.Bomb))
         {
             Assert.Equal(GameMode.Bomb, m.Handler.CurrentGameMode);
             m.Console("send all GameStateChanged byte:3 int:90", () => ClientGameHandler.CurrentGameState == GameState.Started);

@@ -1,10 +1,9 @@
-extern alias StandIn;
 using System;
 using System.IO;
 using System.Threading;
 using ENet;
 using Landfall.Network;
-using StandIn::StandInServers;
+using StandInServers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

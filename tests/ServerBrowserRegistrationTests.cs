@@ -1,11 +1,10 @@
-extern alias StandIn;
 using System;
 using System.IO;
 using System.Threading;
 using ENet;
 using Landfall.Network;
 using Landfall.TABG;
-using StandIn::StandInServers;
+using StandInServers;
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,3 @@
-extern alias StandIn;
 using System;
 using System.IO;
 using System.Linq;
@@ -6,7 +5,7 @@ using System.Threading;
 using ENet;
 using Landfall.Network;
 using Landfall.TABG.UI;
-using StandIn::StandInServers;
+using StandInServers;
 using Steamworks;
 using TMPro;
 using UnityEngine;

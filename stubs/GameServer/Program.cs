@@ -5,13 +5,14 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using ENet;
+using Landfall.Network;
 
 namespace StandInServers
 {
     public static class Program
     {
-        // ServerConnector.APP_VERSION: the browser and quick match list servers of the client's own build.
-        private const string ClientVersion = "693fa81cb14a5bc46bf18456d161a7c6";
+        // The browser and quick match list servers of the client's own build.
+        private static readonly string ClientVersion = ServerConnector.APP_VERSION;
 
         public static void Main()
         {
