@@ -1,4 +1,3 @@
-using System.Reflection;
 using FMODUnity;
 using TABG;
 using UnityEngine;
@@ -13,12 +12,6 @@ static class CoreRig
         go.transform.SetParent(parent.transform, false);
         go.transform.localPosition = localPosition;
         return go;
-    }
-
-    // A [SerializeField] private field, as the inspector sets it.
-    public static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     // A character as its prefab holds it, initialized as NetworkPlayer.GetControl does for a
@@ -171,7 +164,7 @@ public class FollowComponentTests
         stripPrefab.m_worldOffset = new Vector3(0f, 2f, 0f);
         Pickup pickup = new GameObject("pickup").AddComponent<Pickup>();
         pickup.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
-        CoreRig.Set(pickup, "m_Strip", stripPrefab);
+        SceneBuilder.Set(pickup, "m_Strip", stripPrefab);
         pickup.SpawnStrip();
         FollowTransformWithOffset strip = Object.FindObjectOfType<FollowTransformWithOffset>();
         CoreRig.Near(new Vector3(0f, 2f, 0f), strip.transform.position);

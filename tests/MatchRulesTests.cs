@@ -1,4 +1,3 @@
-using System.Reflection;
 using Landfall.Network;
 using TMPro;
 using UnityEngine;
@@ -145,7 +144,7 @@ public class MatchRulesTests
         go.SetActive(false);
         GM_Timer timer = go.AddComponent<GM_Timer>();
         TextMeshProUGUI text = go.AddComponent<TextMeshProUGUI>();
-        typeof(GM_Timer).GetField("m_TimerText", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(timer, text);
+        SceneBuilder.Set(timer, "m_TimerText", text);
         go.SetActive(true);
 
         GM_Timer.instance.SetTimer(61.5f, "RoundTime");

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Landfall.Network;
 using TMPro;
 using UnityEngine;
@@ -20,11 +19,6 @@ public class MenuRulesTests
         SceneManager.RegisterScene("Game", 1, () => { m_GameBuilds++; new GameObject("Reload").AddComponent<ReloadScene>(); });
     }
 
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
-
     // The scene's canvas: the singleton with its message box, a text and a dismiss button on the box.
     static Button BuildCanvas()
     {
@@ -35,9 +29,9 @@ public class MenuRulesTests
         box.SetActive(false);
         var messageBox = canvas.AddComponent<UIMessageBox>();
         var dismiss = box.AddComponent<Button>();
-        Set(messageBox, "m_Box", box);
-        Set(messageBox, "m_Text", box.AddComponent<TextMeshProUGUI>());
-        Set(messageBox, "m_DismissButton", dismiss);
+        SceneBuilder.Set(messageBox, "m_Box", box);
+        SceneBuilder.Set(messageBox, "m_Text", box.AddComponent<TextMeshProUGUI>());
+        SceneBuilder.Set(messageBox, "m_DismissButton", dismiss);
         canvas.AddComponent<GlobalCanvasSingleton>().UIMessageBox = messageBox;
         canvas.SetActive(true);
         return dismiss;

@@ -150,7 +150,7 @@ public class SmallComponentTests
         GameObject mine = new GameObject("mine");
         mine.SetActive(false);
         mine.transform.position = new Vector3(0f, 0f, 1f);
-        CoreRig.Set(mine.AddComponent<Explosion>(), "m_Effect", effect);
+        SceneBuilder.Set(mine.AddComponent<Explosion>(), "m_Effect", effect);
         mine.AddComponent<ExplosionIfClose>().range = 10f;
         mine.SetActive(true);
         CoreRig.Frames(3, 0.06f);
@@ -193,8 +193,8 @@ public class SmallComponentTests
     {
         GameObject door = new GameObject("door");
         CodeAnimationTABG swing = door.AddComponent<CodeAnimationTABG>();
-        CoreRig.Set(swing, "m_EndRotation", new Vector3(0f, 90f, 0f));
-        CoreRig.Set(swing, "m_Duration", 0.5f);
+        SceneBuilder.Set(swing, "m_EndRotation", new Vector3(0f, 90f, 0f));
+        SceneBuilder.Set(swing, "m_Duration", 0.5f);
         door.AddComponent<MapDoorTAG>().OpenDoor();
         CoreRig.Frames(3, 0.1f);
         Assert.InRange(door.transform.forward.x, 0.1f, 0.9f);
