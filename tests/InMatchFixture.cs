@@ -98,7 +98,7 @@ sealed class Match : IDisposable
         {
             w.Write(index);
             w.Write(group);
-            Bytes(w, Encoding.UTF8.GetBytes(name));
+            Fields.WriteWithIntLength(w, Encoding.UTF8.GetBytes(name));
             w.Write(1);
             w.Write(7);
             w.Write(false);
@@ -130,7 +130,7 @@ sealed class Match : IDisposable
         {
             w.Write((byte)0);
             w.Write((byte)0);
-            Bytes(w, Encoding.UTF8.GetBytes("Player"));
+            Fields.WriteWithIntLength(w, Encoding.UTF8.GetBytes("Player"));
             w.Write(false);
             Vector(w, Vector3.zero);
             w.Write(0f);
@@ -156,12 +156,6 @@ sealed class Match : IDisposable
             w.Write((ushort)0);
             w.Write((byte)GameState.WaitingForPlayers);
         };
-    }
-
-    public static void Bytes(BinaryWriter w, byte[] bytes)
-    {
-        w.Write(bytes.Length);
-        w.Write(bytes);
     }
 
     public static void Vector(BinaryWriter w, Vector3 v)

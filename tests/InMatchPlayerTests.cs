@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using Landfall.Network;
 using Landfall.TABG.UI;
+using StandInServers;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -133,7 +134,7 @@ public class InMatchPlayerTests
                 w.Write((byte)1);
                 w.Write((byte)6);
                 Match.Vector(w, new Vector3(1f, 0f, 2f));
-                Match.Bytes(w, Encoding.Unicode.GetBytes("gg"));
+                Fields.WriteWithIntLength(w, Encoding.Unicode.GetBytes("gg"));
                 w.Write((byte)3);
             });
             GraveStoneInfoHandler grave = Object.FindObjectOfType<GraveStoneInfoHandler>();
@@ -183,7 +184,7 @@ public class InMatchPlayerTests
             {
                 w.Write((byte)9);
                 w.Write((byte)1);
-                Match.Bytes(w, Encoding.UTF8.GetBytes("Zed"));
+                Fields.WriteWithIntLength(w, Encoding.UTF8.GetBytes("Zed"));
                 w.Write(1000);
                 w.Write(7);
             }));
@@ -208,7 +209,7 @@ public class InMatchPlayerTests
                 {
                     w.Write(index);
                     Match.Vector(w, Vector3.zero);
-                    Match.Bytes(w, Encoding.Unicode.GetBytes("rip"));
+                    Fields.WriteWithIntLength(w, Encoding.Unicode.GetBytes("rip"));
                     w.Write((byte)0);
                 }
             });
