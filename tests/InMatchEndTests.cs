@@ -32,7 +32,7 @@ public class InMatchEndTests
             Assert.True(BossFightHandler.IN_BOSS_FIGHT);
             Assert.True(m.Me.PlayerObject == null);
             Assert.Equal(new Vector3(0f, 900f, 0f), arena.GetComponent<BossFightHandler>().GetCurrentPlayerPosition());
-            m.Send(EventCode.PlayerRespawnFromBoss, w => { w.Write((byte)1); w.Write((byte)0); w.Write((byte)0); w.Write(100f); Match.Vector(w, Vector3.zero); w.Write(0f); w.Write(byte.MaxValue); });
+            m.Spawn(0, Vector3.zero, code: EventCode.PlayerRespawnFromBoss);
             m.Frames(2);
             Assert.False(arena.activeSelf);
             Assert.False(BossFightHandler.IN_BOSS_FIGHT);

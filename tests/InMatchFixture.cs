@@ -107,10 +107,10 @@ sealed class Match : IDisposable
         return Find(index);
     }
 
-    // A player (back) in the match with a body, as the server respawns one.
-    public void Spawn(byte index, Vector3 position, float health = 100f, byte curse = byte.MaxValue)
+    // A player (back) in the match with a body, as the server respawns one (code: or from the boss fight).
+    public void Spawn(byte index, Vector3 position, float health = 100f, byte curse = byte.MaxValue, EventCode code = EventCode.PlayerRespawn)
     {
-        Send(EventCode.PlayerRespawn, w =>
+        Send(code, w =>
         {
             w.Write((byte)1);
             w.Write(index);
