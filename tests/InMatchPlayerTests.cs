@@ -67,7 +67,7 @@ public class InMatchPlayerTests
             Assert.True(eve.IsADS);
             m.Frames(30);
             Player body = eve.PlayerObject.GetComponent<Player>();
-            Assert.True(Vector3.Distance(body.m_hip.transform.position, new Vector3(3f, 1f, 4f)) < 0.01f);
+            CoreRig.Near(new Vector3(3f, 1f, 4f), body.m_hip.transform.position, 0.01f);
             // An older update is dropped whole.
             m.Send(EventCode.PlayerUpdate, w => Move(w, 1f, 6, new Vector3(50f, 0f, 0f)));
             m.Frames(1);

@@ -131,7 +131,7 @@ public class MenuScreenTests
         FloatyButton floaty = Find("MainMenu/FloatyButton").GetComponent<FloatyButton>();
         floaty.target.position = new Vector3(4f, 0f, 0f);
         Frames(120);
-        Assert.True(Vector3.Distance(floaty.button.position, new Vector3(5f, 1.5f, 0f)) < 0.05f);
+        CoreRig.Near(new Vector3(5f, 1.5f, 0f), floaty.button.position, 0.05f);
         Assert.Equal(floaty.button.position, floaty.GetComponentInChildren<LineRenderer>().GetPosition(1));
         floaty.capY = 1f;
         Frames(120);
