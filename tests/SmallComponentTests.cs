@@ -15,13 +15,6 @@ public class SmallComponentTests
         Player.localPlayer = null;
     }
 
-    private static GameObject Prefab(string name)
-    {
-        GameObject holder = new GameObject("prefabs");
-        holder.SetActive(false);
-        return CoreRig.Child(holder, name, Vector3.zero);
-    }
-
     [Fact]
     public void EyesBlinkUntilDeathAndDeathSticks()
     {
@@ -74,8 +67,7 @@ public class SmallComponentTests
     [Fact]
     public void FakeGunHoldsFireThenShootsWithShorteningDelays()
     {
-        GameObject bullet = Prefab("bullet");
-        bullet.AddComponent<Rigidbody>();
+        GameObject bullet = new SceneBuilder().Prefab("bullet", typeof(Rigidbody));
         FakeGun gun = new GameObject("gun").AddComponent<FakeGun>();
         gun.transform.position = new Vector3(0f, 1f, 0f);
         gun.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
@@ -145,8 +137,7 @@ public class SmallComponentTests
     public void ExplosionGoesOffEveryFifthOfASecondNearTheLocalPlayerAndKeepsItsCountAway()
     {
         Player player = CoreRig.Character(new Vector3(0f, 0f, 5f));
-        GameObject effect = Prefab("boom");
-        effect.AddComponent<ParticleSystem>();
+        GameObject effect = new SceneBuilder().Prefab("boom", typeof(ParticleSystem));
         GameObject mine = new GameObject("mine");
         mine.SetActive(false);
         mine.transform.position = new Vector3(0f, 0f, 1f);
