@@ -3,7 +3,8 @@ using TABG;
 using UnityEngine;
 using Xunit;
 
-// Plays the scene's and the inspector's part for the small-component tests.
+// Plays the scene's and the inspector's part for the small-component tests; its Frames and Near serve
+// the other tests too.
 static class CoreRig
 {
     public static GameObject Child(GameObject parent, string name, Vector3 localPosition)

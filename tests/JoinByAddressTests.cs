@@ -68,11 +68,7 @@ public class JoinByAddressTests
 
         server.Stop();
         other.Dispose();
-        for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != MainMenuScene.Name; i++)
-        {
-            EngineHost.RunFrame();
-            Thread.Sleep(2);
-        }
+        RunUntil(() => SceneManager.GetActiveScene().name == MainMenuScene.Name, null, 300);
         EngineHost.RunFrame();
         Assert.Equal(MainMenuScene.Name, SceneManager.GetActiveScene().name);
         Assert.True(PhotonServerHandler.instance == null);

@@ -92,18 +92,12 @@ public class MatchRulesTests
         Assert.Equal(1000f, t.localScale.x);
 
         ring.StartMoving();
-        for (int i = 0; i < 15; i++)
-        {
-            EngineHost.RunFrame(1f);
-        }
+        CoreRig.Frames(15, 1f);
         Assert.Equal(700f, t.localScale.z, 2);
         Assert.Equal(50f, t.position.x, 2);
         ring.SyncTime(7.5f);
         Assert.Equal(850f, t.localScale.x, 2);
-        for (int i = 0; i < 30; i++)
-        {
-            EngineHost.RunFrame(1f);
-        }
+        CoreRig.Frames(30, 1f);
         Assert.Equal(400f, t.localScale.x, 2);
         Assert.Equal(100f, t.position.x, 2);
     }

@@ -6,6 +6,7 @@ using Steamworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static CoreRig;
 using static Menu;
 
 // The main menu's account side on the stand-in PlayFab and Steam: sign-in, the store and the battle pass.

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static CoreRig;
 
 // The main menu as the program builds it, on a fresh run: a new stand-in PlayFab title, the
 // account classes' statics as the process starts them, and the user signed in through the menu.
@@ -45,14 +46,6 @@ sealed class Menu
         }
         typeof(PlayFabManager).GetField("m_TABGStoreWrapper", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new TABGStoreWrapper(0));
         typeof(PlayFabManager).GetField("lastTriedBuying", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1000f);
-    }
-
-    public static void Frames(int count, float deltaTime = 1f / 60f)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            EngineHost.RunFrame(deltaTime);
-        }
     }
 
     public static bool Until(Func<bool> done, int frames = 300)

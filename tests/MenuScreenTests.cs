@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static CoreRig;
 using static Menu;
 
 // The main menu's screens as the program builds them, signed in to the stand-in PlayFab and Steam.
