@@ -2,12 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using ENet;
 using Landfall.Network;
 using StandInServers;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // A match as the program plays it: the main menu signs in, the client joins the in-process stand-in
@@ -23,11 +21,9 @@ sealed class Match : IDisposable
     {
         EngineHost.Reset();
         Library.Initialize();
-        Scenes.Register();
-        SceneManager.LoadScene(0);
         Server = new GameServer(port, (ushort)(port + 1), TextWriter.Synchronized(ServerLog), mode);
         Server.Start();
-        Assert.True(Until(() => !string.IsNullOrEmpty(PhotonServerConnector.PlayFabID) && EOSSDKComponent.LocalUser != null && ServerConnector.Instance != null));
+        Loopback.OpenMenu(Server.Poll, () => ServerConnector.Instance != null, 1);
         ServerConnector.Instance.ConnectToServerIP("127.0.0.1", port);
         Assert.True(Until(() => Handler != null));
         if (world != null)
@@ -45,12 +41,7 @@ sealed class Match : IDisposable
 
     public bool Until(Func<bool> done, int frames = 600)
     {
-        for (int i = 0; i < frames && !done(); i++)
-        {
-            Frames(1);
-            Thread.Sleep(1);
-        }
-        return done();
+        return Loopback.RunUntil(done, Server.Poll, frames, 1);
     }
 
     public void Frames(int count, float deltaTime = 1f / 60f)

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using ENet;
 using Landfall.Network;
 using StandInServers;
@@ -14,27 +13,13 @@ using Xunit;
 // The main menu's connect panel as the program builds it, against the stand-in game server on loopback.
 public class JoinByAddressTests
 {
-    private static bool RunUntil(Func<bool> done, GameServer server, int frames = 600)
-    {
-        for (int i = 0; i < frames && !done(); i++)
-        {
-            server?.Poll();
-            EngineHost.RunFrame();
-            Thread.Sleep(2);
-        }
-        return done();
-    }
-
     // The main menu, loaded, with the user signed in to PlayFab and Epic; returns its connect panel.
     private static EnetServerConnectorUI OpenMenu(GameServer server)
     {
         EngineHost.Reset();
         Library.Initialize();
-        Scenes.Register();
-        SceneManager.LoadScene(0);
         server?.Start();
-        Assert.True(RunUntil(() => !string.IsNullOrEmpty(PhotonServerConnector.PlayFabID) && EOSSDKComponent.LocalUser != null
-            && UnityEngine.Object.FindObjectOfType<EnetServerConnectorUI>() != null, server));
+        Loopback.OpenMenu(() => server?.Poll(), () => UnityEngine.Object.FindObjectOfType<EnetServerConnectorUI>() != null);
         return UnityEngine.Object.FindObjectOfType<EnetServerConnectorUI>();
     }
 
@@ -56,10 +41,10 @@ public class JoinByAddressTests
         address.SetHost("127.0.0.1");
         address.Port = 17471;
         other.Connect(address);
-        Assert.True(RunUntil(() => { other.Service(0, out _); return server.Players.Count == 1; }, server));
+        Assert.True(Loopback.RunUntil(() => { other.Service(0, out _); return server.Players.Count == 1; }, server.Poll));
 
         Join(ui, "127.0.0.1:17471");
-        Assert.True(RunUntil(() => PhotonServerHandler.instance != null && PhotonServerHandler.instance.LocalPlayer != null, server));
+        Assert.True(Loopback.RunUntil(() => PhotonServerHandler.instance != null && PhotonServerHandler.instance.LocalPlayer != null, server.Poll));
         Assert.Equal("BattleRoyale", SceneManager.GetActiveScene().name);
         Assert.Equal(1, ServerConnector.Instance.GetPlayerIndex());
         Assert.True(server.Players.Find(p => p.Index == 1).InGame);
@@ -68,7 +53,7 @@ public class JoinByAddressTests
 
         server.Stop();
         other.Dispose();
-        RunUntil(() => SceneManager.GetActiveScene().name == MainMenuScene.Name, null, 300);
+        Loopback.RunUntil(() => SceneManager.GetActiveScene().name == MainMenuScene.Name, null, 300);
         EngineHost.RunFrame();
         Assert.Equal(MainMenuScene.Name, SceneManager.GetActiveScene().name);
         Assert.True(PhotonServerHandler.instance == null);
@@ -106,7 +91,7 @@ public class JoinByAddressTests
             try
             {
                 Join(ui, "127.0.0.300:17473");
-                RunUntil(serve, null, 30);
+                Loopback.RunUntil(serve, null, 30);
             }
             finally
             {
@@ -116,7 +101,7 @@ public class JoinByAddressTests
             Assert.False(connected);
 
             Join(ui, "127.0.0.1:17473");
-            Assert.True(RunUntil(serve, null));
+            Assert.True(Loopback.RunUntil(serve, null));
             Assert.True(connected);
             EngineHost.RunFrame();
             Assert.Equal(MainMenuScene.Name, SceneManager.GetActiveScene().name);

@@ -43,7 +43,7 @@ public class MenuAccountTests
     {
         new Menu(signIn: false);
         SteamAPI.Shutdown();
-        Assert.True(Until(() => GlobalCanvasSingleton.Instance.UIMessageBox.transform.Find("m_Box").gameObject.activeSelf));
+        Assert.True(Until(() => Message() != null));
         Assert.True(string.IsNullOrEmpty(PhotonServerConnector.PlayFabID));
         Assert.Equal(ErrorMessages.FAILED_PLAYFAB_LOGIN, TakeMessage());
         Assert.True(Application.isQuitRequested);

@@ -79,15 +79,20 @@ sealed class Menu
         Frames(frames);
     }
 
+    // The message box's text; null when it shows nothing.
+    public static string Message()
+    {
+        return GlobalCanvasSingleton.Instance.UIMessageBox.transform.Find("m_Box").gameObject.activeSelf ? Text("GlobalCanvas/UIMessageBox/m_Box/m_Text") : null;
+    }
+
     // The message box's text, dismissed; null when it shows nothing.
     public static string TakeMessage()
     {
-        if (!GlobalCanvasSingleton.Instance.UIMessageBox.transform.Find("m_Box").gameObject.activeSelf)
+        string message = Message();
+        if (message != null)
         {
-            return null;
+            Click("GlobalCanvas/UIMessageBox/m_Box/m_DismissButton", 1);
         }
-        string message = Text("GlobalCanvas/UIMessageBox/m_Box/m_Text");
-        Click("GlobalCanvas/UIMessageBox/m_Box/m_DismissButton", 1);
         return message;
     }
 

@@ -10,9 +10,6 @@ using Xunit;
 
 public class ServerBrowserRegistrationTests
 {
-    // The client always reaches the registry on port 24124.
-    private const ushort RegistryPort = 24124;
-
     // Runs the client against the registry until the browser connection closes; returns the client's log.
     private static string Register(ServerBrowserRegisterClient client, BrowserRegistry registry)
     {
@@ -43,12 +40,7 @@ public class ServerBrowserRegistrationTests
     {
         EngineHost.Reset();
         Library.Initialize();
-        // CommunityBackendAPI reads its URL once, so a URL set before is kept and the backend follows it.
-        string url = Environment.GetEnvironmentVariable("COMMUNITY_BACKEND_URL") ?? "http://127.0.0.1:17101";
-        Environment.SetEnvironmentVariable("COMMUNITY_BACKEND_URL", url);
-        BrowserRegistry registry = new BrowserRegistry(RegistryPort, TextWriter.Null);
-        CommunityBackend backend = new CommunityBackend((ushort)new Uri(url).Port, registry, null, TextWriter.Null);
-        registry.Start();
+        CommunityBackend backend = Loopback.Backend(null, out BrowserRegistry registry);
         backend.Start();
         try
         {
@@ -82,7 +74,7 @@ public class ServerBrowserRegistrationTests
     {
         EngineHost.Reset();
         Library.Initialize();
-        BrowserRegistry registry = new BrowserRegistry(RegistryPort, TextWriter.Null);
+        BrowserRegistry registry = new BrowserRegistry(Loopback.RegistryPort, TextWriter.Null);
         registry.Start();
         try
         {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using ENet;
 using Landfall.Network;
 using Landfall.TABG.UI;
@@ -30,8 +29,7 @@ public class WaysIntoAMatchTests : IDisposable
         // The party lobby outlives menu reloads in a static; a new run of the program starts without one.
         PhotonServerConnector.GoOffline();
         Library.Initialize();
-        // CommunityBackendAPI reads its URL once a run, so a URL another test set is kept.
-        Environment.SetEnvironmentVariable("COMMUNITY_BACKEND_URL", Environment.GetEnvironmentVariable("COMMUNITY_BACKEND_URL") ?? "http://127.0.0.1:17101");
+        Loopback.BackendUrl();
         TextWriter log = TextWriter.Synchronized(m_Log);
         Console.SetOut(log);
         Console.SetError(log);
@@ -50,16 +48,15 @@ public class WaysIntoAMatchTests : IDisposable
         }
     }
 
+    private void Poll()
+    {
+        m_Game?.Poll();
+        m_Registry?.Poll();
+    }
+
     private bool RunUntil(Func<bool> done, int frames = 600)
     {
-        for (int i = 0; i < frames && !done(); i++)
-        {
-            m_Game?.Poll();
-            m_Registry?.Poll();
-            EngineHost.RunFrame();
-            Thread.Sleep(2);
-        }
-        return done();
+        return Loopback.RunUntil(done, Poll, frames);
     }
 
     private void StartGameServer(ushort port)
@@ -70,10 +67,7 @@ public class WaysIntoAMatchTests : IDisposable
 
     private void StartBackend(bool listen = true)
     {
-        string url = Environment.GetEnvironmentVariable("COMMUNITY_BACKEND_URL");
-        m_Registry = new BrowserRegistry(24124, TextWriter.Null);
-        m_Registry.Start();
-        m_Backend = new CommunityBackend((ushort)new Uri(url).Port, m_Registry, m_Game, TextWriter.Null);
+        m_Backend = Loopback.Backend(m_Game, out m_Registry);
         if (listen)
         {
             m_Backend.Start();
@@ -95,10 +89,7 @@ public class WaysIntoAMatchTests : IDisposable
     // The main menu, loaded, signed in and with its party lobby made and shown.
     private void OpenMenu()
     {
-        Scenes.Register();
-        SceneManager.LoadScene(0);
-        Assert.True(RunUntil(() => !string.IsNullOrEmpty(PhotonServerConnector.PlayFabID) && EOSSDKComponent.LocalUser != null
-            && Lobby != null && Lobby.IsMaster && Lobby.OtherPlayersInLobby != null && Find<MatchmakingHandler>() != null));
+        Loopback.OpenMenu(Poll, () => Lobby != null && Lobby.IsMaster && Lobby.OtherPlayersInLobby != null && Find<MatchmakingHandler>() != null);
     }
 
     private static ClientSteamLobby Lobby => PhotonServerConnector.m_SteamLobby;
@@ -114,15 +105,6 @@ public class WaysIntoAMatchTests : IDisposable
     private static string Label(Button button) => button.GetComponentInChildren<TextMeshProUGUI>().text;
 
     private static bool InMatch() => PhotonServerHandler.instance != null && PhotonServerHandler.instance.LocalPlayer != null;
-
-    // The message the box shows, if it shows one.
-    private static string Message()
-    {
-        UIMessageBox box = GlobalCanvasSingleton.Instance.UIMessageBox;
-        return Field<GameObject>(box, "m_Box").activeSelf ? Field<TextMeshProUGUI>(box, "m_Text").text : null;
-    }
-
-    private static void Dismiss() => Click(Field<Button>(GlobalCanvasSingleton.Instance.UIMessageBox, "m_DismissButton"));
 
     private static byte[] RoomMessage(string room)
     {
@@ -176,10 +158,10 @@ public class WaysIntoAMatchTests : IDisposable
         Assert.Equal(MatchMode.SOLO, MatchModeUIHandler.Instance.CurrentMatchMode);
 
         Click(Play);
-        Assert.True(RunUntil(() => Message() == "False"));
+        Assert.True(RunUntil(() => Menu.Message() == "False"));
         Assert.Equal("PLAY", Label(Play));
         Assert.Equal(JoinState.None, Find<WaitingForMatchmakingUIHandler>().CurrentState);
-        Dismiss();
+        Menu.TakeMessage();
 
         Register("Quick", MatchMode.SOLO, "");
         Click(Play);
@@ -231,9 +213,9 @@ public class WaysIntoAMatchTests : IDisposable
         Click(Play);
         Assert.True(RunUntil(() => MatchmakingHandler.ConnectedViaMatchmaking, 3000));
         EngineHost.RunFrame(29f);
-        Assert.Null(Message());
+        Assert.Null(Menu.Message());
         EngineHost.RunFrame(2f);
-        Assert.Equal("Join Server Error, 127.0.0.1:17329", Message());
+        Assert.Equal("Join Server Error, 127.0.0.1:17329", Menu.Message());
         Assert.False(MatchmakingHandler.ConnectedViaMatchmaking);
         Assert.Equal("PLAY", Label(Play));
         Assert.Equal(JoinState.None, Find<WaitingForMatchmakingUIHandler>().CurrentState);
@@ -247,8 +229,8 @@ public class WaysIntoAMatchTests : IDisposable
         OpenMenu();
         Button open = Find<PhotonServerConnector>().transform.parent.Find("Screens/ServerBrowser").GetComponent<Button>();
         Click(open);
-        Assert.True(RunUntil(() => Message() == "Error, failed to fetch server list"));
-        Dismiss();
+        Assert.True(RunUntil(() => Menu.Message() == "Error, failed to fetch server list"));
+        Menu.TakeMessage();
         Click(Find<ServerBrowserUI>().transform.parent.Find("Back").GetComponent<Button>());
 
         m_Backend.Start();
@@ -328,9 +310,9 @@ public class WaysIntoAMatchTests : IDisposable
         OpenMenu();
 
         SteamMatchmaking.AddTestLobbyJoinRequest("Stranger", "TabgVersionKey", "an older version");
-        Assert.True(RunUntil(() => Message() == ErrorMessages.INVALID_VERSION_STEAM));
+        Assert.True(RunUntil(() => Menu.Message() == ErrorMessages.INVALID_VERSION_STEAM));
         Assert.Equal(0, SteamMatchmaking.GetNumLobbyMembers(Lobby.CurrentLobby));
-        Dismiss();
+        Menu.TakeMessage();
 
         CSteamID owner = SteamMatchmaking.AddTestLobbyJoinRequest("Host", "TabgVersionKey", PhotonLoadBalancingClient.APP_VERSION);
         Assert.True(RunUntil(() => Lobby.NumberOfMembers == 2 && SteamMatchmaking.GetLobbyOwner(Lobby.CurrentLobby) == owner));
