@@ -119,25 +119,53 @@ public class MenuScreenTests
         Click("MainMenu/Screens/PatchNotes");
         Assert.Equal("NO NEW PATCH NOTES", Text("MainMenu/PatchNotes/Header"));
 
-        // A founder sees the pop-up once the menu's camera move is in, pages through it, and not again.
+        // A founder sees the pop-up once the menu's camera move is in (an account of no pack sees none),
+        // pages through it, a press during a page's animation dropped, and not again.
+        F2P_PopUpHandler handler = Find("MainMenu/F2P_PopUpHandler").GetComponent<F2P_PopUpHandler>();
+        F2P_PopUpHandler.FounderType shown = F2P_PopUpHandler.FounderType.None;
+        handler.showAction = type => shown = type;
+        Frames(1, 2f);
+        Assert.False(handler.transform.Find("PopUp").gameObject.activeSelf);
+        PlayFabManager.SetPlayerTypeStuff(PlayerType.TABG_Premium_Pack);
+        Assert.False(handler.transform.Find("PopUp").gameObject.activeSelf);
+        Frames(1);
+        Assert.True(handler.objs[0].activeInHierarchy);
+        Assert.Equal(F2P_PopUpHandler.FounderType.PayedFounder, shown);
+        Click("MainMenu/F2P_PopUpHandler/PopUp/Next", 0);
+        Click("MainMenu/F2P_PopUpHandler/PopUp/Next", 20);
+        Assert.Equal(new[] { false, true, false }, handler.objs.Select(page => page.activeSelf));
+        Assert.Equal("YOUR FOUNDER ITEMS", Text("MainMenu/F2P_PopUpHandler/PopUp/Page1/Text"));
+        Click("MainMenu/F2P_PopUpHandler/PopUp/Next", 20);
+        Assert.Equal(new[] { false, false, true }, handler.objs.Select(page => page.activeSelf));
+        Assert.Equal(1, PlayerPrefs.GetInt("FoundersShown", 0));
+        // The menu loaded again, as a later run's, shows it no more.
+        SceneManager.LoadScene(0);
+        Frames(1);
         PlayFabManager.SetPlayerTypeStuff(PlayerType.TABG_Founders_Pack);
-        Assert.False(Find("MainMenu/F2P_PopUpHandler").transform.Find("PopUp").gameObject.activeSelf);
         Frames(1, 2f);
         Frames(1);
-        Click("MainMenu/F2P_PopUpHandler/PopUp/Next", 20);
-        Assert.Equal("YOUR FOUNDER ITEMS", Text("MainMenu/F2P_PopUpHandler/PopUp/Page1/Text"));
-        Assert.Equal(1, PlayerPrefs.GetInt("FoundersShown", 0));
+        Assert.False(Find("MainMenu/F2P_PopUpHandler").transform.Find("PopUp").gameObject.activeSelf);
 
-        // The floating button springs after its moving target and caps at capY.
+        // The floating button springs after its moving target in unscaled time (a long paused frame
+        // moves it part of the way), caps at capY, and draws its line from padding beside its anchor.
         FloatyButton floaty = Find("MainMenu/FloatyButton").GetComponent<FloatyButton>();
+        LineRenderer line = floaty.GetComponentInChildren<LineRenderer>();
+        Time.timeScale = 0f;
+        float startX = floaty.button.position.x;
         floaty.target.position = new Vector3(4f, 0f, 0f);
+        Frames(1, 0.1f);
+        Assert.InRange(floaty.button.position.x, startX + 0.01f, 5f);
         Frames(120);
         CoreRig.Near(new Vector3(5f, 1.5f, 0f), floaty.button.position, 0.05f);
-        Assert.Equal(floaty.button.position, floaty.GetComponentInChildren<LineRenderer>().GetPosition(1));
+        Assert.Equal(floaty.button.position, line.GetPosition(1));
         floaty.capY = 1f;
         Frames(120);
         Assert.True(floaty.isTooHighUp);
         Assert.True(floaty.button.position.y < 1.05f);
+        Frames(300, 0.1f);
+        CoreRig.Near(new Vector3(5f, 1f, 0f), floaty.button.position);
+        CoreRig.Near(new Vector3(4f, 0f, 0f) + new Vector3(1f, 1f, 0f).normalized * 0.2f, line.GetPosition(0));
+        CoreRig.Near(floaty.button.position, line.GetPosition(1));
     }
 
     // The results screen's cluster of kill and death events: the first event colours the bar, and

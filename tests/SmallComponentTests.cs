@@ -159,27 +159,6 @@ public class SmallComponentTests
     }
 
     [Fact]
-    public void FloatyButtonSpringsUnderItsCapInUnscaledTimeAndDrawsItsLine()
-    {
-        FloatyButton floaty = new GameObject("floaty").AddComponent<FloatyButton>();
-        LineRenderer line = floaty.gameObject.AddComponent<LineRenderer>();
-        floaty.target = new GameObject("target").transform;
-        floaty.target.position = new Vector3(0f, 5f, 0f);
-        floaty.buttonTarget = new GameObject("anchor").transform;
-        floaty.button = new GameObject("button").transform;
-        floaty.buttonOffset = Vector3.up;
-        floaty.capY = 3f;
-        Time.timeScale = 0f;
-        EngineHost.RunFrame(0.1f);
-        Assert.InRange(floaty.button.position.y, 3f, 5.99f);
-        CoreRig.Frames(300, 0.1f);
-        CoreRig.Near(new Vector3(0f, 3f, 0f), floaty.button.position);
-        Assert.True(floaty.isTooHighUp);
-        CoreRig.Near(new Vector3(0f, 4.8f, 0f), line.GetPosition(0));
-        CoreRig.Near(floaty.button.position, line.GetPosition(1));
-    }
-
-    [Fact]
     public void DoorOpensBySwingingToItsEndRotation()
     {
         GameObject door = new GameObject("door");
@@ -224,50 +203,5 @@ public class SmallComponentTests
         Assert.Equal("0 / 200", tag.hpText.text);
         Assert.False(tag.GetComponent<Canvas>().enabled);
         Assert.True(bot.GetComponent<Canvas>().enabled);
-    }
-
-    private static F2P_PopUpHandler PopUp(out GameObject[] pages)
-    {
-        GameObject root = new GameObject("F2P");
-        GameObject window = CoreRig.Child(root, "window", Vector3.zero);
-        window.AddComponent<CurveAnimation>();
-        pages = new[] { CoreRig.Child(window, "p0", Vector3.zero), CoreRig.Child(window, "p1", Vector3.zero), CoreRig.Child(window, "p2", Vector3.zero) };
-        pages[1].SetActive(false);
-        pages[2].SetActive(false);
-        window.SetActive(false);
-        F2P_PopUpHandler popUp = root.AddComponent<F2P_PopUpHandler>();
-        popUp.objs = pages;
-        return popUp;
-    }
-
-    [Fact]
-    public void FoundersPopUpShowsOnceWhenTheMenuIsInAndPagesOnPresses()
-    {
-        new GameObject("menuCam").AddComponent<MenuCamSequence>();
-        F2P_PopUpHandler popUp = PopUp(out GameObject[] pages);
-        F2P_PopUpHandler.FounderType shown = F2P_PopUpHandler.FounderType.None;
-        popUp.showAction = type => shown = type;
-        CoreRig.Frames(150);
-        Assert.False(pages[0].activeInHierarchy);
-        popUp.SetFounderType(PlayerType.TABG_Premium_Pack);
-        EngineHost.RunFrame();
-        Assert.True(pages[0].activeInHierarchy);
-        Assert.Equal(F2P_PopUpHandler.FounderType.PayedFounder, shown);
-
-        popUp.PressButton();
-        popUp.PressButton();
-        CoreRig.Frames(12);
-        Assert.False(pages[0].activeSelf);
-        Assert.True(pages[1].activeSelf);
-        Assert.False(pages[2].activeSelf);
-        popUp.PressButton();
-        CoreRig.Frames(12);
-        Assert.False(pages[1].activeSelf);
-        Assert.True(pages[2].activeSelf);
-
-        F2P_PopUpHandler later = PopUp(out GameObject[] laterPages);
-        later.SetFounderType(PlayerType.TABG_Founders_Pack);
-        CoreRig.Frames(2);
-        Assert.False(laterPages[0].activeInHierarchy);
     }
 }
