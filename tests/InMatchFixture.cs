@@ -98,7 +98,8 @@ sealed class Match : IDisposable
         return Find(index);
     }
 
-    // A player (back) in the match with a body, as the server respawns one (code: or from the boss fight).
+    // A player (back) in the match with a body, as the server respawns one (or, with PlayerRespawnFromBoss,
+    // brings one back from the boss fight).
     public void Spawn(byte index, Vector3 position, float health = 100f, byte curse = byte.MaxValue, EventCode code = EventCode.PlayerRespawn)
     {
         Send(code, w =>
