@@ -119,11 +119,11 @@ public class MenuAccountTests
         // Level 1 is premium and skipped; levels past the pass's last reward nothing.
         const string popUp = "MainMenu/PhotonServerConnector/ItemPopup/Panel/";
         Assert.Equal("LVL 3", Text(popUp + "SubHeader"));
-        Assert.Equal("Robot", Find(popUp + "Items").GetComponentsInChildren<RecievedItemUI>().Single().itemText.text);
+        Assert.Equal("Robot", SceneBuilder.Find(popUp + "Items").GetComponentsInChildren<RecievedItemUI>().Single().itemText.text);
         Click(popUp + "Close");
         Assert.Equal("LVL 5", Text(popUp + "SubHeader"));
         Click(popUp + "Close");
         Assert.Equal("LVL 6", Text(popUp + "SubHeader"));
-        Assert.Empty(Find(popUp + "Items").GetComponentsInChildren<RecievedItemUI>());
+        Assert.Empty(SceneBuilder.Find(popUp + "Items").GetComponentsInChildren<RecievedItemUI>());
     }
 }

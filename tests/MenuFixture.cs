@@ -57,22 +57,12 @@ sealed class Menu
         return done();
     }
 
-    // An active object by its path from a root, as the program's typed lines name it.
-    public static GameObject Find(string path)
-    {
-        string[] names = path.Split('/', 2);
-        Transform found = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.name == names[0])
-            .Select(root => names.Length == 1 ? root : root.Find(names[1])).FirstOrDefault(t => t != null && t.gameObject.activeInHierarchy);
-        Assert.True(found != null, "no active object at " + path);
-        return found.gameObject;
-    }
-
-    public static string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
+    public static string Text(string path) => SceneBuilder.Find(path).GetComponent<TMP_Text>().text;
 
     // The user's click: the object's pointer-click handlers (a Button runs its onClick), then frames.
     public static void Click(string path, int frames = 3)
     {
-        foreach (Component c in SceneBuilder.Components(Find(path)).Where(c => c is IPointerClickHandler))
+        foreach (Component c in SceneBuilder.Components(SceneBuilder.Find(path)).Where(c => c is IPointerClickHandler))
         {
             ((IPointerClickHandler)c).OnPointerClick(new PointerEventData());
         }

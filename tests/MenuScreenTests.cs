@@ -25,7 +25,7 @@ public class MenuScreenTests
         new Menu();
         const string board = "MainMenu/Leaderboard/LeaderboardUI/";
         Click("MainMenu/Screens/Leaderboard");
-        LeaderboardUICell[] Rows() => Find(board + "contentParent").GetComponentsInChildren<LeaderboardUICell>();
+        LeaderboardUICell[] Rows() => SceneBuilder.Find(board + "contentParent").GetComponentsInChildren<LeaderboardUICell>();
         Assert.Equal(new[] { "1 <noparse>Rival One</noparse> 120", "2 <noparse>Rival Two</noparse> 45" },
             Rows().Select(r => r.placementText.text + " " + r.nameText.text + " " + r.valueText.text));
 
@@ -36,7 +36,7 @@ public class MenuScreenTests
 
         // Monthly boards have no level tab; the player without a monthly kill still shows around itself.
         Click(board + "Tabs/Monthly");
-        Assert.False(Find(board + "Tabs").transform.Find("Level").gameObject.activeSelf);
+        Assert.False(SceneBuilder.Find(board + "Tabs").transform.Find("Level").gameObject.activeSelf);
         Assert.Equal(new[] { "14", "0" }, Rows().Select(r => r.valueText.text));
         Click(board + "Tabs/Wins");
         Click(board + "Tabs/Top");
@@ -63,16 +63,16 @@ public class MenuScreenTests
         const string page = market + "Stock/Stock_Page_UI/";
         Assert.Equal(("Rival One", "Owners\n1", "Total Value\n150"), (Text(page + "m_StockNameText"), Text(page + "m_OwnersText"), Text(page + "m_TotalValueText")));
 
-        Find(page + "m_NrOfStocksInput").GetComponent<TMPro.TMP_InputField>().text = "2";
+        SceneBuilder.Find(page + "m_NrOfStocksInput").GetComponent<TMPro.TMP_InputField>().text = "2";
         Click(page + "Buy");
         Assert.Equal(550, ServerCoins());
-        Assert.True(Find(market + "Owned").activeSelf);
+        Assert.True(SceneBuilder.Find(market + "Owned").activeSelf);
 
         // Amounts that are not a positive number are refused before any call; selling more than owned changes nothing.
         Click(market + "Owned/Open");
         foreach (string amount in new[] { "0", "two", "9" })
         {
-            Find(page + "m_NrOfStocksInput").GetComponent<TMPro.TMP_InputField>().text = amount;
+            SceneBuilder.Find(page + "m_NrOfStocksInput").GetComponent<TMPro.TMP_InputField>().text = amount;
             Click(page + "Sell");
         }
         Assert.Equal(550, ServerCoins());
@@ -99,7 +99,7 @@ public class MenuScreenTests
         Click("MainMenu/Store/Back");
 
         Click("MainMenu/CatchPhraseUI/VoiceButton");
-        var cells = Find("MainMenu/CatchPhraseUI/VoiceList").GetComponentsInChildren<Landfall.TABG.UI.Catchphrase.CatchphraseVoiceCell>();
+        var cells = SceneBuilder.Find("MainMenu/CatchPhraseUI/VoiceList").GetComponentsInChildren<Landfall.TABG.UI.Catchphrase.CatchphraseVoiceCell>();
         Assert.Equal(new[] { "Standard", "Robot" }, cells.Select(c => c.nameText.text));
         cells[1].OnPointerEnter(null);
         Assert.True(cells[1].selectedImage.enabled);
@@ -121,7 +121,7 @@ public class MenuScreenTests
 
         // A founder sees the pop-up once the menu's camera move is in (an account of no pack sees none),
         // pages through it, a press during a page's animation dropped, and not again.
-        F2P_PopUpHandler handler = Find("MainMenu/F2P_PopUpHandler").GetComponent<F2P_PopUpHandler>();
+        F2P_PopUpHandler handler = SceneBuilder.Find("MainMenu/F2P_PopUpHandler").GetComponent<F2P_PopUpHandler>();
         F2P_PopUpHandler.FounderType shown = F2P_PopUpHandler.FounderType.None;
         handler.showAction = type => shown = type;
         Frames(1, 2f);
@@ -144,11 +144,11 @@ public class MenuScreenTests
         PlayFabManager.SetPlayerTypeStuff(PlayerType.TABG_Founders_Pack);
         Frames(1, 2f);
         Frames(1);
-        Assert.False(Find("MainMenu/F2P_PopUpHandler").transform.Find("PopUp").gameObject.activeSelf);
+        Assert.False(SceneBuilder.Find("MainMenu/F2P_PopUpHandler").transform.Find("PopUp").gameObject.activeSelf);
 
         // The floating button springs after its moving target in unscaled time (a long paused frame
         // moves it part of the way), caps at capY, and draws its line from padding beside its anchor.
-        FloatyButton floaty = Find("MainMenu/FloatyButton").GetComponent<FloatyButton>();
+        FloatyButton floaty = SceneBuilder.Find("MainMenu/FloatyButton").GetComponent<FloatyButton>();
         LineRenderer line = floaty.GetComponentInChildren<LineRenderer>();
         Time.timeScale = 0f;
         float startX = floaty.button.position.x;
