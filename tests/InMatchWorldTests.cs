@@ -275,11 +275,23 @@ public class InMatchWorldTests
             Assert.Equal(Curse.Rarity.Rare, drop.Rarity);
             drop.Interact();
             Assert.Equal("player=0 drop=300", m.Request("RequestClickInteract"));
-            m.Send(EventCode.DropOpened, w => { w.Write(300); w.Write((byte)1); w.Write(MatchContent.Ammo); w.Write(301); w.Write(5); });
+            m.Send(EventCode.DropOpened, w =>
+            {
+                w.Write(300);
+                w.Write((byte)2);
+                foreach (int index in new[] { 301, 302 })
+                {
+                    w.Write(index);
+                    w.Write(MatchContent.Ammo);
+                    w.Write(5);
+                }
+            });
             Assert.True(drop.IsOpen);
             m.Frames(1);
             Assert.Equal(new Vector3(0f, 1f, 5f), Loot(301).transform.position);
             Assert.Equal(5, Loot(301).m_quanitity);
+            m.Frames(1);
+            Assert.Equal(MatchContent.Ammo, Loot(302).m_itemIndex);
         }
     }
 

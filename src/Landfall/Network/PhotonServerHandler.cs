@@ -1035,8 +1035,8 @@ namespace Landfall.Network
                         int quantity = reader.ReadInt32();
                         stubs.Add(new WeaponStub()
                         {
-                            Index = lootID,
-                            UniqueIdentifier = uniqueIdentifier,
+                            Index = uniqueIdentifier,
+                            UniqueIdentifier = lootID,
                             Quantity = quantity,
                             SpawnPosition = drop.GetSpawnPos(0, 0),
                         });
