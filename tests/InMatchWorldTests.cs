@@ -292,6 +292,11 @@ public class InMatchWorldTests
             Assert.Equal(5, Loot(301).m_quanitity);
             m.Frames(1);
             Assert.Equal(MatchContent.Ammo, Loot(302).m_itemIndex);
+
+            // A respawn that gives Bob a new index brings the curse it carries to him.
+            m.Send(EventCode.PlayerRespawn, w => { w.Write(new byte[] { 1, 5, 8 }); w.Write(100f); Match.Vector(w, Vector3.zero); w.Write(0f); w.Write((byte)0); });
+            Assert.Equal(8, bob.PlayerIndex);
+            Assert.Equal(new List<int> { 0 }, bob.GetCurses());
         }
     }
 

@@ -2872,10 +2872,10 @@ namespace Landfall.Network
             }
 
             // Three seconds after any respawn from the boss, the player's skydive is launched.
-            // FindPlayer must still find the index that was in byte 1.
+            // The player is found by the new index in byte 2, which the respawn gave it.
             Action launch = delegate
             {
-                GameObject network = this.FindPlayer(respawnData[1]).PlayerObject;
+                GameObject network = this.FindPlayer(respawnData[2]).PlayerObject;
                 if (network != null)
                 {
                     network.GetComponent<Skydiving>().NetworkLaunch(Vector3.zero);
@@ -2908,7 +2908,7 @@ namespace Landfall.Network
                         rot = reader.ReadSingle();
                         newCurseIndex = reader.ReadByte();
                         this.RespawnClient(index, newIndex, health, pos, rot);
-                        HandleAddCurse(index, newCurseIndex);
+                        HandleAddCurse(newIndex, newCurseIndex);
                     }
                 }
             }
