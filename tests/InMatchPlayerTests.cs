@@ -171,6 +171,9 @@ public class InMatchPlayerTests
             Assert.True(bob.IsDead);
             Assert.Equal(0, mine.LivesLeft);
             Assert.Equal(1, mine.Kills);
+            // The same death message again changes nothing.
+            m.Send(EventCode.PlayerDead, w => Dead(w, 5, 255, 255, "Bob", true));
+            Assert.Equal(0, mine.LivesLeft);
         }
     }
 

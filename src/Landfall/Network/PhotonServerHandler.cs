@@ -1804,8 +1804,9 @@ namespace Landfall.Network
                 }
             }
             // In Brawl a teamkill, or a death with no killer (255), only adds a death to the
-            // victim's team. A kill of an enemy also adds a kill to the killer's team.
-            if (this.CurrentGameMode == GameMode.Brawl)
+            // victim's team. A kill of an enemy also adds a kill to the killer's team. A repeated
+            // death message, whose victim is no longer alive, adds nothing.
+            if (this.CurrentGameMode == GameMode.Brawl && deadPlayer != null)
             {
                 if (killerPlayer == null || killerPlayer.GroupIndex == deadPlayer.GroupIndex)
                 {
