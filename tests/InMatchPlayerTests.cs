@@ -72,6 +72,32 @@ public class InMatchPlayerTests
             m.Send(EventCode.PlayerUpdate, w => Move(w, 1f, 6, new Vector3(50f, 0f, 0f)));
             m.Frames(1);
             Assert.Equal(new Vector3(3f, 1f, 4f), eve.PlayerPosition);
+            // Entries leave out what did not change: Ann keeps her facing and Eve her place, not
+            // those of the entry before.
+            TABGPlayerClient ann = m.Join(7, 1, "Ann");
+            m.Join(5, 0, "Bob");
+            m.Send(EventCode.PlayerUpdate, w =>
+            {
+                w.Write(3f);
+                w.Write((byte)3);
+                w.Write(new byte[] { 5, (byte)PacketContainerFlags.All, (byte)DrivingState.None });
+                Match.Vector(w, new Vector3(8f, 0f, 8f));
+                w.Write(20f);
+                w.Write(45f);
+                w.Write(false);
+                w.Write(new byte[] { 127, 127, 254, 0 });
+                w.Write(new byte[] { 7, (byte)PacketContainerFlags.PlayerPosition, (byte)DrivingState.None });
+                Match.Vector(w, new Vector3(1f, 0f, 1f));
+                w.Write(false);
+                w.Write((byte)0);
+                w.Write(new byte[] { 6, (byte)PacketContainerFlags.PlayerRotation, (byte)DrivingState.Slow });
+                w.Write(30f);
+                w.Write((byte)0);
+            });
+            m.Frames(1);
+            Assert.Equal(new Vector3(3f, 1f, 4f), eve.PlayerPosition);
+            Assert.Equal(new Vector2(10f, 30f), eve.PlayerRotation);
+            Assert.Equal(Vector2.zero, ann.PlayerRotation);
 
             // Leaving the local chunk takes the body away; entering it again brings it back armed.
             m.Send(EventCode.ChunkExit, w => { w.Write((byte)0); w.Write((byte)1); w.Write((ushort)0); w.Write((ushort)0); w.Write((byte)6); });

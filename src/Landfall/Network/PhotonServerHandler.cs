@@ -3393,7 +3393,10 @@ namespace Landfall.Network
                                     // the player had before is kept.
                                     rot = transmitter.PlayerRotation;
                                     rot.y = f;
-                                    transmitter.UpdatePosition(pos);
+                                    if (recPos)
+                                    {
+                                        transmitter.UpdatePosition(pos);
+                                    }
                                     transmitter.UpdateRotation(rot);
                                 }
                                 continue;
@@ -3422,7 +3425,10 @@ namespace Landfall.Network
                                         }
                                         transmitter.UpdateMovementType(state);
                                     }
-                                    transmitter.UpdateRotation(rot);
+                                    if (recRot)
+                                    {
+                                        transmitter.UpdateRotation(rot);
+                                    }
                                     transmitter.ChangeAimDownSightState(ads);
                                     NetworkPlayer nHandler = transmitter.NetworkPlayerHandler;
                                     if(nHandler != null)
