@@ -1996,6 +1996,7 @@ namespace Landfall.Network
             if (updatedSeat == null)
             {
                 LandLog.LogError("Cannot find Seat with index: " + seatIndex);
+                return;
             }
             if (player != null)
             {
