@@ -3989,7 +3989,7 @@ namespace Landfall.Network
                         TABGPlayerClient playerToRemove = this.FindAlivePlayer(index);
                         if (playerToRemove != null)
                         {
-                            if (playerToRemove.CurrentCar != null)
+                            if (playerToRemove.CurrentCar != null && playerToRemove.CurrentCar.CarReference)
                             {
                                 GameObject.Destroy(playerToRemove.CurrentCar.CarReference.gameObject);
                             }
