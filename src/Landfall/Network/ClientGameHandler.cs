@@ -145,7 +145,7 @@ public class ClientGameHandler
 						int modifierType = reader.ReadByte();
 						MatchModifier modifier = TABGLootPresetDatabase.Instance.GetMatchModifier(modifierType);
 						// Index 0 is treated as no modifier and shows no banner.
-						if (modifier != null && modifier.Index != 0)
+						if (modifier != null && modifier.Index != 0 && UIHandler != null)
 						{
                             UIHandler.GetComponentInChildren<SpecialRoundUI>().PlaySpecialRound(modifier.ModifierTitle, modifier.ModifierDescription, modifier.Icon);
 						}

@@ -193,7 +193,9 @@ namespace Landfall.Network
 
             clientPart.UpdatePartHealth(newPartHealth);
 
-            clientPart.DamageObject.NetworkDamage(newPartHealth);
+            // A part without its damageable yet gets the stored health when the visual car is assigned.
+            if (clientPart.DamageObject != null)
+                clientPart.DamageObject.NetworkDamage(newPartHealth);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Landfall.Network
 
         static TeamMateNames instance;
         PhotonServerHandler m_NetworkManager;
-        TABGPlayerClient[] m_TeamMates;
+        TABGPlayerClient[] m_TeamMates = new TABGPlayerClient[0];
         /// <summary>
         /// Searches the scene when Awake has not run yet, then caches what it finds.
         /// </summary>
