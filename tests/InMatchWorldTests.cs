@@ -325,6 +325,51 @@ public class InMatchWorldTests
         }
     }
 
+    [Fact]
+    public void FlyingStartsWithoutAGameUI()
+    {
+        using (Match m = new Match(18200))
+        {
+            ClientGameHandler.AssignGameUIHandler(null);
+            m.Send(EventCode.GameStateChanged, w => { w.Write((byte)GameState.Flying); Match.Vector(w, Vector3.zero); Match.Vector(w, Vector3.right); w.Write(0.25f); w.Write((byte)1); });
+            Assert.Equal(GameState.Started, ClientGameHandler.CurrentGameState);
+            Assert.NotNull(Object.FindObjectOfType<Dropper>());
+        }
+    }
+
+    [Fact]
+    public void CarDamageBeforeTheCarIsInSightReachesItWhenItComes()
+    {
+        using (Match m = new Match(18210, world: Match.World(new float[0], Car)))
+        {
+            m.Send(EventCode.CarDamage, w => { w.Write((byte)0); w.Write(12); w.Write(30f); });
+            m.Join(6, 1, "Eve");
+            m.Join(7, 1, "Ann");
+            m.Spawn(7, Vector3.zero);
+            m.Send(EventCode.PlayerEnteredChunk, w => { InMatchPlayerTests.Entered(w, 6, 100f, -1, DrivingState.Driving); w.Write(12); w.Write(new byte[] { 6, 7 }); });
+            Assert.Equal(30f, Object.FindObjectOfType<Car>().GetComponentInChildren<Damagable>().currentHealth);
+        }
+    }
+
+    [Fact]
+    public void ABlessingThatSyncsItselfIsTheFirstWatcherToRegister()
+    {
+        using (Match m = new Match(18220))
+        {
+            TABGPlayerClient bob = m.Join(5, 0, "Bob");
+            m.Spawn(5, Vector3.zero);
+            CurseDatabase.Instance.blessings[0].curse.gameObject.AddComponent<ProjectileSyncWatcher>();
+            m.Send(EventCode.BlessingRecieved, w => { w.Write((byte)5); w.Write(MatchContent.Blessing); w.Write(-1); w.Write(-1); });
+            m.Frames(1);
+            int got = 0;
+            bob.PlayerObject.GetComponentInChildren<ProjectileSyncWatcher>().DoStuffWithIntAction = i => got = i;
+            // Bob's index plus (the blessing's slot + 1) * 10000.
+            m.Send(EventCode.SyncProjectileEvent, w => { w.Write(10005); w.Write(false); w.Write(new byte[3]); w.Write((byte)SyncProjectileDataType.Int); w.Write(7); });
+            m.Frames(2);
+            Assert.Equal(7, got);
+        }
+    }
+
     // The car in the world state: type, network index, its two seats and its one part.
     static void Car(BinaryWriter w)
     {

@@ -204,4 +204,19 @@ public class SmallComponentTests
         Assert.False(tag.GetComponent<Canvas>().enabled);
         Assert.True(bot.GetComponent<Canvas>().enabled);
     }
+
+    [Fact]
+    public void NameTagsShowInAMatchWhoseServerHandlerIsNotFound()
+    {
+        PhotonServerConnector.SetNetworkMatch(true);
+        new ClientGameHandler(null).ForceGameState(GameState.Started);
+        CoreRig.Character(Vector3.zero);
+        TeamMateNames names = new GameObject("names").AddComponent<TeamMateNames>();
+        names.playerNamePrefab = new SceneBuilder().Prefab("PlayerName", typeof(Game.TeamMateNameUI));
+        names.namesParent = new GameObject("tags").transform;
+        names.debugTeammates = new[] { CoreRig.Child(names.gameObject, "mate", new Vector3(0f, 0f, 5f)).transform };
+        CoreRig.Frames(2);
+        Game.TeamMateNameUI tag = names.namesParent.GetComponentInChildren<Game.TeamMateNameUI>();
+        Assert.Equal("DEBUG PLAYER NAME", ((TMP_Text)SceneBuilder.Get(tag, "m_NameText")).text);
+    }
 }
