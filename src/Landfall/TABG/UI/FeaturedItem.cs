@@ -26,6 +26,13 @@ namespace Landfall.TABG.UI
 
         public void Setup(CatalogItem item, int containerIndex)
         {
+            if (item == null)
+            {
+                gameObject.SetActive(false);
+                return;
+            }
+            gameObject.SetActive(true);
+
             ItemSet featured = ItemSetDatabase.GetSet(item.ItemId);
 
             // The bundle counts as owned only if every bundled item is owned; the loop stops at
@@ -97,14 +104,6 @@ namespace Landfall.TABG.UI
                 cam.backgroundColor = new Color(0, 0, 0, 0);
                 visual = g.GetComponentInChildren<FeaturedSetVisual>();
             }
-
-            if (item == null)
-            {
-                gameObject.SetActive(false);
-                return;
-            }
-            gameObject.SetActive(true);
-
 
             m_itemDisplayNameText.text = item.DisplayName;
 
