@@ -998,7 +998,7 @@ public static class PlayFabManager
 
 				if (m_OnKeyUpdatedAction.ContainsKey(key))
 				{
-					m_OnKeyUpdatedAction[key].Invoke();
+					m_OnKeyUpdatedAction[key]?.Invoke();
 				}
 				return true;
 			}
@@ -1030,14 +1030,14 @@ public static class PlayFabManager
 		{
 			LandLog.Log("Failed to get drip data");
 			SendTitleData(PlayfabKeys.EQUIPED_DRIP_KEY, PlayfabKeys.STANDARD_DRIP);
-			m_OnKeyUpdatedAction[PlayfabKeys.EQUIPED_DRIP_KEY].Invoke();
+			InvokeKeyAction(PlayfabKeys.EQUIPED_DRIP_KEY);
 		}
 
 		if (!catchphraseGot && !m_CurrentPlayerTitleData.ContainsKey(PlayfabKeys.EQUIPED_CATCHPHRASE_KEY))
 		{
 			LandLog.Log("Failed to get catchphrase data");
 			SendTitleData(PlayfabKeys.EQUIPED_CATCHPHRASE_KEY, PlayfabKeys.STANDARD_CATCHPHRASE);
-			m_OnKeyUpdatedAction[PlayfabKeys.EQUIPED_CATCHPHRASE_KEY].Invoke();
+			InvokeKeyAction(PlayfabKeys.EQUIPED_CATCHPHRASE_KEY);
 		}
 
 		if (!musicGot && !m_CurrentPlayerTitleData.ContainsKey(PlayfabKeys.EQUIPED_MUSIC_KEY))
@@ -1108,7 +1108,7 @@ public static class PlayFabManager
 
 			if (m_OnKeyUpdatedAction.ContainsKey(PlayfabKeys.IP_REFRESH))
 			{
-				m_OnKeyUpdatedAction[PlayfabKeys.IP_REFRESH].Invoke();
+				m_OnKeyUpdatedAction[PlayfabKeys.IP_REFRESH]?.Invoke();
 			}
 
 		}, (error) =>
@@ -1300,7 +1300,7 @@ public static class PlayFabManager
 		if (m_OnKeyUpdatedAction.ContainsKey(key))
 		{
 			LandLog.LogError("TRYING TO INVOKE ACTION FOR " + key);
-			m_OnKeyUpdatedAction[key].Invoke();
+			m_OnKeyUpdatedAction[key]?.Invoke();
 			LandLog.LogError("WOO WE INVOKE PAARTY ACTION FOR " + key);
 		}
 		else
@@ -1369,7 +1369,7 @@ public static class PlayFabManager
 				m_CurrentStats.Add(stat, item.Value);
 				if (m_OnKeyUpdatedAction.ContainsKey(stat.ToString()))
 				{
-					m_OnKeyUpdatedAction[stat.ToString()].Invoke();
+					m_OnKeyUpdatedAction[stat.ToString()]?.Invoke();
 				}
 
 				switch (stat)
