@@ -123,7 +123,8 @@ namespace Landfall.StockMarket
                 LandLog.Log($"Stock: {i.PlayFabId} Value: {i.StatValue}");
             }
 
-            BuyStock(obj.Leaderboard[0].PlayFabId, 1, OnStockBuySucess, OnStockBuyError);
+            if (obj.Leaderboard.Count > 0)
+                BuyStock(obj.Leaderboard[0].PlayFabId, 1, OnStockBuySucess, OnStockBuyError);
 
         }
 
@@ -162,6 +163,7 @@ namespace Landfall.StockMarket
             var data = PlayFabManager.GetPlayerTitleData(PlayfabKeys.OWNED_STOCK_KEY);
             var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(data);
 
+            _stocksInPossession.Clear();
             foreach (var owned in dict)
             {
                 AddOwnedStock("Stock", owned.Key, int.Parse(owned.Value));
