@@ -133,14 +133,17 @@ public class MatchmakingHandler : MonoBehaviour
         if (!AuthenticationService.Instance.IsAuthorized)
         {
             GlobalCanvasSingleton.Instance.UIMessageBox.QueueMessage("Unity Authorization Error", () => { Application.Quit(); });
+            return;
         }
         else if (!AuthenticationService.Instance.IsSignedIn)
         {
             GlobalCanvasSingleton.Instance.UIMessageBox.QueueMessage("Unity SignIn Error", () => { Application.Quit(); });
+            return;
         }
         else if (AuthenticationService.Instance.IsExpired)
         {
             GlobalCanvasSingleton.Instance.UIMessageBox.QueueMessage("Unity Token Expired", () => { Application.Quit(); });
+            return;
         }
 
         // Cleared so that a join error before a match is found reports an empty address.
