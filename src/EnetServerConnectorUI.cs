@@ -46,8 +46,8 @@ public class EnetServerConnectorUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Accepts "host" or "host:port" and validates only the host. IPv6 text has several colons, so
-    /// it is parsed whole.
+    /// Accepts "host" or "host:port" and validates the host and the port. IPv6 text has several
+    /// colons, so it is parsed whole.
     /// </summary>
     private bool CheckForValidIP()
     {
@@ -56,6 +56,8 @@ public class EnetServerConnectorUI : MonoBehaviour
         if (ipPort.Length == 2)
         {
             ipAddress = ipPort[0];
+            if (!ushort.TryParse(ipPort[1], out ushort _))
+                return false;
         }
 
         return IPAddress.TryParse(ipAddress, out IPAddress _);
