@@ -104,11 +104,15 @@ namespace Landfall.TABG.UI
 
             if (leaderboards[statType, vision, length] == null)
             {
-                // On a cache miss the screen redraws only after the fetch succeeds; on error
-                // nothing is drawn and the old cells stay.
+                // On a cache miss the screen redraws only after the fetch succeeds, and only if no
+                // other board was picked meanwhile; on error nothing is drawn and the old cells stay.
+                leaderboardType = statType;
+                this.vision = vision;
+                leaderboardLength = length;
                 GetLeaderboard(statType, vision, length, new Action(delegate
                 {
-                    ShowLeaderboard(statType, vision, length, leaderboards[statType, vision, length]);
+                    if (leaderboardType == statType && this.vision == vision && leaderboardLength == length)
+                        ShowLeaderboard(statType, vision, length, leaderboards[statType, vision, length]);
                 }));
                 return;
             }
