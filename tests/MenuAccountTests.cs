@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Landfall.Network;
 using Landfall.TABG.UI;
 using PlayFab;
@@ -72,6 +74,33 @@ public class MenuAccountTests
         Assert.Equal("OWNED", Text(Store + "Featured/FeaturedItem/m_cost"));
         Assert.Equal("250 MC", Text(Store + "m_MoneyCoinsText"));
         Assert.Equal(250, ServerCoins());
+    }
+
+    [Fact]
+    public void FeaturedTileOfAStoreItemMissingFromTheCatalogIsHidden()
+    {
+        // The featured store lists an item the catalog no longer has: its tile gets no item.
+        new Menu(signIn: false);
+        object title = typeof(PlayFabTitle).GetField("Data", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        var stores = (Dictionary<string, List<string>>)title.GetType().GetField("Stores").GetValue(title);
+        stores["FeaturedShop"].Insert(0, "SET_RETIRED");
+        Assert.True(Until(() => PhotonServerConnector.CACHED_BATTLE_PASS_STATS != null && PlayFabManager.GetWeeklyShopItems().Count > 0));
+        Frames(5);
+
+        Click("MainMenu/Screens/Store");
+        Assert.False(SceneBuilder.Find(Store + "Featured").transform.Find("FeaturedItem").gameObject.activeSelf);
+        Assert.Equal("1000 MC", Text(Store + "m_MoneyCoinsText"));
+    }
+
+    [Fact]
+    public void AKeyWhoseHandlersWereAllRemovedStillUpdates()
+    {
+        // The store screen's way of leaving: its handler added, then removed.
+        FreshRun();
+        System.Action handler = () => { };
+        PlayFabManager.AddKeyAction(PlayfabKeys.MESSAGE_OF_THE_DAY_KEY, handler);
+        PlayFabManager.RemoveKeyAction(PlayfabKeys.MESSAGE_OF_THE_DAY_KEY, handler);
+        PlayFabManager.InvokeKeyAction(PlayfabKeys.MESSAGE_OF_THE_DAY_KEY);
     }
 
     [Fact]

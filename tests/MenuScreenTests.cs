@@ -89,6 +89,28 @@ public class MenuScreenTests
     }
 
     [Fact]
+    public void OwnedStocksAreListedOnceWhenReadTwice()
+    {
+        new Menu();
+        const string market = "MainMenu/StockMarket/StockMarketHandler/";
+        Click("MainMenu/Screens/StockMarket");
+        Click(market + "Home/MakeIPO", 6);
+
+        // The program starts again for the same account, and the user opens the owned stocks while
+        // the menu still signs in: both sign-ins read them.
+        EngineHost.Reset();
+        FreshRun();
+        Scenes.Register();
+        SceneManager.LoadScene(0);
+        Frames(1);
+        Click("MainMenu/Screens/StockMarket", 0);
+        Click(market + "Home/MyStocks", 30);
+        Click(market + "Owned/Home");
+        Click(market + "Home/MyStocks");
+        Assert.Single(SceneBuilder.Find(market + "Owned/Stock_Ownership_UI/Grid").GetComponentsInChildren<Landfall.StockMarket.UI.Stock_Owned_Cell_UI>());
+    }
+
+    [Fact]
     public void CatchphraseVoiceListOffersOwnedVoicesAndSavesThePick()
     {
         new Menu();
