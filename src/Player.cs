@@ -190,9 +190,11 @@ public class Player : MonoBehaviour
 			else
 				Initialize(false);
 		}
-		else if (this.m_weaponDebugger)
+		else
 		{
-			this.m_weaponDebugger.enabled = false;
+			this.m_weaponDebugger = base.GetComponent<WeaponDebugger>();
+			if (this.m_weaponDebugger)
+				this.m_weaponDebugger.enabled = false;
 		}
 
 		// The inventory is created after Initialize, so nothing reached from Initialize can use

@@ -54,6 +54,18 @@ public class InMatchPlayerTests
     }
 
     [Fact]
+    public void BodiesSpawnedInANetworkMatchHaveTheirWeaponDebuggerOff()
+    {
+        using (Match m = new Match(18410))
+        {
+            m.Handler.PlayerObject.AddComponent<WeaponDebugger>();
+            TABGPlayerClient bob = m.Join(5, 0, "Bob");
+            m.Spawn(5, Vector3.zero);
+            Assert.False(bob.PlayerObject.GetComponent<WeaponDebugger>().enabled);
+        }
+    }
+
+    [Fact]
     public void MovesQueueIntoPlayersAndChunksBringThemInAndOut()
     {
         using (Match m = new Match(17610))
