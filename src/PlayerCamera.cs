@@ -28,8 +28,8 @@ public class PlayerCamera : MonoBehaviour
     }
 
     /// <summary>
-    /// After a SetPos, the frame is skipped once. After that, any local offset resets currentPos to
-    /// zero.
+    /// After a SetPos, the frame is skipped once. After that, the offset SetPos stored is taken off
+    /// the camera, returning it to its parent's origin, and currentPos resets to zero.
     /// </summary>
     public void LateUpdate()
     {
@@ -40,6 +40,7 @@ public class PlayerCamera : MonoBehaviour
         }
         if (transform.localPosition != Vector3.zero)
         {
+            transform.localPosition -= currentPos;
             currentPos = Vector3.zero;
         }
     }

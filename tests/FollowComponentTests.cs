@@ -111,6 +111,18 @@ public class FollowComponentTests
     }
 
     [Fact]
+    public void PlayerCameraKeepsASetPosForItsFrameThenReturnsToItsParentsOrigin()
+    {
+        Player player = CoreRig.Character(new Vector3(1f, 0f, 0f));
+        PlayerCamera cam = player.m_playerCamera;
+        cam.SetPos(new Vector3(5f, 2f, 0f));
+        EngineHost.RunFrame();
+        CoreRig.Near(new Vector3(5f, 2f, 0f), cam.transform.position);
+        EngineHost.RunFrame();
+        CoreRig.Near(cam.transform.parent.position, cam.transform.position);
+    }
+
+    [Fact]
     public void ParentPlayerFollowerSticksToTheChosenBodyPart()
     {
         Player player = CoreRig.Character(Vector3.zero);
