@@ -34,7 +34,7 @@ public class E_Knowledge : MonoBehaviour
     {
         if(dth)
         hpText.text = (dth.health * pl.stats.Health()).ToString("F0")+ " / " + (100 * pl.stats.Health()).ToString("F0");
-        if(dth.dead)
+        if(dth && dth.dead)
         {
             // Only hidden; nothing here shows the canvas again.
             canvas.enabled = false;

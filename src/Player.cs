@@ -514,9 +514,9 @@ public class Player : MonoBehaviour
 		}
 
 
-		// Non-local models are turned to face directly away from the local player. This requires
-		// localPlayer to be set, or it throws.
-		if (this != Player.localPlayer)
+		// Non-local models are turned to face directly away from the local player, once there is
+		// one.
+		if (this != Player.localPlayer && Player.localPlayer != null)
 			m_playerModel.transform.rotation = Quaternion.Lerp(m_playerModel.transform.rotation, Quaternion.LookRotation(this.transform.position - Player.localPlayer.transform.position), 0.3f);
 
 		// Creates a 50×50 floor one unit below the hip. Instantiate then copies it, so two

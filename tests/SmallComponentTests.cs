@@ -204,4 +204,38 @@ public class SmallComponentTests
         Assert.False(tag.GetComponent<Canvas>().enabled);
         Assert.True(bot.GetComponent<Canvas>().enabled);
     }
+
+    // What the engine logs as errors (an exception thrown in a frame) while the frames run.
+    private static string Errors(int frames)
+    {
+        System.IO.TextWriter stderr = System.Console.Error;
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.Console.SetError(log);
+        try
+        {
+            CoreRig.Frames(frames);
+        }
+        finally
+        {
+            System.Console.SetError(stderr);
+        }
+        return log.ToString();
+    }
+
+    [Fact]
+    public void KnowledgeTagOnAPlayerWithoutADeathComponentRunsItsFrames()
+    {
+        Player player = CoreRig.Character(Vector3.zero);
+        Object.DestroyImmediate(player.m_playerDeath);
+        Knowledge(player);
+        Assert.Equal("", Errors(2));
+    }
+
+    [Fact]
+    public void RemotePlayersRunTheirFramesBeforeTheLocalPlayerSpawns()
+    {
+        CoreRig.Character(Vector3.zero, false);
+        Assert.Equal("", Errors(2));
+        Assert.Null(Player.localPlayer);
+    }
 }
