@@ -219,4 +219,38 @@ public class SmallComponentTests
         Game.TeamMateNameUI tag = names.namesParent.GetComponentInChildren<Game.TeamMateNameUI>();
         Assert.Equal("DEBUG PLAYER NAME", ((TMP_Text)SceneBuilder.Get(tag, "m_NameText")).text);
     }
+
+    // What the engine logs as errors (an exception thrown in a frame) while the frames run.
+    private static string Errors(int frames)
+    {
+        System.IO.TextWriter stderr = System.Console.Error;
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.Console.SetError(log);
+        try
+        {
+            CoreRig.Frames(frames);
+        }
+        finally
+        {
+            System.Console.SetError(stderr);
+        }
+        return log.ToString();
+    }
+
+    [Fact]
+    public void KnowledgeTagOnAPlayerWithoutADeathComponentRunsItsFrames()
+    {
+        Player player = CoreRig.Character(Vector3.zero);
+        Object.DestroyImmediate(player.m_playerDeath);
+        Knowledge(player);
+        Assert.Equal("", Errors(2));
+    }
+
+    [Fact]
+    public void RemotePlayersRunTheirFramesBeforeTheLocalPlayerSpawns()
+    {
+        CoreRig.Character(Vector3.zero, false);
+        Assert.Equal("", Errors(2));
+        Assert.Null(Player.localPlayer);
+    }
 }
