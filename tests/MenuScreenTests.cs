@@ -168,6 +168,23 @@ public class MenuScreenTests
         CoreRig.Near(floaty.button.position, line.GetPosition(1));
     }
 
+    // The squad mode picked on the menu is what its dropdown shows when the menu loads again, also
+    // with no Steam lobby whose updates would pick it once more.
+    [Fact]
+    public void TheSquadModeDropdownShowsThePickedModeWhenTheMenuLoadsAgain()
+    {
+        new Menu(signIn: false);
+        const string modes = "MainMenu/MatchModeUIHandler/m_MatchModeDropdown";
+        TMP_Dropdown dropdown = SceneBuilder.Find(modes).GetComponent<TMP_Dropdown>();
+        dropdown.value = dropdown.options.FindIndex(o => o.text == "SQUAD");
+        SteamAPI.Shutdown();
+        SceneManager.LoadScene(0);
+        Frames(1);
+        Assert.Equal(MatchMode.SQUAD, MatchModeUIHandler.Instance.CurrentMatchMode);
+        Assert.Equal("SQUAD", Text(modes + "/Label"));
+        FreshRun();
+    }
+
     // The results screen's cluster of kill and death events: the first event colours the bar, and
     // hovering an icon shows who it was, dressing the menu's preview character in their gear.
     [Fact]

@@ -224,6 +224,11 @@ namespace Landfall.Network
                 PlayerPrefs.SetString(TABGKeys.MATCHMODE_KEY, m_MatchmakingSettings.MatchMode.ToString());
                 PlayerPrefs.Save();
             }
+            else
+            {
+                // ClearOptions reset the dropdown to the first option; it shows the kept mode again.
+                m_MatchModeDropdown.value = newMatchModeOptions.IndexOf(m_MatchmakingSettings.MatchMode.ToString());
+            }
 
             var size = m_MatchModeDropdown.template.sizeDelta;
             size.y = (m_MatchModeDropdown.template.FindChildRecursively("Content") as RectTransform).sizeDelta.y * newMatchModeOptions.Count;
