@@ -53,9 +53,8 @@ namespace Landfall.Network
                 // The 3000 is passed as the relay keep-alive interval in milliseconds.
                 settings.WithRelayParameters(ref relayServerData, 3000);
 
-                // Relay connections also pass false, so the bind step in Join is skipped for them
-                // too.
-                Join(NetworkEndPoint.AnyIpv4, settings, false);
+                // Relay connections pass true, so Join binds the driver before connecting.
+                Join(NetworkEndPoint.AnyIpv4, settings, true);
             }
             catch (RelayServiceException e)
             {
