@@ -47,6 +47,8 @@ namespace Landfall.Network
 			LandLog.Log("Attempting to connect to server browser");
 			m_ip = ip;
 			m_myPort = myPort;
+			// A retry replaces the host of the attempt that timed out, so that one is released.
+			m_host?.Dispose();
 			m_host = new Host();
 			Address address = new Address();
 			address.SetHost(ip);
@@ -102,6 +104,8 @@ namespace Landfall.Network
                             {
                                 LandLog.LogError("FAILED TO REGISTER SERVER. BAD WORDS DETECTED");
                             }
+                            // Registration is over; the host is released after this poll.
+                            m_isRunning = false;
 							break;
                         case ENet.EventType.Timeout:
                             LandLog.Log("Timedout from Browser Register Server");
@@ -117,6 +121,10 @@ namespace Landfall.Network
                     }
                 }
                 m_host.Flush();
+                if (!m_isRunning)
+                {
+                    m_host.Dispose();
+                }
             }
         }
 
