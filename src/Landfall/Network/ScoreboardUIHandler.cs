@@ -26,6 +26,8 @@ namespace Landfall.Network
 
         bool m_ShallStayOpen = false;
 
+        Coroutine m_ShowForSecondsCoroutine;
+
 
         void Awake()
         {
@@ -155,7 +157,8 @@ namespace Landfall.Network
                 }
             }
 
-            // Registers on every populate, so the callback can pile up and repeat.
+            // Registers on every populate; AddOnScoresChangedAction replaces the previous callback,
+            // so it runs once per change.
             m_MultiplayerManager.AddOnScoresChangedAction(OnTeamBoardChanged);
         }
 
@@ -181,7 +184,9 @@ namespace Landfall.Network
 
         public void ShowForSeconds(float time)
         {
-            StartCoroutine(ShowForSecondsCoroutine(time));
+            // A new timed display replaces one still waiting, so the earlier one cannot hide it early.
+            if (m_ShowForSecondsCoroutine != null) StopCoroutine(m_ShowForSecondsCoroutine);
+            m_ShowForSecondsCoroutine = StartCoroutine(ShowForSecondsCoroutine(time));
         }
 
         IEnumerator ShowForSecondsCoroutine(float time)
