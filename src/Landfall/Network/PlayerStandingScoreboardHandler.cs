@@ -15,7 +15,7 @@ namespace Landfall.Network
 
         const string BLANK_SPACE = "               ";
 
-        string m_LocalColorHEX = "B2B2B2FF";
+        string m_LocalColorHEX = "#B2B2B2FF";
 
         Image m_Image;
 
