@@ -16,12 +16,16 @@ using static CoreRig;
 
 // The main menu as the program builds it, on a fresh run: a new stand-in PlayFab title, the
 // account classes' statics as the process starts them, and the user signed in through the menu.
+// With newAccount false the stand-in title keeps its accounts: the program starts again for the same user.
 sealed class Menu
 {
-    public Menu(bool signIn = true)
+    public Menu(bool signIn = true, bool newAccount = true)
     {
         EngineHost.Reset();
-        PlayFabTitle.Reset();
+        if (newAccount)
+        {
+            PlayFabTitle.Reset();
+        }
         FreshRun();
         Scenes.Register();
         SceneManager.LoadScene(0);

@@ -98,11 +98,7 @@ public class MenuScreenTests
 
         // The program starts again for the same account, and the user opens the owned stocks while
         // the menu still signs in: both sign-ins read them.
-        EngineHost.Reset();
-        FreshRun();
-        Scenes.Register();
-        SceneManager.LoadScene(0);
-        Frames(1);
+        new Menu(signIn: false, newAccount: false);
         Click("MainMenu/Screens/StockMarket", 0);
         Click(market + "Home/MyStocks", 30);
         Click(market + "Owned/Home");
