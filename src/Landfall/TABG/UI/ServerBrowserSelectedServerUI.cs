@@ -70,34 +70,34 @@ namespace Landfall.TABG.UI
             {
                 password = m_inputField.text;
             }
-            CommunityBackendAPI.RequestServerInfo(new GetServerInfoRequest() { id = m_serverInfo.id, password = password }, (string s) =>
+            CommunityBackendAPI.RequestServerInfo(new GetServerInfoRequest() { id = m_serverInfo.id, password = password }, (string reply) =>
             {
-                LandLog.Log("Request Server Info response: " + s);
+                LandLog.Log("Request Server Info response: " + reply);
                 // A reply of exactly "ip:port" with a valid IP connects directly; anything else,
                 // such as an extra colon, goes to the relay path with the full reply.
-                string[] array2 = s.Split(':', StringSplitOptions.None);
-                if (array2.Length == 2)
+                string[] addressParts = reply.Split(':', StringSplitOptions.None);
+                if (addressParts.Length == 2)
                 {
                     // The password is stored before connecting on both paths, so it is available
                     // to the connection code.
                     ServerConnector.LastPassword = password;
-                    string ipString = array2[0];
+                    string ipString = addressParts[0];
                     // ushort.Parse throws on a non-numeric or out-of-range port, e.g. 70000.
-                    ushort port = ushort.Parse(array2[1]);
-                    IPAddress iPAddress;
-                    if (IPAddress.TryParse(ipString, out iPAddress))
+                    ushort port = ushort.Parse(addressParts[1]);
+                    IPAddress ipAddress;
+                    if (IPAddress.TryParse(ipString, out ipAddress))
                     {
-                        ServerConnector.Instance.ConnectToServerIP(iPAddress.ToString(), port, "");
+                        ServerConnector.Instance.ConnectToServerIP(ipAddress.ToString(), port, "");
                     }
                     else
                     {
-                        ServerConnector.Instance.ConnectToRelayServer(s);
+                        ServerConnector.Instance.ConnectToRelayServer(reply);
                     }
                 }
                 else
                 {
                     ServerConnector.LastPassword = password;
-                    ServerConnector.Instance.ConnectToRelayServer(s);
+                    ServerConnector.Instance.ConnectToRelayServer(reply);
                 }
                 
             }, (string e) =>
