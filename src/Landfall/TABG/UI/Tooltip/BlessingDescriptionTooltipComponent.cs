@@ -16,10 +16,10 @@ namespace Landfall.TABG.UI.Tooltip
         {
             var text = GetComponent<TMPro.TextMeshProUGUI>();
             // Items without a blessing leave the text unchanged.
-            var piclup = slot.GetItemInSlot().GetComponent<BlessingPickup>();
-            if (piclup)
+            var pickup = slot.GetItemInSlot().GetComponent<BlessingPickup>();
+            if (pickup)
             {
-                var desc = piclup.currentBlessing.statDescriptions;
+                var desc = pickup.currentBlessing.statDescriptions;
                 for (int i = 0; i < desc.Count; i++)
                 {
                     // A newline goes between lines only, never before the first or after the last.
