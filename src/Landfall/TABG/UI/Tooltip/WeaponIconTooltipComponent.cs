@@ -8,8 +8,7 @@ namespace Landfall.TABG.UI.Tooltip
         public override void Setup(Slot slot)
         {
             // Expects the slot to contain an item; an empty slot would fail on the icon lookup.
-            var sprite = slot.GetItemInSlot().icon;
-            icon.sprite = sprite;
+            icon.sprite = slot.GetItemInSlot().icon;
         }
     }
 }
