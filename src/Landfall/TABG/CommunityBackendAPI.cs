@@ -36,7 +36,7 @@ namespace Landfall.TABG
         }
 
 
-        public static void GetServerList(BackendGetServerLIstVersionRequest request, System.Action<ServerListResult> a, System.Action error)
+        public static void GetServerList(BackendGetServerLIstVersionRequest request, System.Action<ServerListResult> OnSuccess, System.Action error)
         {
             LandfallAPISend.HTTPJsonPostCall(
                 $"{RegionURL}/{GetServersURL}",
@@ -45,7 +45,7 @@ namespace Landfall.TABG
                 {
                     LandLog.Log("Request Serverlist Got!" + s);
                     var result = JsonUtility.FromJson<ServerListResult>(s);
-                    a?.Invoke(result);
+                    OnSuccess?.Invoke(result);
                 },
                 (string s) =>
                 {
