@@ -13,9 +13,9 @@ namespace Landfall.TABG
         public string CommandName;
         public Type Parameter;
 
-        public AdminCommand(string commandCommandName, Type parameter)
+        public AdminCommand(string commandName, Type parameter)
         {
-            CommandName = commandCommandName;
+            CommandName = commandName;
             Parameter = parameter;
         }
     }
