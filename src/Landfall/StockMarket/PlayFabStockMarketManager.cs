@@ -68,18 +68,16 @@ namespace Landfall.StockMarket
 
         public static void BuyStock(string stockID, int nrOfStocks, Action<ExecuteCloudScriptResult> OnStockBuyAction, Action<PlayFabError> OnStockBuyError)
         {
-            var p_stockID = stockID;
             LandLog.Log($"Requesting to buy: {nrOfStocks} : {stockID} Stocks!");
 
-            PlayFabManager.RunCloudScript(STOCK_BUY_FUNCTION, new { stockID = p_stockID, nrOfStocks }, OnStockBuyAction, OnStockBuyError);
+            PlayFabManager.RunCloudScript(STOCK_BUY_FUNCTION, new { stockID, nrOfStocks }, OnStockBuyAction, OnStockBuyError);
         }
 
         public static void SellStock(string stockID, int nrOfStocks, Action<ExecuteCloudScriptResult> OnStockSellAction, Action<PlayFabError> OnStockSellError)
         {
-            var p_stockID = stockID;
             LandLog.Log($"Requesting to sell: {nrOfStocks} : {stockID} Stocks!");
 
-            PlayFabManager.RunCloudScript(STOCK_SELL_FUNCTION, new { stockID = p_stockID, nrOfStocks }, OnStockSellAction, OnStockSellError);
+            PlayFabManager.RunCloudScript(STOCK_SELL_FUNCTION, new { stockID, nrOfStocks }, OnStockSellAction, OnStockSellError);
         }
 
         #endregion
