@@ -108,47 +108,47 @@ namespace Landfall.StockMarket
         #region Playfab Callbacks
 
         
-        private static void OnStockFail(PlayFabError obj)
+        private static void OnStockFail(PlayFabError error)
         {
-            LandLog.LogError($"Get Stocks failed: {obj.ErrorMessage}");
+            LandLog.LogError($"Get Stocks failed: {error.ErrorMessage}");
         }
 
-        private static void OnGetStocks(GetLeaderboardResult obj)
+        private static void OnGetStocks(GetLeaderboardResult result)
         {
-            LandLog.Log($"Got Stocks: {obj.Leaderboard.Count}");
-            foreach (var i in obj.Leaderboard)
+            LandLog.Log($"Got Stocks: {result.Leaderboard.Count}");
+            foreach (var entry in result.Leaderboard)
             {
-                LandLog.Log($"Stock: {i.PlayFabId} Value: {i.StatValue}");
+                LandLog.Log($"Stock: {entry.PlayFabId} Value: {entry.StatValue}");
             }
 
-            if (obj.Leaderboard.Count > 0)
-                BuyStock(obj.Leaderboard[0].PlayFabId, 1, OnStockBuySucess, OnStockBuyError);
+            if (result.Leaderboard.Count > 0)
+                BuyStock(result.Leaderboard[0].PlayFabId, 1, OnStockBuySucess, OnStockBuyError);
 
         }
 
-        private static void OnStockBuyError(PlayFabError obj)
+        private static void OnStockBuyError(PlayFabError error)
         {
-            LandLog.LogError($"Error buying stock: {obj.ErrorMessage}");
+            LandLog.LogError($"Error buying stock: {error.ErrorMessage}");
         }
 
-        private static void OnStockBuySucess(ExecuteCloudScriptResult obj)
+        private static void OnStockBuySucess(ExecuteCloudScriptResult result)
         {
-            LandLog.Log($"Buying Stock: {obj.FunctionResult}");
-            foreach (var log in obj.Logs)
+            LandLog.Log($"Buying Stock: {result.FunctionResult}");
+            foreach (var log in result.Logs)
             {
                 LandLog.Log($"Stock Logs: {log.Message}");
             }
         }
 
-        private static void OnIPOError(PlayFabError obj)
+        private static void OnIPOError(PlayFabError error)
         {
-            LandLog.LogError($"Error making ipo: {obj.ErrorMessage}");
+            LandLog.LogError($"Error making ipo: {error.ErrorMessage}");
         }
 
-        private static void OnIpoSuccess(ExecuteCloudScriptResult obj)
+        private static void OnIpoSuccess(ExecuteCloudScriptResult result)
         {
-            LandLog.Log($"Successfully made IPO: {obj.FunctionName} Result: {obj.FunctionResult}");
-            foreach (var log in obj.Logs)
+            LandLog.Log($"Successfully made IPO: {result.FunctionName} Result: {result.FunctionResult}");
+            foreach (var log in result.Logs)
             {
                 LandLog.Log($"IPO Logs: {log.Message}");
             }
