@@ -48,15 +48,15 @@ namespace Landfall.StockMarket
             PlayFabStockMarketManager.GetStockInfo(m_CurrentStock, OnStockDataRetrieved, OnPlayfabError);
         }
 
-        private void OnPlayfabError(PlayFabError obj)
+        private void OnPlayfabError(PlayFabError error)
         {
-            LandLog.LogError($"There was an error loading the stock: {obj.ErrorMessage}");
+            LandLog.LogError($"There was an error loading the stock: {error.ErrorMessage}");
         }
 
-        private void OnStockDataRetrieved(ExecuteCloudScriptResult obj)
+        private void OnStockDataRetrieved(ExecuteCloudScriptResult result)
         {
             // Json parse result data
-            var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>((string)obj.FunctionResult);
+            var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>((string)result.FunctionResult);
 
             dict.TryGetValue("isOk", out string isOk);
             if (bool.Parse(isOk))
@@ -132,28 +132,28 @@ namespace Landfall.StockMarket
             PlayFabStockMarketManager.BuyStock(m_CurrentStock, parsedAmount, OnBuySuccess, OnTransactionError);
         }
 
-        private void OnTransactionError(PlayFabError obj)
+        private void OnTransactionError(PlayFabError error)
         {
-            LandLog.Log("Transaction stock errror!" + obj.ErrorMessage);
+            LandLog.Log("Transaction stock errror!" + error.ErrorMessage);
         }
 
-        private void OnBuySuccess(ExecuteCloudScriptResult obj)
+        private void OnBuySuccess(ExecuteCloudScriptResult result)
         {
-            LandLog.Log("Buy stock success!" + obj.FunctionName);
-            foreach (var l in obj.Logs)
+            LandLog.Log("Buy stock success!" + result.FunctionName);
+            foreach (var log in result.Logs)
             {
-                LandLog.Log("Logs: " + l.Message);
+                LandLog.Log("Logs: " + log.Message);
             }
 
             StockMarketNavigation.Instance.GoToPageWithID(4);
         }
 
-        private void OnSellSuccess(ExecuteCloudScriptResult obj)
+        private void OnSellSuccess(ExecuteCloudScriptResult result)
         {
-            LandLog.Log("Sell stock success!" + obj.FunctionName);
-            foreach (var l in obj.Logs)
+            LandLog.Log("Sell stock success!" + result.FunctionName);
+            foreach (var log in result.Logs)
             {
-                LandLog.Log("Logs: " + l.Message);
+                LandLog.Log("Logs: " + log.Message);
             }
 
             StockMarketNavigation.Instance.GoToPageWithID(4);
