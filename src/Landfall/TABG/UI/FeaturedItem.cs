@@ -49,10 +49,9 @@ namespace Landfall.TABG.UI
 
             // Reads the price under the MONEYCOINS key; an item with no price under that key
             // throws.
-            string text = owns == false ? (item.VirtualCurrencyPrices[PlayfabKeys.MONEYCOINS_CURRENCY_KEY].ToString() + " MC") : "OWNED";
+            string costText = owns == false ? (item.VirtualCurrencyPrices[PlayfabKeys.MONEYCOINS_CURRENCY_KEY].ToString() + " MC") : "OWNED";
 
-            m_cost.text = text;
-            m_cost.text = text;
+            m_cost.text = costText;
 
             owned = owns;
 
