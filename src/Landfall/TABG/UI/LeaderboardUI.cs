@@ -87,8 +87,7 @@ namespace Landfall.TABG.UI
 
         public void ShowLeaderboard(bool monthly)
         {
-            // Casting true to 1 and false to 0 depends on Alltime being 0 and Monthly being 1.
-            ShowLeaderboard(leaderboardType, vision, (LeaderboardLength)(monthly ? 1 : 0));
+            ShowLeaderboard(leaderboardType, vision, monthly ? LeaderboardLength.Monthly : LeaderboardLength.Alltime);
 
             // The Level tab is hidden in monthly mode because no monthly Level board is ever
             // requested.
