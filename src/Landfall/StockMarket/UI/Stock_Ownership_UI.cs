@@ -30,11 +30,11 @@ namespace Landfall.StockMarket.UI
         {
             Clear();
 
-            List<InternalStockDataWrapper> StocksInPossesion = PlayFabStockMarketManager.StocksInPossession;
-            for (int i = 0,m = StocksInPossesion.Count; i < m; i++)
+            List<InternalStockDataWrapper> stocksInPossession = PlayFabStockMarketManager.StocksInPossession;
+            for (int i = 0,m = stocksInPossession.Count; i < m; i++)
             {
                 var go = Instantiate<GameObject>(m_StockCell, m_Grid);
-                go.GetComponent<Stock_Owned_Cell_UI>().Init(StocksInPossesion[i].StockID);
+                go.GetComponent<Stock_Owned_Cell_UI>().Init(stocksInPossession[i].StockID);
                 go.SetActive(true);
             }
 
