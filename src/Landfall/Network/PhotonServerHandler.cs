@@ -565,8 +565,8 @@ namespace Landfall.Network
         {
             if (oldCar.CarReference != null)
             {
-                Seat[] sitch = oldCar.CarReference.GetComponentsInChildren<Seat>();
-                oldCar.UpdateSeats(sitch);
+                Seat[] existingSeats = oldCar.CarReference.GetComponentsInChildren<Seat>();
+                oldCar.UpdateSeats(existingSeats);
                 return;
             }
             Car newCar = SpawnCar(oldCar.CarIdentifier, Vector3.zero, Quaternion.identity);
@@ -590,8 +590,8 @@ namespace Landfall.Network
             }
             if (oldCar.CarReference != null)
             {
-                Seat[] sitch = oldCar.CarReference.GetComponentsInChildren<Seat>();
-                oldCar.UpdateSeats(sitch);
+                Seat[] existingSeats = oldCar.CarReference.GetComponentsInChildren<Seat>();
+                oldCar.UpdateSeats(existingSeats);
                 return oldCar;
             }
             Car newCar = SpawnCar(oldCar.CarIdentifier, pos, rot);
@@ -614,14 +614,14 @@ namespace Landfall.Network
         private GameObject SpawnWeapon(int type, int index, int quantity, Vector3 pos)
         {
             if(!m_LootDatabase.HasDataEntry(type)) { return null; }
-            GameObject m_sbawnedWeapon = GameObject.Instantiate(m_LootDatabase.GetDataEntry(type).prefab);
-            if (m_sbawnedWeapon == null)
+            GameObject spawnedWeapon = GameObject.Instantiate(m_LootDatabase.GetDataEntry(type).prefab);
+            if (spawnedWeapon == null)
             {
                 LandLog.LogError("Cannot find loot with ID: " + type);
                 return null;
             }
-            m_sbawnedWeapon.transform.position = pos;
-            Pickup gun = m_sbawnedWeapon.GetComponent<Pickup>();
+            spawnedWeapon.transform.position = pos;
+            Pickup gun = spawnedWeapon.GetComponent<Pickup>();
             gun.InitNetworkIndex(index);
             if(gun.m_itemIndex != type)
             {
@@ -634,7 +634,7 @@ namespace Landfall.Network
             // Pickups that need projectile sync get a watcher keyed by their network index.
             if (gun.NetworkSyncThis)
             {
-                m_sbawnedWeapon.FetchComponent<ProjectileSyncWatcher>().Init(index, true);
+                spawnedWeapon.FetchComponent<ProjectileSyncWatcher>().Init(index, true);
             }
 
             NetworkGun networkGun = new NetworkGun(gun, index, type);
@@ -651,7 +651,7 @@ namespace Landfall.Network
                 }
             }
             m_Weapons.Add(networkGun);
-            return m_sbawnedWeapon;
+            return spawnedWeapon;
         }
 
         public void RemoveSyncWatcher(int index)
