@@ -4152,13 +4152,13 @@ namespace Landfall.Network
                         }
                         else if (isDowned)
                         {
-                            Action delea = delegate
+                            Action playDownedReaction = delegate
                             {
                                 this.LocalPlayer.UpdateHealth(0f);
                                 this.LocalPlayer.NetworkPlayerHandler.WasDamaged(default);
                                 this.LocalPlayer.UpdateHealth(health);
                             };
-                            this.StartCoroutine(WaitFramesThen(2, delea));
+                            this.StartCoroutine(WaitFramesThen(2, playDownedReaction));
                         }
                         this.LocalPlayer.UpdateHealth(health);
                         if (network != null)
@@ -4188,31 +4188,31 @@ namespace Landfall.Network
                                 gearData[j] = reader.ReadInt32();
                             }
                             sky = reader.ReadBoolean();
-                            int colourIndexO = reader.ReadInt32();
+                            int colourIndex = reader.ReadInt32();
                             if (playerIndex != LocalPlayer.PlayerIndex)
                             {
-                                this.SpawnRemotePlayer(playerName, playerIndex, playerGroupIndex, gearData, sky, colourIndexO, lootID);
+                                this.SpawnRemotePlayer(playerName, playerIndex, playerGroupIndex, gearData, sky, colourIndex, lootID);
                             }
                         }
                         this.AssignPlayersTeamIndex();
                         int amountOfWeapons = reader.ReadInt32();
                         for (int i = 0; i < amountOfWeapons; i++)
                         {
-                            int wristWatchId = reader.ReadInt32();
-                            int wristWatchIndex = reader.ReadInt32();
-                            int wristWatchQuantity = reader.ReadInt32();
-                            Vector3 wristWatchSpawnPosition;
-                            wristWatchSpawnPosition.x = reader.ReadSingle();
-                            wristWatchSpawnPosition.y = reader.ReadSingle();
-                            wristWatchSpawnPosition.z = reader.ReadSingle();
-                            if (!m_weaponsToSpawn.ContainsKey(wristWatchId))
+                            int networkIndex = reader.ReadInt32();
+                            int lootType = reader.ReadInt32();
+                            int quantity = reader.ReadInt32();
+                            Vector3 spawnPosition;
+                            spawnPosition.x = reader.ReadSingle();
+                            spawnPosition.y = reader.ReadSingle();
+                            spawnPosition.z = reader.ReadSingle();
+                            if (!m_weaponsToSpawn.ContainsKey(networkIndex))
                             {
-                                m_weaponsToSpawn.Add(wristWatchId, new WeaponStub()
+                                m_weaponsToSpawn.Add(networkIndex, new WeaponStub()
                                 {
-                                    Index = wristWatchId,
-                                    UniqueIdentifier = wristWatchIndex,
-                                    Quantity = wristWatchQuantity,
-                                    SpawnPosition = wristWatchSpawnPosition
+                                    Index = networkIndex,
+                                    UniqueIdentifier = lootType,
+                                    Quantity = quantity,
+                                    SpawnPosition = spawnPosition
                                 });
                             }
                         }
@@ -4239,15 +4239,15 @@ namespace Landfall.Network
                             TABGCarClient client = new TABGCarClient(null, seats, carTypeIdentifier, carIndex, this.ClientDamageCar);
 
                             this.m_Cars.Add(client);
-                            byte pIndex = reader.ReadByte();
+                            byte partCount = reader.ReadByte();
                             // Car parts are sent as an index byte, a health float and a
                             // length-prefixed string.
-                            for (int j = 0; j < pIndex; j++)
+                            for (int j = 0; j < partCount; j++)
                             {
-                                byte k = reader.ReadByte();
-                                float health3d = reader.ReadSingle();
-                                string name3 = reader.ReadString();
-                                client.InitPart(k, health3d, name3);
+                                byte partIndex = reader.ReadByte();
+                                float partHealth = reader.ReadSingle();
+                                string partName = reader.ReadString();
+                                client.InitPart(partIndex, partHealth, partName);
                             }
                         }
 
