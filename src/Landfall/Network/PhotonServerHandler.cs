@@ -1672,39 +1672,39 @@ namespace Landfall.Network
 
             if (victimIndex == LocalPlayer.PlayerIndex)
             {
-                string playerName2 = (killerPlayer != null) ? killerPlayer.PlayerName : "Player";
+                string killerName = (killerPlayer != null) ? killerPlayer.PlayerName : "Player";
                 if (ringDeath)
                 {
                     LandLog.Log("Got Ring Death from Server!");
                 }
                 else
                 {
-                    string k;
+                    string killMessage;
                     if (killerPlayer != null)
                     {
                         if(killerPlayer.PlayerIndex == LocalPlayer.PlayerIndex)
                         {
-                            k = "<color=red> YOU COMMITTED SUICIDE </color>";
-                            this.m_OnKillAction.Invoke(k, -1);
+                            killMessage = "<color=red> YOU COMMITTED SUICIDE </color>";
+                            this.m_OnKillAction.Invoke(killMessage, -1);
                         }
                         else if (killerPlayer.GroupIndex == LocalPlayer.GroupIndex)
                         {
-                            k = "<color=red> YOU WERE TEAM KILLED BY </color>" + playerName2;
-                            this.m_OnKillAction.Invoke(k, -1);
+                            killMessage = "<color=red> YOU WERE TEAM KILLED BY </color>" + killerName;
+                            this.m_OnKillAction.Invoke(killMessage, -1);
                         }
                         else
                         {
-                            k = "YOU WERE KILLED BY " + playerName2;
-                            this.m_OnKillAction.Invoke(k, -1);
+                            killMessage = "YOU WERE KILLED BY " + killerName;
+                            this.m_OnKillAction.Invoke(killMessage, -1);
                         }
 
-                        ResultsStats.AddDeath(new ResultsStats.KillInformation(playerName2, killerPlayer.EpicUserName, killerPlayer.GearData, weaponType));
+                        ResultsStats.AddDeath(new ResultsStats.KillInformation(killerName, killerPlayer.EpicUserName, killerPlayer.GearData, weaponType));
                     }
                     else
                     {
-                        k = "YOU WERE KILLED BY " + playerName2;
-                        this.m_OnKillAction.Invoke(k, -1);
-                        ResultsStats.AddDeath(new ResultsStats.KillInformation(playerName2, null, null, weaponType));
+                        killMessage = "YOU WERE KILLED BY " + killerName;
+                        this.m_OnKillAction.Invoke(killMessage, -1);
+                        ResultsStats.AddDeath(new ResultsStats.KillInformation(killerName, null, null, weaponType));
                     }
                 }
                 // Spectate index 255 means nothing to spectate. 254 starts the boss fight after 6
@@ -1866,11 +1866,11 @@ namespace Landfall.Network
 
             LandLog.Log($"Handling Team Dead! {deadTeamIndex} Local PLayer Team Index: {this.LocalPlayer.GroupIndex}");
             List<TABGPlayerClient> deadTeam = this.FindGroup(deadTeamIndex, false);
-            int amountOfPlayers2 = deadTeam.Count;
+            int deadTeamCount = deadTeam.Count;
             // When the local team is the dead one, GameEnded is set before the removals.
             // RemovePlayerFromTeam returns early once the game has ended.
             if(deadTeamIndex == this.LocalPlayer.GroupIndex) { this.GameEnded = true; }
-            for (int i = 0; i < amountOfPlayers2; i++)
+            for (int i = 0; i < deadTeamCount; i++)
             {
                 NetworkPlayer network = deadTeam[i].NetworkPlayerHandler;
                 if (network != null)
