@@ -912,35 +912,35 @@ namespace Landfall.Network
                     switch (type)
                     {
                         case SyncProjectileDataType.Int:
-                            int intt = reader.ReadInt32();
-                            watcher.DoStuffWithInt(intt);
+                            int syncedInt = reader.ReadInt32();
+                            watcher.DoStuffWithInt(syncedInt);
                             break;
                         case SyncProjectileDataType.Byte:
-                            byte b = reader.ReadByte();
-                            watcher.DoStuffWithByte(b);
+                            byte syncedByte = reader.ReadByte();
+                            watcher.DoStuffWithByte(syncedByte);
                             break;
                         case SyncProjectileDataType.ByteBool:
-                            byte b2 = reader.ReadByte();
-                            bool bo = reader.ReadBoolean();
-                            watcher.DoStuffWithByteBool(b2, bo);
+                            byte pairedByte = reader.ReadByte();
+                            bool pairedBool = reader.ReadBoolean();
+                            watcher.DoStuffWithByteBool(pairedByte, pairedBool);
                             break;
                         case SyncProjectileDataType.Vector3:
-                            Vector3 v2 = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-                            watcher.DoStuffWithVector3(v2);
+                            Vector3 syncedVector = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+                            watcher.DoStuffWithVector3(syncedVector);
                             break;
                         case SyncProjectileDataType.Vector3Vector3:
-                            Vector3 v33 = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-                            Vector3 v34 = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-                            watcher.DoStuffWithTwoVector3(v33, v34);
+                            Vector3 firstVector = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+                            Vector3 secondVector = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+                            watcher.DoStuffWithTwoVector3(firstVector, secondVector);
                             break;
                         case SyncProjectileDataType.Float:
-                            float ff = reader.ReadSingle();
-                            watcher.DoStuffWithFloat(ff);
+                            float syncedFloat = reader.ReadSingle();
+                            watcher.DoStuffWithFloat(syncedFloat);
                             break;
                         case SyncProjectileDataType.Bool:
                             // Bool is sent as one byte, and only the value 1 counts as true.
-                            bool bo2 = reader.ReadByte() == 1;
-                            watcher.DoStuffWithBool(bo2);
+                            bool syncedBool = reader.ReadByte() == 1;
+                            watcher.DoStuffWithBool(syncedBool);
                             break;
                         case SyncProjectileDataType.RigidBody:
                             byte playerIndex = reader.ReadByte();
@@ -955,13 +955,13 @@ namespace Landfall.Network
                         case SyncProjectileDataType.RigidBodyVector3:
                             byte playerIndex2 = reader.ReadByte();
                             byte rigIndex2 = reader.ReadByte();
-                            Vector3 v3 = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+                            Vector3 rigVector = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
 
                             TABGPlayerClient player2 = this.FindAlivePlayer(playerIndex2);
                             if (player2 != null && player2.NetworkPlayerHandler)
                             {
                                 Rigidbody rig = player2.NetworkPlayerHandler.GetRigidBody(rigIndex2);
-                                watcher.DoStuffWithRigAndVector3(rig, v3);
+                                watcher.DoStuffWithRigAndVector3(rig, rigVector);
                             }
                             break;
                         case SyncProjectileDataType.String:
