@@ -1190,12 +1190,12 @@ namespace Landfall.Network
                     var sides = reader.ReadByte();
                     for (int i = 0; i < sides; i++)
                     {
-                        bool[] a = new bool[reader.ReadByte()];
-                        for (int j = 0; j < a.Length; j++)
+                        bool[] rounds = new bool[reader.ReadByte()];
+                        for (int j = 0; j < rounds.Length; j++)
                         {
-                            a[j] = reader.ReadBoolean();
+                            rounds[j] = reader.ReadBoolean();
                         }
-                        roundsWon.Add(a);
+                        roundsWon.Add(rounds);
                     }
                 }
             }
@@ -1207,7 +1207,7 @@ namespace Landfall.Network
 
         public void HandleLootDrop(ClientPackage data)
         {
-            int lootID, unID;
+            int lootID, networkIndex;
             int quantity = 1;
             Vector3 pos = default(Vector3);
             using( MemoryStream stream = new MemoryStream(data.Buffer))
@@ -1218,10 +1218,10 @@ namespace Landfall.Network
                     pos.y = reader.ReadSingle();
                     pos.z = reader.ReadSingle();
                     lootID = reader.ReadInt32();
-                    unID = reader.ReadInt32();
+                    networkIndex = reader.ReadInt32();
                 }
             }
-            this.SpawnItem(lootID, unID, quantity, pos);
+            this.SpawnItem(lootID, networkIndex, quantity, pos);
         }
 
         /// <summary>
@@ -1417,29 +1417,29 @@ namespace Landfall.Network
             {
                 return;
             }
-            byte pI;
+            byte playerIndex;
             int[] newGear;
-            int hats;
+            int gearCount;
             using(MemoryStream stream = new MemoryStream(data.Buffer))
             {
                 using(BinaryReader reader = new BinaryReader(stream))
                 {
-                    pI = reader.ReadByte();
+                    playerIndex = reader.ReadByte();
                     // Gear changes of the local player are not applied from the server. The local
                     // gear handler already owns them.
-                    if (pI == LocalPlayer.PlayerIndex) { return; }
-                    hats = ReadLength(reader, sizeof(int));
-                    newGear = new int[hats];
-                    for (int i = 0; i < hats; i++)
+                    if (playerIndex == LocalPlayer.PlayerIndex) { return; }
+                    gearCount = ReadLength(reader, sizeof(int));
+                    newGear = new int[gearCount];
+                    for (int i = 0; i < gearCount; i++)
                     {
                         newGear[i] = reader.ReadInt32();
                     }
                 }
             }
-            TABGPlayerClient player = FindAlivePlayer(pI);
+            TABGPlayerClient player = FindAlivePlayer(playerIndex);
             if (player == null)
             {
-                LandLog.LogError("Cant fin dplayer changing gear: " + pI);
+                LandLog.LogError("Cant fin dplayer changing gear: " + playerIndex);
                 return;
             }
             if (player.NetworkPlayerHandler)
@@ -1529,8 +1529,8 @@ namespace Landfall.Network
                     }
                     else if (type == 0)
                     {
-                        float p = reader.ReadSingle();
-                        SyncRing(p);
+                        float timeTravelled = reader.ReadSingle();
+                        SyncRing(timeTravelled);
                     }
                     else if (type == 2)
                     {
@@ -2023,10 +2023,10 @@ namespace Landfall.Network
                         newCar.CarReference.AssignLocalTemporaryOwner(this, 5f);
                     }
                 }
-                NetworkPlayer NP = player.NetworkPlayerHandler;
-                if (NP != null)
+                NetworkPlayer networkPlayer = player.NetworkPlayerHandler;
+                if (networkPlayer != null)
                 {
-                    NP.Sit(updatedSeat.SeatReference, actions, pos, rot);
+                    networkPlayer.Sit(updatedSeat.SeatReference, actions, pos, rot);
                 }
                 else
                 {
@@ -2160,12 +2160,12 @@ namespace Landfall.Network
                 }
             }
 
-            foreach (TABGPlayerClient a in this.m_AlivePlayers)
+            foreach (TABGPlayerClient player in this.m_AlivePlayers)
             {
-                if(a != null && !a.HasDropped)
+                if(player != null && !player.HasDropped)
                 {
-                    a.Dropped();
-                    if(a == this.LocalPlayer)
+                    player.Dropped();
+                    if(player == this.LocalPlayer)
                     {
                         this.m_SpawnedPlane.ClientDropped();
                         LocalPlayer.NetworkPlayerHandler.OpenNetwork();
@@ -2174,9 +2174,9 @@ namespace Landfall.Network
                     }
                     else
                     {
-                        a.UpdatePosition(pos);
-                        this.RespawnPlayer(a, 100f, pos, a.PlayerIndex);
-                        a.PlayerObject.GetComponent<Skydiving>().enabled = true;
+                        player.UpdatePosition(pos);
+                        this.RespawnPlayer(player, 100f, pos, player.PlayerIndex);
+                        player.PlayerObject.GetComponent<Skydiving>().enabled = true;
                     }
                 }
             }
@@ -2305,13 +2305,13 @@ namespace Landfall.Network
         public void HandlePlayerLeave(ClientPackage data)
         {
             byte playerIndex;
-            bool destroyPlayero;
+            bool destroyPlayer;
             using(MemoryStream stream = new MemoryStream(data.Buffer))
             {
                 using(BinaryReader reader = new BinaryReader(stream))
                 {
                     playerIndex = reader.ReadByte();
-                    destroyPlayero = reader.ReadBoolean();
+                    destroyPlayer = reader.ReadBoolean();
                 }
             }
             //Do not delete player any other way than through this function..
@@ -2333,14 +2333,14 @@ namespace Landfall.Network
                 {
                     player.NetworkPlayerHandler.Die();
                 }
-                this.RemovePlayer(player, destroyPlayero);
+                this.RemovePlayer(player, destroyPlayer);
             }
             else
             {
                 player = this.m_DeadPlayers.Find((p) => p.PlayerIndex == playerIndex);
                 if (player != null)
                 {
-                    this.RemovePlayer(player, destroyPlayero);
+                    this.RemovePlayer(player, destroyPlayer);
                 }
             }
             if(player != null)
@@ -2378,7 +2378,7 @@ namespace Landfall.Network
         /// </summary>
         private void HandleWeaponPickupSpawn(TABGPlayerClient player, int index, int identifier, byte quantity, byte slot)
         {
-            byte b = player.PlayerIndex;
+            byte playerIndex = player.PlayerIndex;
             NetworkGun gunToAttach = this.FindWeapon(index);
             Pickup wep = null;
             if (gunToAttach == null)
@@ -2393,7 +2393,7 @@ namespace Landfall.Network
                 this.m_Weapons.Remove(gunToAttach);
             }
 
-            if (b == LocalPlayer.PlayerIndex)
+            if (playerIndex == LocalPlayer.PlayerIndex)
             {
                 player = LocalPlayer;
             }
@@ -2750,21 +2750,21 @@ namespace Landfall.Network
             }
             if (thrower.NetworkPlayerHandler != null)
             {
-                NetworkGun nulwep;
-                nulwep = this.FindWeapon(itemNetworkIndex);
-                while(nulwep != null)
+                NetworkGun duplicateGun;
+                duplicateGun = this.FindWeapon(itemNetworkIndex);
+                while(duplicateGun != null)
                 {
                     LandLog.Log("Duplicate Weapon " + itemNetworkIndex);
-                    m_Weapons.Remove(nulwep);
-                    if (nulwep.PickUpGun)
+                    m_Weapons.Remove(duplicateGun);
+                    if (duplicateGun.PickUpGun)
                     {
-                        GameObject.Destroy(nulwep.PickUpGun.gameObject);
+                        GameObject.Destroy(duplicateGun.PickUpGun.gameObject);
                     }
-                    nulwep = this.FindWeapon(itemNetworkIndex);
+                    duplicateGun = this.FindWeapon(itemNetworkIndex);
                 }
 
-                NetworkGun ga = new NetworkGun(thrower.NetworkPlayerHandler.ThrowItem(itemIdentifier, itemNetworkIndex, quantity, pos, rot, ignoreThisOne), itemNetworkIndex, itemIdentifier);
-                this.m_Weapons.Add(ga);
+                NetworkGun thrownGun = new NetworkGun(thrower.NetworkPlayerHandler.ThrowItem(itemIdentifier, itemNetworkIndex, quantity, pos, rot, ignoreThisOne), itemNetworkIndex, itemIdentifier);
+                this.m_Weapons.Add(thrownGun);
             }
         }
 
@@ -3085,16 +3085,16 @@ namespace Landfall.Network
             {
                 for (int i = m_Weapons.Count - 1; i >= 0; i--)
                 {
-                    NetworkGun n = m_Weapons[i];
-                    if (n != null)
+                    NetworkGun gun = m_Weapons[i];
+                    if (gun != null)
                     {
-                        if (n.PickUpGun)
+                        if (gun.PickUpGun)
                         {
-                            GameObject.Destroy(n.PickUpGun.gameObject);
+                            GameObject.Destroy(gun.PickUpGun.gameObject);
                         }
-                        if (m_Weapons.Contains(n))
+                        if (m_Weapons.Contains(gun))
                         {
-                            m_Weapons.Remove(n);
+                            m_Weapons.Remove(gun);
                         }
                     }
                 }
@@ -3102,16 +3102,16 @@ namespace Landfall.Network
             }
             else
             {
-                NetworkGun n = this.FindWeapon(lootIndex);
-                if (n != null)
+                NetworkGun gun = this.FindWeapon(lootIndex);
+                if (gun != null)
                 {
-                    if (n.PickUpGun)
+                    if (gun.PickUpGun)
                     {
-                        GameObject.Destroy(n.PickUpGun.gameObject);
+                        GameObject.Destroy(gun.PickUpGun.gameObject);
                     }
-                    if (m_Weapons.Contains(n))
+                    if (m_Weapons.Contains(gun))
                     {
-                        m_Weapons.Remove(n);
+                        m_Weapons.Remove(gun);
                     }
                 }
             }
@@ -3387,13 +3387,13 @@ namespace Landfall.Network
                             else
                             {
                                 transmitter = this.FindAlivePlayer(transmitterIndex);
-                                float f = reader.ReadSingle();
+                                float yaw = reader.ReadSingle();
                                 if (transmitter != null && transmitterIndex != LocalPlayer.PlayerIndex)
                                 {
                                     // Only the yaw of the stored rotation is replaced. The pitch
                                     // the player had before is kept.
                                     rot = transmitter.PlayerRotation;
-                                    rot.y = f;
+                                    rot.y = yaw;
                                     if (recPos)
                                     {
                                         transmitter.UpdatePosition(pos);
@@ -3488,7 +3488,7 @@ namespace Landfall.Network
         /// </summary>
         public void HandleChunkEntry(ClientPackage data)
         {
-            byte byteIndex;
+            byte commandedPlayer;
             byte amountOfPlayers;
             ushort amountOfPickUps;
             ushort amountOfCars;
@@ -3503,8 +3503,8 @@ namespace Landfall.Network
             {
                 using(BinaryReader reader = new BinaryReader(stream))
                 {
-                    byteIndex = reader.ReadByte();
-                    if (this.LocalPlayer.PlayerIndex != byteIndex)
+                    commandedPlayer = reader.ReadByte();
+                    if (this.LocalPlayer.PlayerIndex != commandedPlayer)
                     {
                         return;
                     }
@@ -3691,9 +3691,9 @@ namespace Landfall.Network
                     {
                         itemIdentifier = reader.ReadInt32();
                         itemAmount = reader.ReadInt32();
-                        Pickup p = GameObject.Instantiate(m_LootDatabase.GetDataEntry(itemIdentifier).prefab).GetComponent<Pickup>();
-                        p.m_quanitity = itemAmount;
-                        LocalPlayer.NetworkPlayerHandler.PickupWeapon(p, 0);
+                        Pickup pickup = GameObject.Instantiate(m_LootDatabase.GetDataEntry(itemIdentifier).prefab).GetComponent<Pickup>();
+                        pickup.m_quanitity = itemAmount;
+                        LocalPlayer.NetworkPlayerHandler.PickupWeapon(pickup, 0);
                     }
                     int ll = reader.ReadInt32();
                 }
@@ -4388,10 +4388,10 @@ namespace Landfall.Network
                     newCar.CarReference.LocalDrive();
                 }
                 player.UpdateDrivingState(updatedSeat.DriverSeat, newCar);
-                NetworkPlayer NP = player.NetworkPlayerHandler;
-                if (NP != null)
+                NetworkPlayer networkPlayer = player.NetworkPlayerHandler;
+                if (networkPlayer != null)
                 {
-                    NP.Sit(updatedSeat.SeatReference, SeatAction.GetIn, newCar.CarReference.mainRig.position, newCar.CarReference.mainRig.rotation);
+                    networkPlayer.Sit(updatedSeat.SeatReference, SeatAction.GetIn, newCar.CarReference.mainRig.position, newCar.CarReference.mainRig.rotation);
                 }
                 else
                 {
