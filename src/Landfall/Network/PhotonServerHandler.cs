@@ -841,8 +841,8 @@ namespace Landfall.Network
 
         private void OnRingDeath()
         {
-            byte[] emptyData = new byte[1] { LocalPlayer.PlayerIndex };
-            this.SendMessageToServer(EventCode.RingDeath, emptyData, reliable: true);
+            byte[] data = new byte[1] { LocalPlayer.PlayerIndex };
+            this.SendMessageToServer(EventCode.RingDeath, data, reliable: true);
         }
 
         private void SyncRing(float timeTravelled)
@@ -2844,22 +2844,22 @@ namespace Landfall.Network
             {
                 // Offset 7 is where the position starts. Each float is 4 bytes, so x, y and z go
                 // to 7, 11 and 15, and the rotation is set to 0 at 19.
-                int n = 7;
-                int MAX_SIZE = 4;
+                int positionOffset = 7;
+                int floatSize = 4;
 
                 BossFightHandler boss = FindObjectOfType<BossFightHandler>();
 
-                Vector3 p = boss.GetCurrentPlayerPosition();
+                Vector3 playerPosition = boss.GetCurrentPlayerPosition();
 
-                float f1 = 0f;
-                float f2 = p.x;
-                float f3 = p.y;
-                float f4 = p.z;
+                float rotation = 0f;
+                float positionX = playerPosition.x;
+                float positionY = playerPosition.y;
+                float positionZ = playerPosition.z;
 
-                Array.Copy(BitConverter.GetBytes(f2), 0, data.Buffer, n, MAX_SIZE);
-                Array.Copy(BitConverter.GetBytes(f3), 0, data.Buffer, n + MAX_SIZE, MAX_SIZE);
-                Array.Copy(BitConverter.GetBytes(f4), 0, data.Buffer, n + MAX_SIZE * 2, MAX_SIZE);
-                Array.Copy(BitConverter.GetBytes(f1), 0, data.Buffer, n + MAX_SIZE * 3, MAX_SIZE);
+                Array.Copy(BitConverter.GetBytes(positionX), 0, data.Buffer, positionOffset, floatSize);
+                Array.Copy(BitConverter.GetBytes(positionY), 0, data.Buffer, positionOffset + floatSize, floatSize);
+                Array.Copy(BitConverter.GetBytes(positionZ), 0, data.Buffer, positionOffset + floatSize * 2, floatSize);
+                Array.Copy(BitConverter.GetBytes(rotation), 0, data.Buffer, positionOffset + floatSize * 3, floatSize);
 
                 boss.DestroyPlayer();
                 FindObjectOfType<BossParent>().DisableBoss();
@@ -2877,10 +2877,10 @@ namespace Landfall.Network
             // The player is found by the new index in byte 2, which the respawn gave it.
             Action launch = delegate
             {
-                GameObject network = this.FindPlayer(respawnData[2]).PlayerObject;
-                if (network != null)
+                GameObject playerObject = this.FindPlayer(respawnData[2]).PlayerObject;
+                if (playerObject != null)
                 {
-                    network.GetComponent<Skydiving>().NetworkLaunch(Vector3.zero);
+                    playerObject.GetComponent<Skydiving>().NetworkLaunch(Vector3.zero);
                 }
             };
             StartCoroutine(WaitThen(3f, launch));
@@ -4449,9 +4449,9 @@ namespace Landfall.Network
 
         public void SendBossResultToServer(bool win, byte diff)
         {
-            byte[] stuff = new byte[2];
+            byte[] data = new byte[2];
 
-            using (var m = new MemoryStream(stuff))
+            using (var m = new MemoryStream(data))
             {
                 using (var writer = new BinaryWriter(m))
                 {
@@ -4459,7 +4459,7 @@ namespace Landfall.Network
                     writer.Write(diff);
                 }
             }
-            this.SendMessageToServer(EventCode.BossFightResult, stuff, reliable: true);
+            this.SendMessageToServer(EventCode.BossFightResult, data, reliable: true);
         }
 
         /// <summary>
@@ -4904,8 +4904,8 @@ namespace Landfall.Network
         public void ClientDamageCar(int carIndex, byte carPartIndex, float newHealth)
         {
             // 10 bytes: player, part, an Int32 car index and a health float.
-            byte[] arr = new byte[10];
-            using(MemoryStream stream = new MemoryStream(arr))
+            byte[] data = new byte[10];
+            using(MemoryStream stream = new MemoryStream(data))
             {
                 using(BinaryWriter writer = new BinaryWriter(stream))
                 {
@@ -4915,7 +4915,7 @@ namespace Landfall.Network
                     writer.Write(newHealth);
                 }
             }
-            this.SendMessageToServer(EventCode.CarDamage, arr, reliable: true);
+            this.SendMessageToServer(EventCode.CarDamage, data, reliable: true);
         }
 
         public void ClientAddMarker(Vector3 position, Vector3 normal, MarkerType t = MarkerType.Marker)
@@ -5080,17 +5080,17 @@ namespace Landfall.Network
 
         public void ClientChangeGear(int[] gear)
         {
-            int l = gear.Length;
+            int gearCount = gear.Length;
             // 1 player byte, an Int32 count, and 4 bytes per gear id. For example, 3 items gives
             // 17 bytes.
-            byte[] update = new byte[(l * 4) + 4 + 1];
+            byte[] update = new byte[(gearCount * 4) + 4 + 1];
             using (var m = new MemoryStream(update))
             {
                 using (var writer = new BinaryWriter(m))
                 {
                     writer.Write(LocalPlayer.PlayerIndex);
-                    writer.Write(l);
-                    for (int i = 0; i < l; i++)
+                    writer.Write(gearCount);
+                    for (int i = 0; i < gearCount; i++)
                     {
                         writer.Write(gear[i]);
                     }
@@ -5318,17 +5318,17 @@ namespace Landfall.Network
         {
             // A random token is stored before sending. HandlePingRecieved matches the echoed token
             // to measure the round trip.
-            int l = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
-            PingHandler.AddPingMessage(l);
-            byte[] empty = BitConverter.GetBytes(l);
-            this.SendMessageToServer(EventCode.Ping, empty, reliable: true);
+            int token = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
+            PingHandler.AddPingMessage(token);
+            byte[] tokenBytes = BitConverter.GetBytes(token);
+            this.SendMessageToServer(EventCode.Ping, tokenBytes, reliable: true);
         }
         private void PingUnityServer()
         {
-            int l = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
-            PingHandler.AddPingMessage(l);
-            byte[] empty = BitConverter.GetBytes(l);
-            this.SendMessageToServer(EventCode.TABGPing, empty, reliable: true);
+            int token = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
+            PingHandler.AddPingMessage(token);
+            byte[] tokenBytes = BitConverter.GetBytes(token);
+            this.SendMessageToServer(EventCode.TABGPing, tokenBytes, reliable: true);
         }
         public void ClearWeaponsOfPlayers()
         {
@@ -5479,12 +5479,12 @@ namespace Landfall.Network
                 attachmentPrefabs[i] = this.m_LootDatabase.GetDataEntry(attachments[i]).prefab;
             }
             Player.localPlayer.m_interactionHandler.PickUp(GameObject.Instantiate<Pickup>(weaponPrefab.GetComponent<Pickup>()), true, Pickup.EquipSlots.None, InteractionHandler.PickupMode.Full);
-            Gun component = weaponPrefab.GetComponent<Gun>();
-            if (component && component.m_ammoType)
+            Gun gun = weaponPrefab.GetComponent<Gun>();
+            if (gun && gun.m_ammoType)
             {
-                GameObject gameObject = GameObject.Instantiate(component.m_ammoType);
-                gameObject.GetComponent<Pickup>().m_quanitity = ammoQuantity;
-                Player.localPlayer.m_interactionHandler.PickUp(gameObject.GetComponent<Pickup>(), true, Pickup.EquipSlots.None, InteractionHandler.PickupMode.Full);
+                GameObject ammo = GameObject.Instantiate(gun.m_ammoType);
+                ammo.GetComponent<Pickup>().m_quanitity = ammoQuantity;
+                Player.localPlayer.m_interactionHandler.PickUp(ammo.GetComponent<Pickup>(), true, Pickup.EquipSlots.None, InteractionHandler.PickupMode.Full);
             }
         }
 
@@ -5514,10 +5514,10 @@ namespace Landfall.Network
             int amountOfPlayers = this.m_AlivePlayers.Count;
             for (int i = 0; i < amountOfPlayers; i++)
             {
-                GameObject pl = this.m_AlivePlayers[i].PlayerObject;
-                if (pl != null)
+                GameObject playerObject = this.m_AlivePlayers[i].PlayerObject;
+                if (playerObject != null)
                 {
-                    GameObject.Destroy(pl);
+                    GameObject.Destroy(playerObject);
                     yield return 0;
                 }
             }
@@ -5555,11 +5555,11 @@ namespace Landfall.Network
             var doors = FindObjectsOfType<MapDoorTAG>();
             for (int i = 0, amount = doors.Length; i < amount; i++)
             {
-                MapDoorTAG m = doors[i];
-                BrawlSpawnHouseTag spawner = m.GetComponentInParent<BrawlSpawnHouseTag>();
+                MapDoorTAG door = doors[i];
+                BrawlSpawnHouseTag spawner = door.GetComponentInParent<BrawlSpawnHouseTag>();
                 if(spawner.TeamID == this.LocalPlayer.GroupIndex)
                 {
-                    m.OpenDoor();
+                    door.OpenDoor();
                 }
             }
         }
