@@ -1783,17 +1783,17 @@ namespace Landfall.Network
                         {
                             playerToAddKillFor.AddKill();
                             ResultsStats.AddKill(new ResultsStats.KillInformation(playerName, null, null, weaponType));
-                            m_OnKillAction.Invoke("YOU KILLED " + playerName, (int)playerToAddKillFor.NumberOfKills);
+                            m_OnKillAction.Invoke("YOU KILLED " + playerName, playerToAddKillFor.NumberOfKills);
                         }
                         else if (deadPlayer.GroupIndex != this.LocalPlayer.GroupIndex)
                         {
                             ResultsStats.AddKill(new ResultsStats.KillInformation(playerName, deadPlayer.EpicUserName, deadPlayer.GearData, weaponType));
                             playerToAddKillFor.AddKill();
-                            m_OnKillAction.Invoke("YOU KILLED " + playerName, (int)playerToAddKillFor.NumberOfKills);
+                            m_OnKillAction.Invoke("YOU KILLED " + playerName, playerToAddKillFor.NumberOfKills);
                         }
                         else
                         {
-                            m_OnKillAction.Invoke("YOU TEAMKILLED " + playerName, (int)playerToAddKillFor.NumberOfKills);
+                            m_OnKillAction.Invoke("YOU TEAMKILLED " + playerName, playerToAddKillFor.NumberOfKills);
                         }
                     }
                 }
@@ -1857,7 +1857,7 @@ namespace Landfall.Network
                                 }
                                 ResultsStats.AddKill(new ResultsStats.KillInformation(victimName, victim?.EpicUserName, victim?.GearData, LocalPlayer.WeaponType));
                                 LocalPlayer.AddKill();
-                                this.m_OnKillAction.Invoke("YOU KILLED " + victimName, (int)LocalPlayer.NumberOfKills);
+                                this.m_OnKillAction.Invoke("YOU KILLED " + victimName, LocalPlayer.NumberOfKills);
                             }
                         }
                     }
@@ -3526,7 +3526,7 @@ namespace Landfall.Network
                             gearData[j] = reader.ReadInt32();
                         }
                         // The fill with -1 is overwritten right away by the read values.
-                        int equipmentAmount = (int)reader.ReadByte();
+                        int equipmentAmount = reader.ReadByte();
                         short[] equipment = new short[equipmentAmount];
                         for (int b = 0; b < equipmentAmount; b++)
                         {
@@ -3800,7 +3800,7 @@ namespace Landfall.Network
                     {
                         gearData[i] = reader.ReadInt32();
                     }
-                    int eqAmount = (int)reader.ReadByte();
+                    int eqAmount = reader.ReadByte();
                     short[] equipment = new short[eqAmount];
                     for (int i = 0; i < equipment.Length; i++)
                     {
