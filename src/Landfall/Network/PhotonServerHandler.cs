@@ -2064,7 +2064,6 @@ namespace Landfall.Network
                 GameObject.Destroy(oldRing.gameObject);
             }
             LandLog.Log("SERVER RESTART!");
-            byte[] array = data.Buffer;
             for (int i = this.m_DeadPlayers.Count - 1; i >= 0; i--)
             {
                 this.m_AlivePlayers.Add(this.m_DeadPlayers[i]);
@@ -2237,8 +2236,7 @@ namespace Landfall.Network
 
         public void HandleGameStateChange(ClientPackage data)
         {
-            byte[] msg = data.Buffer;
-            this.m_GameHandler.GameStateChanged(msg);
+            this.m_GameHandler.GameStateChanged(data.Buffer);
         }
 
         /// <summary>
@@ -3143,9 +3141,8 @@ namespace Landfall.Network
             Vector3 dir = default;
             Quaternion rot = default;
             int syncIndex = int.MaxValue;
-            byte[] r = data.Buffer;
             BulletEffectType bulletEffect = BulletEffectType.Nothing;
-            using(MemoryStream stream = new MemoryStream(r))
+            using(MemoryStream stream = new MemoryStream(data.Buffer))
             {
                 using(BinaryReader reader = new BinaryReader(stream))
                 {
@@ -3695,7 +3692,7 @@ namespace Landfall.Network
                         pickup.m_quanitity = itemAmount;
                         LocalPlayer.NetworkPlayerHandler.PickupWeapon(pickup, 0);
                     }
-                    int ll = reader.ReadInt32();
+                    reader.ReadInt32();
                 }
             }
         }
@@ -3830,7 +3827,6 @@ namespace Landfall.Network
                         RespawnPlayer(player, health, player.PlayerPosition, index);
                     }
                     player.UpdatePlayerState(playerState);
-                    bool skyy = sky;
                     TABGPlayerClient temp = player;
                     StartCoroutine(WaitFramesThen(2, new Action(delegate
                     {
@@ -3843,7 +3839,7 @@ namespace Landfall.Network
                         {
                             temp.NetworkPlayerHandler.ChangeWeapons(equipment[0], equipment[1], equipment[2], equipment[3], equipment[4], -1, (byte)equipment[5], attachments);
                         }
-                        if (skyy)
+                        if (sky)
                         {
                             player.NetworkPlayerHandler.AddEffect(WeaponEffect.Skydiving, 0f, Vector3.zero);
                         }
@@ -5257,8 +5253,6 @@ namespace Landfall.Network
 
         public void ClientRequestPickUp(Pickup weaponPickUp, byte slot)
         {
-            NetworkGun wep = FindWeapon(weaponPickUp.NetworkIndex);
-
             byte[] weaponPickUpRequest = new byte[6];
             using (MemoryStream m = new MemoryStream(weaponPickUpRequest))
             {
