@@ -761,9 +761,9 @@ namespace Landfall.Network
             LocalPlayer = new TABGPlayerClient(ServerConnector.PlayerName, playerIndex, groupIndex, dev, colourIndex);
             LocalPlayer.UpdateObject(newPlayer);
             //Network Player
-            NetworkPlayer comp = newPlayer.FetchComponent<NetworkPlayer>();
+            NetworkPlayer networkPlayer = newPlayer.FetchComponent<NetworkPlayer>();
 
-            comp.GetControl(this, isMine: true, LocalPlayer);
+            networkPlayer.GetControl(this, isMine: true, LocalPlayer);
 
             PlayerMaterialSwapper swapper = newPlayer.GetComponent<PlayerMaterialSwapper>();
             if(this.CurrentGameMode == GameMode.Deception)
@@ -2253,7 +2253,7 @@ namespace Landfall.Network
                     byte amount = reader.ReadByte();
                     for (int i = 0; i < amount; i++)
                     {
-                        byte player = reader.ReadByte();
+                        byte playerIndex = reader.ReadByte();
                         bool isSteam = reader.ReadBoolean();
                         string steamID = reader.ReadUInt64().ToString();
                         byte nameLength = reader.ReadByte();
@@ -2262,15 +2262,15 @@ namespace Landfall.Network
                         int epicLength = ReadLength(reader, sizeof(byte));
                         Utf8String epicaccountID = new Utf8String(reader.ReadBytes(epicLength));
 
-                        TABGPlayerClient p = this.FindPlayer(player);
-                        LandLog.Log("Reading Recieved Account Ids: " + player + " Steam: " + steamID + " Playfab: " + playfabid + " epic: " + epicaccountID);
-                        if (p != null)
+                        TABGPlayerClient player = this.FindPlayer(playerIndex);
+                        LandLog.Log("Reading Recieved Account Ids: " + playerIndex + " Steam: " + steamID + " Playfab: " + playfabid + " epic: " + epicaccountID);
+                        if (player != null)
                         {
-                            p.AssignAccountIDs(steamID, playfabid, epicaccountID);
-                            PlayFabManager.GetEquipablesForPlayer(p, () => ReassignGangstaModeHandler(p));
-                            PlayFabManager.GetCatchphraseForPlayer(p);
+                            player.AssignAccountIDs(steamID, playfabid, epicaccountID);
+                            PlayFabManager.GetEquipablesForPlayer(player, () => ReassignGangstaModeHandler(player));
+                            PlayFabManager.GetCatchphraseForPlayer(player);
                         }
-                        else if (LocalPlayer != null && player == LocalPlayer.PlayerIndex)
+                        else if (LocalPlayer != null && playerIndex == LocalPlayer.PlayerIndex)
                         {
                             LocalPlayer.AssignAccountIDs(steamID, playfabid, epicaccountID);
                             PlayFabManager.GetEquipablesForPlayer(LocalPlayer, () => ReassignGangstaModeHandler(LocalPlayer));
@@ -5650,18 +5650,18 @@ namespace Landfall.Network
         public TABGPlayerClient[] GetTeamMates(bool includeLocalPlayer, bool hard = false)
         {
             TABGPlayerClient watchingPlayer;
-            byte tempTeam;
+            byte watchedTeam;
             if (this.IsSpectating)
             {
                 watchingPlayer = this.m_SpectatingPlayer;
-                tempTeam = this.m_SpectatingPlayer.GroupIndex;
+                watchedTeam = this.m_SpectatingPlayer.GroupIndex;
             }
             else
             {
-                tempTeam = LocalPlayer.GroupIndex;
+                watchedTeam = LocalPlayer.GroupIndex;
                 watchingPlayer = LocalPlayer;
             }
-            List<TABGPlayerClient> allPlayerGroup = FindGroup(tempTeam, true);
+            List<TABGPlayerClient> allPlayerGroup = FindGroup(watchedTeam, true);
 
             if (!includeLocalPlayer)
             {
