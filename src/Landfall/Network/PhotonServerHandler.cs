@@ -1616,8 +1616,8 @@ namespace Landfall.Network
         public void HandleNetworkPlayerTransmittedPackage(ClientPackage data)
         {
             byte[] buffer = data.Buffer;
-            byte pIndex = buffer[0];
-            TABGPlayerClient player = this.FindAlivePlayer(pIndex);
+            byte playerIndex = buffer[0];
+            TABGPlayerClient player = this.FindAlivePlayer(playerIndex);
             if(player == null)
             {
                 LandLog.LogError("Cant find player!");
@@ -1625,13 +1625,13 @@ namespace Landfall.Network
             }
             if(player.NetworkPlayerHandler != null)
             {
-                byte[] addinData = new byte[buffer.Length - 2];
-                if (addinData.Length > 0)
+                byte[] transmittedData = new byte[buffer.Length - 2];
+                if (transmittedData.Length > 0)
                 {
-                    Array.Copy(buffer, 2, addinData, 0, addinData.Length);
+                    Array.Copy(buffer, 2, transmittedData, 0, transmittedData.Length);
                 }
-                byte index = buffer[1];
-                player.NetworkPlayerHandler.RecieveTransmittedPackage(index, addinData);
+                byte transmitterIndex = buffer[1];
+                player.NetworkPlayerHandler.RecieveTransmittedPackage(transmitterIndex, transmittedData);
             }
         }
 
@@ -1641,7 +1641,7 @@ namespace Landfall.Network
             byte killerIndex;
             byte spectateIndex;
             byte nameDataLength;
-            string playerName;
+            string victimName;
             int weaponType;
             bool ringDeath;
             using (MemoryStream stream = new MemoryStream(data.Buffer))
@@ -1652,7 +1652,7 @@ namespace Landfall.Network
                     killerIndex = reader.ReadByte();
                     spectateIndex = reader.ReadByte();
                     nameDataLength = reader.ReadByte();
-                    playerName = Encoding.Unicode.GetString(reader.ReadBytes(nameDataLength));
+                    victimName = Encoding.Unicode.GetString(reader.ReadBytes(nameDataLength));
                     weaponType = reader.ReadInt32();
                     ringDeath = reader.ReadBoolean();
                 }
@@ -1782,18 +1782,18 @@ namespace Landfall.Network
                         if (deadPlayer == null)
                         {
                             playerToAddKillFor.AddKill();
-                            ResultsStats.AddKill(new ResultsStats.KillInformation(playerName, null, null, weaponType));
-                            m_OnKillAction.Invoke("YOU KILLED " + playerName, playerToAddKillFor.NumberOfKills);
+                            ResultsStats.AddKill(new ResultsStats.KillInformation(victimName, null, null, weaponType));
+                            m_OnKillAction.Invoke("YOU KILLED " + victimName, playerToAddKillFor.NumberOfKills);
                         }
                         else if (deadPlayer.GroupIndex != this.LocalPlayer.GroupIndex)
                         {
-                            ResultsStats.AddKill(new ResultsStats.KillInformation(playerName, deadPlayer.EpicUserName, deadPlayer.GearData, weaponType));
+                            ResultsStats.AddKill(new ResultsStats.KillInformation(victimName, deadPlayer.EpicUserName, deadPlayer.GearData, weaponType));
                             playerToAddKillFor.AddKill();
-                            m_OnKillAction.Invoke("YOU KILLED " + playerName, playerToAddKillFor.NumberOfKills);
+                            m_OnKillAction.Invoke("YOU KILLED " + victimName, playerToAddKillFor.NumberOfKills);
                         }
                         else
                         {
-                            m_OnKillAction.Invoke("YOU TEAMKILLED " + playerName, playerToAddKillFor.NumberOfKills);
+                            m_OnKillAction.Invoke("YOU TEAMKILLED " + victimName, playerToAddKillFor.NumberOfKills);
                         }
                     }
                 }
@@ -1950,7 +1950,7 @@ namespace Landfall.Network
         /// </summary>
         public void HandleSeatAccept(ClientPackage data)
         {
-            byte pIndex;
+            byte playerIndex;
             int carIndex;
             int seatIndex;
             SeatAction actions;
@@ -1960,7 +1960,7 @@ namespace Landfall.Network
             {
                 using (BinaryReader reader = new BinaryReader(stream))
                 {
-                    pIndex = reader.ReadByte();
+                    playerIndex = reader.ReadByte();
                     carIndex = reader.ReadInt32();
                     seatIndex = reader.ReadInt32();
                     actions = (SeatAction)reader.ReadByte();
@@ -1981,7 +1981,7 @@ namespace Landfall.Network
                 }
             }
 
-            TABGPlayerClient player = FindAlivePlayer(pIndex);
+            TABGPlayerClient player = FindAlivePlayer(playerIndex);
             TABGCarClient newCar = m_Cars.Find((c) => c.CarIndex == carIndex);
             if(newCar.CarReference == null)
             {
@@ -1991,7 +1991,7 @@ namespace Landfall.Network
             TABGClientSeat updatedSeat = newCar.FindSeat(seatIndex);
             if (player == null)
             {
-                LandLog.LogError("Cannot find Player: " + pIndex);
+                LandLog.LogError("Cannot find Player: " + playerIndex);
             }
             if (updatedSeat == null)
             {
@@ -2188,13 +2188,13 @@ namespace Landfall.Network
         /// </summary>
         public void HandlePlayerAirplaneDrop(ClientPackage data)
         {
-            byte pIndex;
+            byte playerIndex;
             Vector3 pos, forward;
             using(MemoryStream stream = new MemoryStream(data.Buffer))
             {
                 using(BinaryReader reader = new BinaryReader(stream))
                 {
-                    pIndex = reader.ReadByte();
+                    playerIndex = reader.ReadByte();
                     pos.x = reader.ReadSingle();
                     pos.y = reader.ReadSingle();
                     pos.z = reader.ReadSingle();
@@ -2203,10 +2203,10 @@ namespace Landfall.Network
                     forward.z = reader.ReadSingle();
                 }
             }
-            TABGPlayerClient player = this.FindAlivePlayer(pIndex);
+            TABGPlayerClient player = this.FindAlivePlayer(playerIndex);
             if(player == null)
             {
-                if(pIndex == LocalPlayer.PlayerIndex)
+                if(playerIndex == LocalPlayer.PlayerIndex)
                 {
                     player = LocalPlayer;
                 }
@@ -2226,7 +2226,7 @@ namespace Landfall.Network
                 this.m_SpawnedPlane.RemoteClientDropped(sameTeam);
                 if (Vector3.Distance(pos, LocalPlayer.PlayerHip.position) < 300f)
                 {
-                    this.RespawnPlayer(player, 100f, pos, pIndex);
+                    this.RespawnPlayer(player, 100f, pos, playerIndex);
                     Skydiving skyDiver = player.PlayerObject.GetComponent<Skydiving>();
                     skyDiver.enabled = true;
                     skyDiver.Launch(forward);
