@@ -1092,14 +1092,14 @@ namespace Landfall.Network
             TABGPlayerClient player = this.FindAlivePlayer(cursedPlayer);
             byte curseToAdd = curseID;
             if(curseToAdd == byte.MaxValue) { return; }
-            Curse cursec = this.m_CurseDatabase.GetCurseDataEntry(curseToAdd).curse;
-            LandLog.Log("Adding curse: " + cursec.curseName + " To player: " + player.PlayerName);
+            Curse curse = this.m_CurseDatabase.GetCurseDataEntry(curseToAdd).curse;
+            LandLog.Log("Adding curse: " + curse.curseName + " To player: " + player.PlayerName);
             player.AddCurse(curseToAdd);
             if(player.NetworkPlayerHandler != null)
             {
                 player.NetworkPlayerHandler.AddCurse(curseToAdd, true);
             }
-            this.m_OnGlobalFeedAction?.Invoke(player.PlayerName + " RECIEVED THE CURSE OF: " + cursec.curseName);
+            this.m_OnGlobalFeedAction?.Invoke(player.PlayerName + " RECIEVED THE CURSE OF: " + curse.curseName);
         }
 
         private void HandleRemoveCurse(byte cleansedPlayer, byte curseToCleanse)
@@ -1107,14 +1107,14 @@ namespace Landfall.Network
             TABGPlayerClient player = this.FindAlivePlayer(cleansedPlayer);
             byte curseID = curseToCleanse;
             if (curseID == byte.MaxValue) { return; }
-            Curse c = this.m_CurseDatabase.GetCurseDataEntry(curseID).curse;
-            LandLog.Log("Cleansing curse: " + c.curseName+ " To player: " + player.PlayerName);
+            Curse curse = this.m_CurseDatabase.GetCurseDataEntry(curseID).curse;
+            LandLog.Log("Cleansing curse: " + curse.curseName+ " To player: " + player.PlayerName);
             player.RemoveCurse(curseID);
             if (player.NetworkPlayerHandler != null)
             {
-                player.NetworkPlayerHandler.RemoveCurse(c);
+                player.NetworkPlayerHandler.RemoveCurse(curse);
             }
-            this.m_OnGlobalFeedAction?.Invoke(player.PlayerName + " WAS CLEANSED OF: " + c.curseName);
+            this.m_OnGlobalFeedAction?.Invoke(player.PlayerName + " WAS CLEANSED OF: " + curse.curseName);
         }
 
         /// <summary>
