@@ -565,8 +565,8 @@ namespace Landfall.Network
         {
             if (oldCar.CarReference != null)
             {
-                Seat[] sitch = oldCar.CarReference.GetComponentsInChildren<Seat>();
-                oldCar.UpdateSeats(sitch);
+                Seat[] existingSeats = oldCar.CarReference.GetComponentsInChildren<Seat>();
+                oldCar.UpdateSeats(existingSeats);
                 return;
             }
             Car newCar = SpawnCar(oldCar.CarIdentifier, Vector3.zero, Quaternion.identity);
@@ -590,8 +590,8 @@ namespace Landfall.Network
             }
             if (oldCar.CarReference != null)
             {
-                Seat[] sitch = oldCar.CarReference.GetComponentsInChildren<Seat>();
-                oldCar.UpdateSeats(sitch);
+                Seat[] existingSeats = oldCar.CarReference.GetComponentsInChildren<Seat>();
+                oldCar.UpdateSeats(existingSeats);
                 return oldCar;
             }
             Car newCar = SpawnCar(oldCar.CarIdentifier, pos, rot);
@@ -614,14 +614,14 @@ namespace Landfall.Network
         private GameObject SpawnWeapon(int type, int index, int quantity, Vector3 pos)
         {
             if(!m_LootDatabase.HasDataEntry(type)) { return null; }
-            GameObject m_sbawnedWeapon = GameObject.Instantiate(m_LootDatabase.GetDataEntry(type).prefab);
-            if (m_sbawnedWeapon == null)
+            GameObject spawnedWeapon = GameObject.Instantiate(m_LootDatabase.GetDataEntry(type).prefab);
+            if (spawnedWeapon == null)
             {
                 LandLog.LogError("Cannot find loot with ID: " + type);
                 return null;
             }
-            m_sbawnedWeapon.transform.position = pos;
-            Pickup gun = m_sbawnedWeapon.GetComponent<Pickup>();
+            spawnedWeapon.transform.position = pos;
+            Pickup gun = spawnedWeapon.GetComponent<Pickup>();
             gun.InitNetworkIndex(index);
             if(gun.m_itemIndex != type)
             {
@@ -634,7 +634,7 @@ namespace Landfall.Network
             // Pickups that need projectile sync get a watcher keyed by their network index.
             if (gun.NetworkSyncThis)
             {
-                m_sbawnedWeapon.FetchComponent<ProjectileSyncWatcher>().Init(index, true);
+                spawnedWeapon.FetchComponent<ProjectileSyncWatcher>().Init(index, true);
             }
 
             NetworkGun networkGun = new NetworkGun(gun, index, type);
@@ -651,7 +651,7 @@ namespace Landfall.Network
                 }
             }
             m_Weapons.Add(networkGun);
-            return m_sbawnedWeapon;
+            return spawnedWeapon;
         }
 
         public void RemoveSyncWatcher(int index)
@@ -761,9 +761,9 @@ namespace Landfall.Network
             LocalPlayer = new TABGPlayerClient(ServerConnector.PlayerName, playerIndex, groupIndex, dev, colourIndex);
             LocalPlayer.UpdateObject(newPlayer);
             //Network Player
-            NetworkPlayer comp = newPlayer.FetchComponent<NetworkPlayer>();
+            NetworkPlayer networkPlayer = newPlayer.FetchComponent<NetworkPlayer>();
 
-            comp.GetControl(this, isMine: true, LocalPlayer);
+            networkPlayer.GetControl(this, isMine: true, LocalPlayer);
 
             PlayerMaterialSwapper swapper = newPlayer.GetComponent<PlayerMaterialSwapper>();
             if(this.CurrentGameMode == GameMode.Deception)
@@ -841,8 +841,8 @@ namespace Landfall.Network
 
         private void OnRingDeath()
         {
-            byte[] emptyData = new byte[1] { LocalPlayer.PlayerIndex };
-            this.SendMessageToServer(EventCode.RingDeath, emptyData, reliable: true);
+            byte[] data = new byte[1] { LocalPlayer.PlayerIndex };
+            this.SendMessageToServer(EventCode.RingDeath, data, reliable: true);
         }
 
         private void SyncRing(float timeTravelled)
@@ -912,35 +912,35 @@ namespace Landfall.Network
                     switch (type)
                     {
                         case SyncProjectileDataType.Int:
-                            int intt = reader.ReadInt32();
-                            watcher.DoStuffWithInt(intt);
+                            int syncedInt = reader.ReadInt32();
+                            watcher.DoStuffWithInt(syncedInt);
                             break;
                         case SyncProjectileDataType.Byte:
-                            byte b = reader.ReadByte();
-                            watcher.DoStuffWithByte(b);
+                            byte syncedByte = reader.ReadByte();
+                            watcher.DoStuffWithByte(syncedByte);
                             break;
                         case SyncProjectileDataType.ByteBool:
-                            byte b2 = reader.ReadByte();
-                            bool bo = reader.ReadBoolean();
-                            watcher.DoStuffWithByteBool(b2, bo);
+                            byte pairedByte = reader.ReadByte();
+                            bool pairedBool = reader.ReadBoolean();
+                            watcher.DoStuffWithByteBool(pairedByte, pairedBool);
                             break;
                         case SyncProjectileDataType.Vector3:
-                            Vector3 v2 = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-                            watcher.DoStuffWithVector3(v2);
+                            Vector3 syncedVector = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+                            watcher.DoStuffWithVector3(syncedVector);
                             break;
                         case SyncProjectileDataType.Vector3Vector3:
-                            Vector3 v33 = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-                            Vector3 v34 = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-                            watcher.DoStuffWithTwoVector3(v33, v34);
+                            Vector3 firstVector = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+                            Vector3 secondVector = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+                            watcher.DoStuffWithTwoVector3(firstVector, secondVector);
                             break;
                         case SyncProjectileDataType.Float:
-                            float ff = reader.ReadSingle();
-                            watcher.DoStuffWithFloat(ff);
+                            float syncedFloat = reader.ReadSingle();
+                            watcher.DoStuffWithFloat(syncedFloat);
                             break;
                         case SyncProjectileDataType.Bool:
                             // Bool is sent as one byte, and only the value 1 counts as true.
-                            bool bo2 = reader.ReadByte() == 1;
-                            watcher.DoStuffWithBool(bo2);
+                            bool syncedBool = reader.ReadByte() == 1;
+                            watcher.DoStuffWithBool(syncedBool);
                             break;
                         case SyncProjectileDataType.RigidBody:
                             byte playerIndex = reader.ReadByte();
@@ -955,13 +955,13 @@ namespace Landfall.Network
                         case SyncProjectileDataType.RigidBodyVector3:
                             byte playerIndex2 = reader.ReadByte();
                             byte rigIndex2 = reader.ReadByte();
-                            Vector3 v3 = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+                            Vector3 rigVector = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
 
                             TABGPlayerClient player2 = this.FindAlivePlayer(playerIndex2);
                             if (player2 != null && player2.NetworkPlayerHandler)
                             {
                                 Rigidbody rig = player2.NetworkPlayerHandler.GetRigidBody(rigIndex2);
-                                watcher.DoStuffWithRigAndVector3(rig, v3);
+                                watcher.DoStuffWithRigAndVector3(rig, rigVector);
                             }
                             break;
                         case SyncProjectileDataType.String:
@@ -1092,14 +1092,14 @@ namespace Landfall.Network
             TABGPlayerClient player = this.FindAlivePlayer(cursedPlayer);
             byte curseToAdd = curseID;
             if(curseToAdd == byte.MaxValue) { return; }
-            Curse cursec = this.m_CurseDatabase.GetCurseDataEntry(curseToAdd).curse;
-            LandLog.Log("Adding curse: " + cursec.curseName + " To player: " + player.PlayerName);
+            Curse curse = this.m_CurseDatabase.GetCurseDataEntry(curseToAdd).curse;
+            LandLog.Log("Adding curse: " + curse.curseName + " To player: " + player.PlayerName);
             player.AddCurse(curseToAdd);
             if(player.NetworkPlayerHandler != null)
             {
                 player.NetworkPlayerHandler.AddCurse(curseToAdd, true);
             }
-            this.m_OnGlobalFeedAction?.Invoke(player.PlayerName + " RECIEVED THE CURSE OF: " + cursec.curseName);
+            this.m_OnGlobalFeedAction?.Invoke(player.PlayerName + " RECIEVED THE CURSE OF: " + curse.curseName);
         }
 
         private void HandleRemoveCurse(byte cleansedPlayer, byte curseToCleanse)
@@ -1107,14 +1107,14 @@ namespace Landfall.Network
             TABGPlayerClient player = this.FindAlivePlayer(cleansedPlayer);
             byte curseID = curseToCleanse;
             if (curseID == byte.MaxValue) { return; }
-            Curse c = this.m_CurseDatabase.GetCurseDataEntry(curseID).curse;
-            LandLog.Log("Cleansing curse: " + c.curseName+ " To player: " + player.PlayerName);
+            Curse curse = this.m_CurseDatabase.GetCurseDataEntry(curseID).curse;
+            LandLog.Log("Cleansing curse: " + curse.curseName+ " To player: " + player.PlayerName);
             player.RemoveCurse(curseID);
             if (player.NetworkPlayerHandler != null)
             {
-                player.NetworkPlayerHandler.RemoveCurse(c);
+                player.NetworkPlayerHandler.RemoveCurse(curse);
             }
-            this.m_OnGlobalFeedAction?.Invoke(player.PlayerName + " WAS CLEANSED OF: " + c.curseName);
+            this.m_OnGlobalFeedAction?.Invoke(player.PlayerName + " WAS CLEANSED OF: " + curse.curseName);
         }
 
         /// <summary>
@@ -1190,12 +1190,12 @@ namespace Landfall.Network
                     var sides = reader.ReadByte();
                     for (int i = 0; i < sides; i++)
                     {
-                        bool[] a = new bool[reader.ReadByte()];
-                        for (int j = 0; j < a.Length; j++)
+                        bool[] rounds = new bool[reader.ReadByte()];
+                        for (int j = 0; j < rounds.Length; j++)
                         {
-                            a[j] = reader.ReadBoolean();
+                            rounds[j] = reader.ReadBoolean();
                         }
-                        roundsWon.Add(a);
+                        roundsWon.Add(rounds);
                     }
                 }
             }
@@ -1207,7 +1207,7 @@ namespace Landfall.Network
 
         public void HandleLootDrop(ClientPackage data)
         {
-            int lootID, unID;
+            int lootID, networkIndex;
             int quantity = 1;
             Vector3 pos = default(Vector3);
             using( MemoryStream stream = new MemoryStream(data.Buffer))
@@ -1218,10 +1218,10 @@ namespace Landfall.Network
                     pos.y = reader.ReadSingle();
                     pos.z = reader.ReadSingle();
                     lootID = reader.ReadInt32();
-                    unID = reader.ReadInt32();
+                    networkIndex = reader.ReadInt32();
                 }
             }
-            this.SpawnItem(lootID, unID, quantity, pos);
+            this.SpawnItem(lootID, networkIndex, quantity, pos);
         }
 
         /// <summary>
@@ -1417,29 +1417,29 @@ namespace Landfall.Network
             {
                 return;
             }
-            byte pI;
+            byte playerIndex;
             int[] newGear;
-            int hats;
+            int gearCount;
             using(MemoryStream stream = new MemoryStream(data.Buffer))
             {
                 using(BinaryReader reader = new BinaryReader(stream))
                 {
-                    pI = reader.ReadByte();
+                    playerIndex = reader.ReadByte();
                     // Gear changes of the local player are not applied from the server. The local
                     // gear handler already owns them.
-                    if (pI == LocalPlayer.PlayerIndex) { return; }
-                    hats = ReadLength(reader, sizeof(int));
-                    newGear = new int[hats];
-                    for (int i = 0; i < hats; i++)
+                    if (playerIndex == LocalPlayer.PlayerIndex) { return; }
+                    gearCount = ReadLength(reader, sizeof(int));
+                    newGear = new int[gearCount];
+                    for (int i = 0; i < gearCount; i++)
                     {
                         newGear[i] = reader.ReadInt32();
                     }
                 }
             }
-            TABGPlayerClient player = FindAlivePlayer(pI);
+            TABGPlayerClient player = FindAlivePlayer(playerIndex);
             if (player == null)
             {
-                LandLog.LogError("Cant fin dplayer changing gear: " + pI);
+                LandLog.LogError("Cant fin dplayer changing gear: " + playerIndex);
                 return;
             }
             if (player.NetworkPlayerHandler)
@@ -1529,8 +1529,8 @@ namespace Landfall.Network
                     }
                     else if (type == 0)
                     {
-                        float p = reader.ReadSingle();
-                        SyncRing(p);
+                        float timeTravelled = reader.ReadSingle();
+                        SyncRing(timeTravelled);
                     }
                     else if (type == 2)
                     {
@@ -1616,8 +1616,8 @@ namespace Landfall.Network
         public void HandleNetworkPlayerTransmittedPackage(ClientPackage data)
         {
             byte[] buffer = data.Buffer;
-            byte pIndex = buffer[0];
-            TABGPlayerClient player = this.FindAlivePlayer(pIndex);
+            byte playerIndex = buffer[0];
+            TABGPlayerClient player = this.FindAlivePlayer(playerIndex);
             if(player == null)
             {
                 LandLog.LogError("Cant find player!");
@@ -1625,13 +1625,13 @@ namespace Landfall.Network
             }
             if(player.NetworkPlayerHandler != null)
             {
-                byte[] addinData = new byte[buffer.Length - 2];
-                if (addinData.Length > 0)
+                byte[] transmittedData = new byte[buffer.Length - 2];
+                if (transmittedData.Length > 0)
                 {
-                    Array.Copy(buffer, 2, addinData, 0, addinData.Length);
+                    Array.Copy(buffer, 2, transmittedData, 0, transmittedData.Length);
                 }
-                byte index = buffer[1];
-                player.NetworkPlayerHandler.RecieveTransmittedPackage(index, addinData);
+                byte transmitterIndex = buffer[1];
+                player.NetworkPlayerHandler.RecieveTransmittedPackage(transmitterIndex, transmittedData);
             }
         }
 
@@ -1641,7 +1641,7 @@ namespace Landfall.Network
             byte killerIndex;
             byte spectateIndex;
             byte nameDataLength;
-            string playerName;
+            string victimName;
             int weaponType;
             bool ringDeath;
             using (MemoryStream stream = new MemoryStream(data.Buffer))
@@ -1652,7 +1652,7 @@ namespace Landfall.Network
                     killerIndex = reader.ReadByte();
                     spectateIndex = reader.ReadByte();
                     nameDataLength = reader.ReadByte();
-                    playerName = Encoding.Unicode.GetString(reader.ReadBytes(nameDataLength));
+                    victimName = Encoding.Unicode.GetString(reader.ReadBytes(nameDataLength));
                     weaponType = reader.ReadInt32();
                     ringDeath = reader.ReadBoolean();
                 }
@@ -1672,39 +1672,39 @@ namespace Landfall.Network
 
             if (victimIndex == LocalPlayer.PlayerIndex)
             {
-                string playerName2 = (killerPlayer != null) ? killerPlayer.PlayerName : "Player";
+                string killerName = (killerPlayer != null) ? killerPlayer.PlayerName : "Player";
                 if (ringDeath)
                 {
                     LandLog.Log("Got Ring Death from Server!");
                 }
                 else
                 {
-                    string k;
+                    string killMessage;
                     if (killerPlayer != null)
                     {
                         if(killerPlayer.PlayerIndex == LocalPlayer.PlayerIndex)
                         {
-                            k = "<color=red> YOU COMMITTED SUICIDE </color>";
-                            this.m_OnKillAction.Invoke(k, -1);
+                            killMessage = "<color=red> YOU COMMITTED SUICIDE </color>";
+                            this.m_OnKillAction.Invoke(killMessage, -1);
                         }
                         else if (killerPlayer.GroupIndex == LocalPlayer.GroupIndex)
                         {
-                            k = "<color=red> YOU WERE TEAM KILLED BY </color>" + playerName2;
-                            this.m_OnKillAction.Invoke(k, -1);
+                            killMessage = "<color=red> YOU WERE TEAM KILLED BY </color>" + killerName;
+                            this.m_OnKillAction.Invoke(killMessage, -1);
                         }
                         else
                         {
-                            k = "YOU WERE KILLED BY " + playerName2;
-                            this.m_OnKillAction.Invoke(k, -1);
+                            killMessage = "YOU WERE KILLED BY " + killerName;
+                            this.m_OnKillAction.Invoke(killMessage, -1);
                         }
 
-                        ResultsStats.AddDeath(new ResultsStats.KillInformation(playerName2, killerPlayer.EpicUserName, killerPlayer.GearData, weaponType));
+                        ResultsStats.AddDeath(new ResultsStats.KillInformation(killerName, killerPlayer.EpicUserName, killerPlayer.GearData, weaponType));
                     }
                     else
                     {
-                        k = "YOU WERE KILLED BY " + playerName2;
-                        this.m_OnKillAction.Invoke(k, -1);
-                        ResultsStats.AddDeath(new ResultsStats.KillInformation(playerName2, null, null, weaponType));
+                        killMessage = "YOU WERE KILLED BY " + killerName;
+                        this.m_OnKillAction.Invoke(killMessage, -1);
+                        ResultsStats.AddDeath(new ResultsStats.KillInformation(killerName, null, null, weaponType));
                     }
                 }
                 // Spectate index 255 means nothing to spectate. 254 starts the boss fight after 6
@@ -1782,18 +1782,18 @@ namespace Landfall.Network
                         if (deadPlayer == null)
                         {
                             playerToAddKillFor.AddKill();
-                            ResultsStats.AddKill(new ResultsStats.KillInformation(playerName, null, null, weaponType));
-                            m_OnKillAction.Invoke("YOU KILLED " + playerName, (int)playerToAddKillFor.NumberOfKills);
+                            ResultsStats.AddKill(new ResultsStats.KillInformation(victimName, null, null, weaponType));
+                            m_OnKillAction.Invoke("YOU KILLED " + victimName, playerToAddKillFor.NumberOfKills);
                         }
                         else if (deadPlayer.GroupIndex != this.LocalPlayer.GroupIndex)
                         {
-                            ResultsStats.AddKill(new ResultsStats.KillInformation(playerName, deadPlayer.EpicUserName, deadPlayer.GearData, weaponType));
+                            ResultsStats.AddKill(new ResultsStats.KillInformation(victimName, deadPlayer.EpicUserName, deadPlayer.GearData, weaponType));
                             playerToAddKillFor.AddKill();
-                            m_OnKillAction.Invoke("YOU KILLED " + playerName, (int)playerToAddKillFor.NumberOfKills);
+                            m_OnKillAction.Invoke("YOU KILLED " + victimName, playerToAddKillFor.NumberOfKills);
                         }
                         else
                         {
-                            m_OnKillAction.Invoke("YOU TEAMKILLED " + playerName, (int)playerToAddKillFor.NumberOfKills);
+                            m_OnKillAction.Invoke("YOU TEAMKILLED " + victimName, playerToAddKillFor.NumberOfKills);
                         }
                     }
                 }
@@ -1857,7 +1857,7 @@ namespace Landfall.Network
                                 }
                                 ResultsStats.AddKill(new ResultsStats.KillInformation(victimName, victim?.EpicUserName, victim?.GearData, LocalPlayer.WeaponType));
                                 LocalPlayer.AddKill();
-                                this.m_OnKillAction.Invoke("YOU KILLED " + victimName, (int)LocalPlayer.NumberOfKills);
+                                this.m_OnKillAction.Invoke("YOU KILLED " + victimName, LocalPlayer.NumberOfKills);
                             }
                         }
                     }
@@ -1866,11 +1866,11 @@ namespace Landfall.Network
 
             LandLog.Log($"Handling Team Dead! {deadTeamIndex} Local PLayer Team Index: {this.LocalPlayer.GroupIndex}");
             List<TABGPlayerClient> deadTeam = this.FindGroup(deadTeamIndex, false);
-            int amountOfPlayers2 = deadTeam.Count;
+            int deadTeamCount = deadTeam.Count;
             // When the local team is the dead one, GameEnded is set before the removals.
             // RemovePlayerFromTeam returns early once the game has ended.
             if(deadTeamIndex == this.LocalPlayer.GroupIndex) { this.GameEnded = true; }
-            for (int i = 0; i < amountOfPlayers2; i++)
+            for (int i = 0; i < deadTeamCount; i++)
             {
                 NetworkPlayer network = deadTeam[i].NetworkPlayerHandler;
                 if (network != null)
@@ -1950,7 +1950,7 @@ namespace Landfall.Network
         /// </summary>
         public void HandleSeatAccept(ClientPackage data)
         {
-            byte pIndex;
+            byte playerIndex;
             int carIndex;
             int seatIndex;
             SeatAction actions;
@@ -1960,7 +1960,7 @@ namespace Landfall.Network
             {
                 using (BinaryReader reader = new BinaryReader(stream))
                 {
-                    pIndex = reader.ReadByte();
+                    playerIndex = reader.ReadByte();
                     carIndex = reader.ReadInt32();
                     seatIndex = reader.ReadInt32();
                     actions = (SeatAction)reader.ReadByte();
@@ -1981,7 +1981,7 @@ namespace Landfall.Network
                 }
             }
 
-            TABGPlayerClient player = FindAlivePlayer(pIndex);
+            TABGPlayerClient player = FindAlivePlayer(playerIndex);
             TABGCarClient newCar = m_Cars.Find((c) => c.CarIndex == carIndex);
             if(newCar.CarReference == null)
             {
@@ -1991,7 +1991,7 @@ namespace Landfall.Network
             TABGClientSeat updatedSeat = newCar.FindSeat(seatIndex);
             if (player == null)
             {
-                LandLog.LogError("Cannot find Player: " + pIndex);
+                LandLog.LogError("Cannot find Player: " + playerIndex);
             }
             if (updatedSeat == null)
             {
@@ -2023,10 +2023,10 @@ namespace Landfall.Network
                         newCar.CarReference.AssignLocalTemporaryOwner(this, 5f);
                     }
                 }
-                NetworkPlayer NP = player.NetworkPlayerHandler;
-                if (NP != null)
+                NetworkPlayer networkPlayer = player.NetworkPlayerHandler;
+                if (networkPlayer != null)
                 {
-                    NP.Sit(updatedSeat.SeatReference, actions, pos, rot);
+                    networkPlayer.Sit(updatedSeat.SeatReference, actions, pos, rot);
                 }
                 else
                 {
@@ -2064,7 +2064,6 @@ namespace Landfall.Network
                 GameObject.Destroy(oldRing.gameObject);
             }
             LandLog.Log("SERVER RESTART!");
-            byte[] array = data.Buffer;
             for (int i = this.m_DeadPlayers.Count - 1; i >= 0; i--)
             {
                 this.m_AlivePlayers.Add(this.m_DeadPlayers[i]);
@@ -2160,12 +2159,12 @@ namespace Landfall.Network
                 }
             }
 
-            foreach (TABGPlayerClient a in this.m_AlivePlayers)
+            foreach (TABGPlayerClient player in this.m_AlivePlayers)
             {
-                if(a != null && !a.HasDropped)
+                if(player != null && !player.HasDropped)
                 {
-                    a.Dropped();
-                    if(a == this.LocalPlayer)
+                    player.Dropped();
+                    if(player == this.LocalPlayer)
                     {
                         this.m_SpawnedPlane.ClientDropped();
                         LocalPlayer.NetworkPlayerHandler.OpenNetwork();
@@ -2174,9 +2173,9 @@ namespace Landfall.Network
                     }
                     else
                     {
-                        a.UpdatePosition(pos);
-                        this.RespawnPlayer(a, 100f, pos, a.PlayerIndex);
-                        a.PlayerObject.GetComponent<Skydiving>().enabled = true;
+                        player.UpdatePosition(pos);
+                        this.RespawnPlayer(player, 100f, pos, player.PlayerIndex);
+                        player.PlayerObject.GetComponent<Skydiving>().enabled = true;
                     }
                 }
             }
@@ -2189,13 +2188,13 @@ namespace Landfall.Network
         /// </summary>
         public void HandlePlayerAirplaneDrop(ClientPackage data)
         {
-            byte pIndex;
+            byte playerIndex;
             Vector3 pos, forward;
             using(MemoryStream stream = new MemoryStream(data.Buffer))
             {
                 using(BinaryReader reader = new BinaryReader(stream))
                 {
-                    pIndex = reader.ReadByte();
+                    playerIndex = reader.ReadByte();
                     pos.x = reader.ReadSingle();
                     pos.y = reader.ReadSingle();
                     pos.z = reader.ReadSingle();
@@ -2204,10 +2203,10 @@ namespace Landfall.Network
                     forward.z = reader.ReadSingle();
                 }
             }
-            TABGPlayerClient player = this.FindAlivePlayer(pIndex);
+            TABGPlayerClient player = this.FindAlivePlayer(playerIndex);
             if(player == null)
             {
-                if(pIndex == LocalPlayer.PlayerIndex)
+                if(playerIndex == LocalPlayer.PlayerIndex)
                 {
                     player = LocalPlayer;
                 }
@@ -2227,7 +2226,7 @@ namespace Landfall.Network
                 this.m_SpawnedPlane.RemoteClientDropped(sameTeam);
                 if (Vector3.Distance(pos, LocalPlayer.PlayerHip.position) < 300f)
                 {
-                    this.RespawnPlayer(player, 100f, pos, pIndex);
+                    this.RespawnPlayer(player, 100f, pos, playerIndex);
                     Skydiving skyDiver = player.PlayerObject.GetComponent<Skydiving>();
                     skyDiver.enabled = true;
                     skyDiver.Launch(forward);
@@ -2237,8 +2236,7 @@ namespace Landfall.Network
 
         public void HandleGameStateChange(ClientPackage data)
         {
-            byte[] msg = data.Buffer;
-            this.m_GameHandler.GameStateChanged(msg);
+            this.m_GameHandler.GameStateChanged(data.Buffer);
         }
 
         /// <summary>
@@ -2255,7 +2253,7 @@ namespace Landfall.Network
                     byte amount = reader.ReadByte();
                     for (int i = 0; i < amount; i++)
                     {
-                        byte player = reader.ReadByte();
+                        byte playerIndex = reader.ReadByte();
                         bool isSteam = reader.ReadBoolean();
                         string steamID = reader.ReadUInt64().ToString();
                         byte nameLength = reader.ReadByte();
@@ -2264,15 +2262,15 @@ namespace Landfall.Network
                         int epicLength = ReadLength(reader, sizeof(byte));
                         Utf8String epicaccountID = new Utf8String(reader.ReadBytes(epicLength));
 
-                        TABGPlayerClient p = this.FindPlayer(player);
-                        LandLog.Log("Reading Recieved Account Ids: " + player + " Steam: " + steamID + " Playfab: " + playfabid + " epic: " + epicaccountID);
-                        if (p != null)
+                        TABGPlayerClient player = this.FindPlayer(playerIndex);
+                        LandLog.Log("Reading Recieved Account Ids: " + playerIndex + " Steam: " + steamID + " Playfab: " + playfabid + " epic: " + epicaccountID);
+                        if (player != null)
                         {
-                            p.AssignAccountIDs(steamID, playfabid, epicaccountID);
-                            PlayFabManager.GetEquipablesForPlayer(p, () => ReassignGangstaModeHandler(p));
-                            PlayFabManager.GetCatchphraseForPlayer(p);
+                            player.AssignAccountIDs(steamID, playfabid, epicaccountID);
+                            PlayFabManager.GetEquipablesForPlayer(player, () => ReassignGangstaModeHandler(player));
+                            PlayFabManager.GetCatchphraseForPlayer(player);
                         }
-                        else if (LocalPlayer != null && player == LocalPlayer.PlayerIndex)
+                        else if (LocalPlayer != null && playerIndex == LocalPlayer.PlayerIndex)
                         {
                             LocalPlayer.AssignAccountIDs(steamID, playfabid, epicaccountID);
                             PlayFabManager.GetEquipablesForPlayer(LocalPlayer, () => ReassignGangstaModeHandler(LocalPlayer));
@@ -2305,13 +2303,13 @@ namespace Landfall.Network
         public void HandlePlayerLeave(ClientPackage data)
         {
             byte playerIndex;
-            bool destroyPlayero;
+            bool destroyPlayer;
             using(MemoryStream stream = new MemoryStream(data.Buffer))
             {
                 using(BinaryReader reader = new BinaryReader(stream))
                 {
                     playerIndex = reader.ReadByte();
-                    destroyPlayero = reader.ReadBoolean();
+                    destroyPlayer = reader.ReadBoolean();
                 }
             }
             //Do not delete player any other way than through this function..
@@ -2333,14 +2331,14 @@ namespace Landfall.Network
                 {
                     player.NetworkPlayerHandler.Die();
                 }
-                this.RemovePlayer(player, destroyPlayero);
+                this.RemovePlayer(player, destroyPlayer);
             }
             else
             {
                 player = this.m_DeadPlayers.Find((p) => p.PlayerIndex == playerIndex);
                 if (player != null)
                 {
-                    this.RemovePlayer(player, destroyPlayero);
+                    this.RemovePlayer(player, destroyPlayer);
                 }
             }
             if(player != null)
@@ -2378,7 +2376,7 @@ namespace Landfall.Network
         /// </summary>
         private void HandleWeaponPickupSpawn(TABGPlayerClient player, int index, int identifier, byte quantity, byte slot)
         {
-            byte b = player.PlayerIndex;
+            byte playerIndex = player.PlayerIndex;
             NetworkGun gunToAttach = this.FindWeapon(index);
             Pickup wep = null;
             if (gunToAttach == null)
@@ -2393,7 +2391,7 @@ namespace Landfall.Network
                 this.m_Weapons.Remove(gunToAttach);
             }
 
-            if (b == LocalPlayer.PlayerIndex)
+            if (playerIndex == LocalPlayer.PlayerIndex)
             {
                 player = LocalPlayer;
             }
@@ -2750,21 +2748,21 @@ namespace Landfall.Network
             }
             if (thrower.NetworkPlayerHandler != null)
             {
-                NetworkGun nulwep;
-                nulwep = this.FindWeapon(itemNetworkIndex);
-                while(nulwep != null)
+                NetworkGun duplicateGun;
+                duplicateGun = this.FindWeapon(itemNetworkIndex);
+                while(duplicateGun != null)
                 {
                     LandLog.Log("Duplicate Weapon " + itemNetworkIndex);
-                    m_Weapons.Remove(nulwep);
-                    if (nulwep.PickUpGun)
+                    m_Weapons.Remove(duplicateGun);
+                    if (duplicateGun.PickUpGun)
                     {
-                        GameObject.Destroy(nulwep.PickUpGun.gameObject);
+                        GameObject.Destroy(duplicateGun.PickUpGun.gameObject);
                     }
-                    nulwep = this.FindWeapon(itemNetworkIndex);
+                    duplicateGun = this.FindWeapon(itemNetworkIndex);
                 }
 
-                NetworkGun ga = new NetworkGun(thrower.NetworkPlayerHandler.ThrowItem(itemIdentifier, itemNetworkIndex, quantity, pos, rot, ignoreThisOne), itemNetworkIndex, itemIdentifier);
-                this.m_Weapons.Add(ga);
+                NetworkGun thrownGun = new NetworkGun(thrower.NetworkPlayerHandler.ThrowItem(itemIdentifier, itemNetworkIndex, quantity, pos, rot, ignoreThisOne), itemNetworkIndex, itemIdentifier);
+                this.m_Weapons.Add(thrownGun);
             }
         }
 
@@ -2844,22 +2842,22 @@ namespace Landfall.Network
             {
                 // Offset 7 is where the position starts. Each float is 4 bytes, so x, y and z go
                 // to 7, 11 and 15, and the rotation is set to 0 at 19.
-                int n = 7;
-                int MAX_SIZE = 4;
+                int positionOffset = 7;
+                int floatSize = 4;
 
                 BossFightHandler boss = FindObjectOfType<BossFightHandler>();
 
-                Vector3 p = boss.GetCurrentPlayerPosition();
+                Vector3 playerPosition = boss.GetCurrentPlayerPosition();
 
-                float f1 = 0f;
-                float f2 = p.x;
-                float f3 = p.y;
-                float f4 = p.z;
+                float rotation = 0f;
+                float positionX = playerPosition.x;
+                float positionY = playerPosition.y;
+                float positionZ = playerPosition.z;
 
-                Array.Copy(BitConverter.GetBytes(f2), 0, data.Buffer, n, MAX_SIZE);
-                Array.Copy(BitConverter.GetBytes(f3), 0, data.Buffer, n + MAX_SIZE, MAX_SIZE);
-                Array.Copy(BitConverter.GetBytes(f4), 0, data.Buffer, n + MAX_SIZE * 2, MAX_SIZE);
-                Array.Copy(BitConverter.GetBytes(f1), 0, data.Buffer, n + MAX_SIZE * 3, MAX_SIZE);
+                Array.Copy(BitConverter.GetBytes(positionX), 0, data.Buffer, positionOffset, floatSize);
+                Array.Copy(BitConverter.GetBytes(positionY), 0, data.Buffer, positionOffset + floatSize, floatSize);
+                Array.Copy(BitConverter.GetBytes(positionZ), 0, data.Buffer, positionOffset + floatSize * 2, floatSize);
+                Array.Copy(BitConverter.GetBytes(rotation), 0, data.Buffer, positionOffset + floatSize * 3, floatSize);
 
                 boss.DestroyPlayer();
                 FindObjectOfType<BossParent>().DisableBoss();
@@ -2877,10 +2875,10 @@ namespace Landfall.Network
             // The player is found by the new index in byte 2, which the respawn gave it.
             Action launch = delegate
             {
-                GameObject network = this.FindPlayer(respawnData[2]).PlayerObject;
-                if (network != null)
+                GameObject playerObject = this.FindPlayer(respawnData[2]).PlayerObject;
+                if (playerObject != null)
                 {
-                    network.GetComponent<Skydiving>().NetworkLaunch(Vector3.zero);
+                    playerObject.GetComponent<Skydiving>().NetworkLaunch(Vector3.zero);
                 }
             };
             StartCoroutine(WaitThen(3f, launch));
@@ -3085,16 +3083,16 @@ namespace Landfall.Network
             {
                 for (int i = m_Weapons.Count - 1; i >= 0; i--)
                 {
-                    NetworkGun n = m_Weapons[i];
-                    if (n != null)
+                    NetworkGun gun = m_Weapons[i];
+                    if (gun != null)
                     {
-                        if (n.PickUpGun)
+                        if (gun.PickUpGun)
                         {
-                            GameObject.Destroy(n.PickUpGun.gameObject);
+                            GameObject.Destroy(gun.PickUpGun.gameObject);
                         }
-                        if (m_Weapons.Contains(n))
+                        if (m_Weapons.Contains(gun))
                         {
-                            m_Weapons.Remove(n);
+                            m_Weapons.Remove(gun);
                         }
                     }
                 }
@@ -3102,16 +3100,16 @@ namespace Landfall.Network
             }
             else
             {
-                NetworkGun n = this.FindWeapon(lootIndex);
-                if (n != null)
+                NetworkGun gun = this.FindWeapon(lootIndex);
+                if (gun != null)
                 {
-                    if (n.PickUpGun)
+                    if (gun.PickUpGun)
                     {
-                        GameObject.Destroy(n.PickUpGun.gameObject);
+                        GameObject.Destroy(gun.PickUpGun.gameObject);
                     }
-                    if (m_Weapons.Contains(n))
+                    if (m_Weapons.Contains(gun))
                     {
-                        m_Weapons.Remove(n);
+                        m_Weapons.Remove(gun);
                     }
                 }
             }
@@ -3143,9 +3141,8 @@ namespace Landfall.Network
             Vector3 dir = default;
             Quaternion rot = default;
             int syncIndex = int.MaxValue;
-            byte[] r = data.Buffer;
             BulletEffectType bulletEffect = BulletEffectType.Nothing;
-            using(MemoryStream stream = new MemoryStream(r))
+            using(MemoryStream stream = new MemoryStream(data.Buffer))
             {
                 using(BinaryReader reader = new BinaryReader(stream))
                 {
@@ -3387,13 +3384,13 @@ namespace Landfall.Network
                             else
                             {
                                 transmitter = this.FindAlivePlayer(transmitterIndex);
-                                float f = reader.ReadSingle();
+                                float yaw = reader.ReadSingle();
                                 if (transmitter != null && transmitterIndex != LocalPlayer.PlayerIndex)
                                 {
                                     // Only the yaw of the stored rotation is replaced. The pitch
                                     // the player had before is kept.
                                     rot = transmitter.PlayerRotation;
-                                    rot.y = f;
+                                    rot.y = yaw;
                                     if (recPos)
                                     {
                                         transmitter.UpdatePosition(pos);
@@ -3488,7 +3485,7 @@ namespace Landfall.Network
         /// </summary>
         public void HandleChunkEntry(ClientPackage data)
         {
-            byte byteIndex;
+            byte commandedPlayer;
             byte amountOfPlayers;
             ushort amountOfPickUps;
             ushort amountOfCars;
@@ -3503,8 +3500,8 @@ namespace Landfall.Network
             {
                 using(BinaryReader reader = new BinaryReader(stream))
                 {
-                    byteIndex = reader.ReadByte();
-                    if (this.LocalPlayer.PlayerIndex != byteIndex)
+                    commandedPlayer = reader.ReadByte();
+                    if (this.LocalPlayer.PlayerIndex != commandedPlayer)
                     {
                         return;
                     }
@@ -3526,7 +3523,7 @@ namespace Landfall.Network
                             gearData[j] = reader.ReadInt32();
                         }
                         // The fill with -1 is overwritten right away by the read values.
-                        int equipmentAmount = (int)reader.ReadByte();
+                        int equipmentAmount = reader.ReadByte();
                         short[] equipment = new short[equipmentAmount];
                         for (int b = 0; b < equipmentAmount; b++)
                         {
@@ -3691,11 +3688,11 @@ namespace Landfall.Network
                     {
                         itemIdentifier = reader.ReadInt32();
                         itemAmount = reader.ReadInt32();
-                        Pickup p = GameObject.Instantiate(m_LootDatabase.GetDataEntry(itemIdentifier).prefab).GetComponent<Pickup>();
-                        p.m_quanitity = itemAmount;
-                        LocalPlayer.NetworkPlayerHandler.PickupWeapon(p, 0);
+                        Pickup pickup = GameObject.Instantiate(m_LootDatabase.GetDataEntry(itemIdentifier).prefab).GetComponent<Pickup>();
+                        pickup.m_quanitity = itemAmount;
+                        LocalPlayer.NetworkPlayerHandler.PickupWeapon(pickup, 0);
                     }
-                    int ll = reader.ReadInt32();
+                    reader.ReadInt32();
                 }
             }
         }
@@ -3800,7 +3797,7 @@ namespace Landfall.Network
                     {
                         gearData[i] = reader.ReadInt32();
                     }
-                    int eqAmount = (int)reader.ReadByte();
+                    int eqAmount = reader.ReadByte();
                     short[] equipment = new short[eqAmount];
                     for (int i = 0; i < equipment.Length; i++)
                     {
@@ -3830,7 +3827,6 @@ namespace Landfall.Network
                         RespawnPlayer(player, health, player.PlayerPosition, index);
                     }
                     player.UpdatePlayerState(playerState);
-                    bool skyy = sky;
                     TABGPlayerClient temp = player;
                     StartCoroutine(WaitFramesThen(2, new Action(delegate
                     {
@@ -3843,7 +3839,7 @@ namespace Landfall.Network
                         {
                             temp.NetworkPlayerHandler.ChangeWeapons(equipment[0], equipment[1], equipment[2], equipment[3], equipment[4], -1, (byte)equipment[5], attachments);
                         }
-                        if (skyy)
+                        if (sky)
                         {
                             player.NetworkPlayerHandler.AddEffect(WeaponEffect.Skydiving, 0f, Vector3.zero);
                         }
@@ -4152,13 +4148,13 @@ namespace Landfall.Network
                         }
                         else if (isDowned)
                         {
-                            Action delea = delegate
+                            Action playDownedReaction = delegate
                             {
                                 this.LocalPlayer.UpdateHealth(0f);
                                 this.LocalPlayer.NetworkPlayerHandler.WasDamaged(default);
                                 this.LocalPlayer.UpdateHealth(health);
                             };
-                            this.StartCoroutine(WaitFramesThen(2, delea));
+                            this.StartCoroutine(WaitFramesThen(2, playDownedReaction));
                         }
                         this.LocalPlayer.UpdateHealth(health);
                         if (network != null)
@@ -4188,31 +4184,31 @@ namespace Landfall.Network
                                 gearData[j] = reader.ReadInt32();
                             }
                             sky = reader.ReadBoolean();
-                            int colourIndexO = reader.ReadInt32();
+                            int colourIndex = reader.ReadInt32();
                             if (playerIndex != LocalPlayer.PlayerIndex)
                             {
-                                this.SpawnRemotePlayer(playerName, playerIndex, playerGroupIndex, gearData, sky, colourIndexO, lootID);
+                                this.SpawnRemotePlayer(playerName, playerIndex, playerGroupIndex, gearData, sky, colourIndex, lootID);
                             }
                         }
                         this.AssignPlayersTeamIndex();
                         int amountOfWeapons = reader.ReadInt32();
                         for (int i = 0; i < amountOfWeapons; i++)
                         {
-                            int wristWatchId = reader.ReadInt32();
-                            int wristWatchIndex = reader.ReadInt32();
-                            int wristWatchQuantity = reader.ReadInt32();
-                            Vector3 wristWatchSpawnPosition;
-                            wristWatchSpawnPosition.x = reader.ReadSingle();
-                            wristWatchSpawnPosition.y = reader.ReadSingle();
-                            wristWatchSpawnPosition.z = reader.ReadSingle();
-                            if (!m_weaponsToSpawn.ContainsKey(wristWatchId))
+                            int networkIndex = reader.ReadInt32();
+                            int lootType = reader.ReadInt32();
+                            int quantity = reader.ReadInt32();
+                            Vector3 spawnPosition;
+                            spawnPosition.x = reader.ReadSingle();
+                            spawnPosition.y = reader.ReadSingle();
+                            spawnPosition.z = reader.ReadSingle();
+                            if (!m_weaponsToSpawn.ContainsKey(networkIndex))
                             {
-                                m_weaponsToSpawn.Add(wristWatchId, new WeaponStub()
+                                m_weaponsToSpawn.Add(networkIndex, new WeaponStub()
                                 {
-                                    Index = wristWatchId,
-                                    UniqueIdentifier = wristWatchIndex,
-                                    Quantity = wristWatchQuantity,
-                                    SpawnPosition = wristWatchSpawnPosition
+                                    Index = networkIndex,
+                                    UniqueIdentifier = lootType,
+                                    Quantity = quantity,
+                                    SpawnPosition = spawnPosition
                                 });
                             }
                         }
@@ -4239,15 +4235,15 @@ namespace Landfall.Network
                             TABGCarClient client = new TABGCarClient(null, seats, carTypeIdentifier, carIndex, this.ClientDamageCar);
 
                             this.m_Cars.Add(client);
-                            byte pIndex = reader.ReadByte();
+                            byte partCount = reader.ReadByte();
                             // Car parts are sent as an index byte, a health float and a
                             // length-prefixed string.
-                            for (int j = 0; j < pIndex; j++)
+                            for (int j = 0; j < partCount; j++)
                             {
-                                byte k = reader.ReadByte();
-                                float health3d = reader.ReadSingle();
-                                string name3 = reader.ReadString();
-                                client.InitPart(k, health3d, name3);
+                                byte partIndex = reader.ReadByte();
+                                float partHealth = reader.ReadSingle();
+                                string partName = reader.ReadString();
+                                client.InitPart(partIndex, partHealth, partName);
                             }
                         }
 
@@ -4388,10 +4384,10 @@ namespace Landfall.Network
                     newCar.CarReference.LocalDrive();
                 }
                 player.UpdateDrivingState(updatedSeat.DriverSeat, newCar);
-                NetworkPlayer NP = player.NetworkPlayerHandler;
-                if (NP != null)
+                NetworkPlayer networkPlayer = player.NetworkPlayerHandler;
+                if (networkPlayer != null)
                 {
-                    NP.Sit(updatedSeat.SeatReference, SeatAction.GetIn, newCar.CarReference.mainRig.position, newCar.CarReference.mainRig.rotation);
+                    networkPlayer.Sit(updatedSeat.SeatReference, SeatAction.GetIn, newCar.CarReference.mainRig.position, newCar.CarReference.mainRig.rotation);
                 }
                 else
                 {
@@ -4449,9 +4445,9 @@ namespace Landfall.Network
 
         public void SendBossResultToServer(bool win, byte diff)
         {
-            byte[] stuff = new byte[2];
+            byte[] data = new byte[2];
 
-            using (var m = new MemoryStream(stuff))
+            using (var m = new MemoryStream(data))
             {
                 using (var writer = new BinaryWriter(m))
                 {
@@ -4459,7 +4455,7 @@ namespace Landfall.Network
                     writer.Write(diff);
                 }
             }
-            this.SendMessageToServer(EventCode.BossFightResult, stuff, reliable: true);
+            this.SendMessageToServer(EventCode.BossFightResult, data, reliable: true);
         }
 
         /// <summary>
@@ -4904,8 +4900,8 @@ namespace Landfall.Network
         public void ClientDamageCar(int carIndex, byte carPartIndex, float newHealth)
         {
             // 10 bytes: player, part, an Int32 car index and a health float.
-            byte[] arr = new byte[10];
-            using(MemoryStream stream = new MemoryStream(arr))
+            byte[] data = new byte[10];
+            using(MemoryStream stream = new MemoryStream(data))
             {
                 using(BinaryWriter writer = new BinaryWriter(stream))
                 {
@@ -4915,7 +4911,7 @@ namespace Landfall.Network
                     writer.Write(newHealth);
                 }
             }
-            this.SendMessageToServer(EventCode.CarDamage, arr, reliable: true);
+            this.SendMessageToServer(EventCode.CarDamage, data, reliable: true);
         }
 
         public void ClientAddMarker(Vector3 position, Vector3 normal, MarkerType t = MarkerType.Marker)
@@ -5080,17 +5076,17 @@ namespace Landfall.Network
 
         public void ClientChangeGear(int[] gear)
         {
-            int l = gear.Length;
+            int gearCount = gear.Length;
             // 1 player byte, an Int32 count, and 4 bytes per gear id. For example, 3 items gives
             // 17 bytes.
-            byte[] update = new byte[(l * 4) + 4 + 1];
+            byte[] update = new byte[(gearCount * 4) + 4 + 1];
             using (var m = new MemoryStream(update))
             {
                 using (var writer = new BinaryWriter(m))
                 {
                     writer.Write(LocalPlayer.PlayerIndex);
-                    writer.Write(l);
-                    for (int i = 0; i < l; i++)
+                    writer.Write(gearCount);
+                    for (int i = 0; i < gearCount; i++)
                     {
                         writer.Write(gear[i]);
                     }
@@ -5257,8 +5253,6 @@ namespace Landfall.Network
 
         public void ClientRequestPickUp(Pickup weaponPickUp, byte slot)
         {
-            NetworkGun wep = FindWeapon(weaponPickUp.NetworkIndex);
-
             byte[] weaponPickUpRequest = new byte[6];
             using (MemoryStream m = new MemoryStream(weaponPickUpRequest))
             {
@@ -5318,17 +5312,17 @@ namespace Landfall.Network
         {
             // A random token is stored before sending. HandlePingRecieved matches the echoed token
             // to measure the round trip.
-            int l = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
-            PingHandler.AddPingMessage(l);
-            byte[] empty = BitConverter.GetBytes(l);
-            this.SendMessageToServer(EventCode.Ping, empty, reliable: true);
+            int token = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
+            PingHandler.AddPingMessage(token);
+            byte[] tokenBytes = BitConverter.GetBytes(token);
+            this.SendMessageToServer(EventCode.Ping, tokenBytes, reliable: true);
         }
         private void PingUnityServer()
         {
-            int l = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
-            PingHandler.AddPingMessage(l);
-            byte[] empty = BitConverter.GetBytes(l);
-            this.SendMessageToServer(EventCode.TABGPing, empty, reliable: true);
+            int token = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
+            PingHandler.AddPingMessage(token);
+            byte[] tokenBytes = BitConverter.GetBytes(token);
+            this.SendMessageToServer(EventCode.TABGPing, tokenBytes, reliable: true);
         }
         public void ClearWeaponsOfPlayers()
         {
@@ -5479,12 +5473,12 @@ namespace Landfall.Network
                 attachmentPrefabs[i] = this.m_LootDatabase.GetDataEntry(attachments[i]).prefab;
             }
             Player.localPlayer.m_interactionHandler.PickUp(GameObject.Instantiate<Pickup>(weaponPrefab.GetComponent<Pickup>()), true, Pickup.EquipSlots.None, InteractionHandler.PickupMode.Full);
-            Gun component = weaponPrefab.GetComponent<Gun>();
-            if (component && component.m_ammoType)
+            Gun gun = weaponPrefab.GetComponent<Gun>();
+            if (gun && gun.m_ammoType)
             {
-                GameObject gameObject = GameObject.Instantiate(component.m_ammoType);
-                gameObject.GetComponent<Pickup>().m_quanitity = ammoQuantity;
-                Player.localPlayer.m_interactionHandler.PickUp(gameObject.GetComponent<Pickup>(), true, Pickup.EquipSlots.None, InteractionHandler.PickupMode.Full);
+                GameObject ammo = GameObject.Instantiate(gun.m_ammoType);
+                ammo.GetComponent<Pickup>().m_quanitity = ammoQuantity;
+                Player.localPlayer.m_interactionHandler.PickUp(ammo.GetComponent<Pickup>(), true, Pickup.EquipSlots.None, InteractionHandler.PickupMode.Full);
             }
         }
 
@@ -5514,10 +5508,10 @@ namespace Landfall.Network
             int amountOfPlayers = this.m_AlivePlayers.Count;
             for (int i = 0; i < amountOfPlayers; i++)
             {
-                GameObject pl = this.m_AlivePlayers[i].PlayerObject;
-                if (pl != null)
+                GameObject playerObject = this.m_AlivePlayers[i].PlayerObject;
+                if (playerObject != null)
                 {
-                    GameObject.Destroy(pl);
+                    GameObject.Destroy(playerObject);
                     yield return 0;
                 }
             }
@@ -5555,11 +5549,11 @@ namespace Landfall.Network
             var doors = FindObjectsOfType<MapDoorTAG>();
             for (int i = 0, amount = doors.Length; i < amount; i++)
             {
-                MapDoorTAG m = doors[i];
-                BrawlSpawnHouseTag spawner = m.GetComponentInParent<BrawlSpawnHouseTag>();
+                MapDoorTAG door = doors[i];
+                BrawlSpawnHouseTag spawner = door.GetComponentInParent<BrawlSpawnHouseTag>();
                 if(spawner.TeamID == this.LocalPlayer.GroupIndex)
                 {
-                    m.OpenDoor();
+                    door.OpenDoor();
                 }
             }
         }
@@ -5656,18 +5650,18 @@ namespace Landfall.Network
         public TABGPlayerClient[] GetTeamMates(bool includeLocalPlayer, bool hard = false)
         {
             TABGPlayerClient watchingPlayer;
-            byte tempTeam;
+            byte watchedTeam;
             if (this.IsSpectating)
             {
                 watchingPlayer = this.m_SpectatingPlayer;
-                tempTeam = this.m_SpectatingPlayer.GroupIndex;
+                watchedTeam = this.m_SpectatingPlayer.GroupIndex;
             }
             else
             {
-                tempTeam = LocalPlayer.GroupIndex;
+                watchedTeam = LocalPlayer.GroupIndex;
                 watchingPlayer = LocalPlayer;
             }
-            List<TABGPlayerClient> allPlayerGroup = FindGroup(tempTeam, true);
+            List<TABGPlayerClient> allPlayerGroup = FindGroup(watchedTeam, true);
 
             if (!includeLocalPlayer)
             {
