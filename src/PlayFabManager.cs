@@ -523,9 +523,9 @@ public static class PlayFabManager
 		}, OnPlayerGetInventoryError);
 	}
 
-	private static void OnPlayerGetInventoryError(PlayFabError obj)
+	private static void OnPlayerGetInventoryError(PlayFabError error)
 	{
-		LandLog.Log("There was an error loading player inventory data " + obj.ErrorMessage);
+		LandLog.Log("There was an error loading player inventory data " + error.ErrorMessage);
 	}
 
 	private static void OnPlayerGetInventory(GetUserInventoryResult obj)
@@ -615,20 +615,20 @@ public static class PlayFabManager
 
 		PlayFabClientAPI.GetCatalogItems(cRequest, OnCatalogRecieved, OnGetCatalogError);
 	}
-	private static void OnGetCatalogError(PlayFabError obj)
+	private static void OnGetCatalogError(PlayFabError error)
 	{
-		LandLog.LogError("There was an error while retrieving catalog " + obj.ErrorMessage);
+		LandLog.LogError("There was an error while retrieving catalog " + error.ErrorMessage);
 	}
 
 
-	private static void OnStoreRecievedError(PlayFabError obj)
+	private static void OnStoreRecievedError(PlayFabError error)
 	{
-		LandLog.Log("StoreRecievedError: " + obj.ErrorMessage);
+		LandLog.Log("StoreRecievedError: " + error.ErrorMessage);
 	}
 
-	private static void OnFeauturedShopRecieved(GetStoreItemsResult obj)
+	private static void OnFeauturedShopRecieved(GetStoreItemsResult result)
 	{
-		var store = obj.Store;
+		var store = result.Store;
 		List<CatalogItem> items = new List<CatalogItem>();
 
 		foreach (var item in store)
@@ -648,10 +648,10 @@ public static class PlayFabManager
 	/// <summary>
 	/// Shop Items are defined as content in playfab store
 	/// </summary>
-	/// <param name="obj"></param>
-	private static void OnThriftShopRecieved(GetStoreItemsResult obj)
+	/// <param name="result"></param>
+	private static void OnThriftShopRecieved(GetStoreItemsResult result)
 	{
-		var store = obj.Store;
+		var store = result.Store;
 		List<CatalogItem> items = new List<CatalogItem>();
 		foreach (var item in store)
 		{
@@ -970,7 +970,7 @@ public static class PlayFabManager
 		PlayFabClientAPI.GetUserReadOnlyData(request, OnPlayerTitleData, OnPlayerTitleDataError);
 	}
 
-	private static void OnPlayerTitleDataError(PlayFabError obj)
+	private static void OnPlayerTitleDataError(PlayFabError error)
 	{
 		LandLog.Log("There was an error loading player title data");
 	}
@@ -1351,18 +1351,18 @@ public static class PlayFabManager
 		PlayFabClientAPI.GetPlayerStatistics(new GetPlayerStatisticsRequest(), OnGetStats, OnGetStatsError);
 	}
 
-	private static void OnGetStatsError(PlayFabError obj)
+	private static void OnGetStatsError(PlayFabError error)
 	{
 		LandLog.Log("Therte was a problem recieving Playfab Stats!");
 	}
 
-	private static void OnGetStats(GetPlayerStatisticsResult obj)
+	private static void OnGetStats(GetPlayerStatisticsResult result)
 	{
 		LandLog.Log("Sucessfully recieved Playfab Stats!");
 		// The table is rebuilt on each load; stat names that are not PlayFabStats members are
 		// skipped, and a name repeated in one result would throw on Add.
 		m_CurrentStats = new Dictionary<PlayFabStats, int>();
-		foreach (var item in obj.Statistics)
+		foreach (var item in result.Statistics)
 		{
 			if (Enum.TryParse(item.StatisticName, out PlayFabStats stat))
 			{
