@@ -636,8 +636,8 @@ public static class PlayFabManager
 			var id = item.ItemId;
 			// The catalog dictionary has to be filled first; a store item missing from the catalog
 			// is added as null.
-			var playfanCat = GetCatalogItemFromStoreID(id);
-			items.Add(playfanCat);
+			var catalogItem = GetCatalogItemFromStoreID(id);
+			items.Add(catalogItem);
 		}
 
 		m_TABGStoreWrapper.AddFeauturedShopItems(items);
@@ -656,8 +656,8 @@ public static class PlayFabManager
 		foreach (var item in store)
 		{
 			var id = item.ItemId;
-			var playfanCat = GetCatalogItemFromStoreID(id);
-			items.Add(playfanCat);
+			var catalogItem = GetCatalogItemFromStoreID(id);
+			items.Add(catalogItem);
 		}
 
 		LandLog.Log("Adding: " + items.Count + " Items to the thrift Store");
@@ -697,19 +697,19 @@ public static class PlayFabManager
 	public static void GetShops()
 	{
 
-		GetStoreItemsRequest tRequest = new GetStoreItemsRequest
+		GetStoreItemsRequest thriftShopRequest = new GetStoreItemsRequest
 		{
 			StoreId = PlayfabKeys.THRIFTSHOP_PLAYFAB_STORE_ID_KEY,
 			CatalogVersion = PlayfabKeys.LANDFALL_CATALOG_KEY
 		};
-		PlayFabClientAPI.GetStoreItems(tRequest, OnThriftShopRecieved, OnStoreRecievedError);
+		PlayFabClientAPI.GetStoreItems(thriftShopRequest, OnThriftShopRecieved, OnStoreRecievedError);
 
-		GetStoreItemsRequest tRequest2 = new GetStoreItemsRequest
+		GetStoreItemsRequest featuredShopRequest = new GetStoreItemsRequest
 		{
 			StoreId = PlayfabKeys.FEATURED_PLAYFAB_STORE_ID_KEY,
 			CatalogVersion = PlayfabKeys.LANDFALL_CATALOG_KEY
 		};
-		PlayFabClientAPI.GetStoreItems(tRequest2, OnFeauturedShopRecieved, OnStoreRecievedError);
+		PlayFabClientAPI.GetStoreItems(featuredShopRequest, OnFeauturedShopRecieved, OnStoreRecievedError);
 	}
 
 	public static CatalogItem GetCatalogItemFromStoreID(string id)
