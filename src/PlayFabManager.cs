@@ -482,7 +482,7 @@ public static class PlayFabManager
 								{
 									LandLog.Log($"Leveled up. Fetching rewards for level: {i}   :   {item.ToString()} ");
 
-									PhotonServerConnector.Instance.EnqueRewardUI(item, i, "BATTLEPASS LEVEL UP", (float)4.5);
+									PhotonServerConnector.Instance.EnqueRewardUI(item, i, "BATTLEPASS LEVEL UP", 4.5f);
 								}
 							}
 						}
@@ -918,12 +918,11 @@ public static class PlayFabManager
 	/// </summary>
 	public static void SetPlayerTitleData(Dictionary<string, string> data)
 	{
-		Dictionary<string, string> updateData = data;
-		SetLocalPlayerTitleData(updateData);
+		SetLocalPlayerTitleData(data);
 
 		PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest()
 		{
-			Data = updateData,
+			Data = data,
 			Permission = UserDataPermission.Public
 		}, (result) =>
 		{
@@ -1503,16 +1502,14 @@ public static class PlayFabManager
 			var itemIndex = dripData[i];
 			var itemColour = dripData[i + 1];
 
-			var ID = "NULL";
+			var itemID = "NULL";
 
 			if (itemIndex >= 0)
 			{
-				ID = GearDatabase.Instance.GetDataEntry(itemIndex).itemID;
+				itemID = GearDatabase.Instance.GetDataEntry(itemIndex).itemID;
 			}
 
-			var str = string.Format("{0}{1}&{2}", i == 0 ? "" : "|", ID, itemColour);
-
-			result += str;
+			result += string.Format("{0}{1}&{2}", i == 0 ? "" : "|", itemID, itemColour);
 		}
 
 		return result;
