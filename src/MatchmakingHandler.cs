@@ -181,18 +181,18 @@ public class MatchmakingHandler : MonoBehaviour
         PhotonServerConnector.m_SteamLobby.SendSearchStatus();
     }
 
-    private void OnUnityMatchMakingResponse(MultiplayAssignment obj)
+    private void OnUnityMatchMakingResponse(MultiplayAssignment assignment)
     {
         // Only the Found status connects. Any other status is just logged and the search keeps
         // running.
-        LandLog.Log("Unity Matchmaker response: " + obj.Status.ToString());
+        LandLog.Log("Unity Matchmaker response: " + assignment.Status.ToString());
 
-        if (obj.Status == MultiplayAssignment.StatusOptions.Found)
+        if (assignment.Status == MultiplayAssignment.StatusOptions.Found)
         {
             UpdateMatchmakingState(JoinState.Joined);
 
-            string ip = obj.Ip;
-            var port = obj.Port;
+            string ip = assignment.Ip;
+            var port = assignment.Port;
 
             // Marks this connection as coming from matchmaking and records its start time on the
             // unscaled clock.
@@ -202,7 +202,7 @@ public class MatchmakingHandler : MonoBehaviour
             LastConnectedIP = ip;
             LastConnectedPort = port.ToString();
 
-            ServerConnector.Instance.ConnectToServerIP(ip, (ushort)port, obj.MatchId);
+            ServerConnector.Instance.ConnectToServerIP(ip, (ushort)port, assignment.MatchId);
         }
     }
 
@@ -210,16 +210,16 @@ public class MatchmakingHandler : MonoBehaviour
     /// Reverses everything a search set up: the button label, the connection flags, and the waiting
     /// UI.
     /// </summary>
-    private void OnUnityMatchMakingError(string obj)
+    private void OnUnityMatchMakingError(string error)
     {
-        LandLog.Log("Unity Matchmaker Error Response: " + obj);
+        LandLog.Log("Unity Matchmaker Error Response: " + error);
         OnCancelSearch();
         ConnectedViaMatchmaking = false;
         TimeAtConnect = 0;
         m_MatchmakingUIHandler.Hide();
-        GlobalCanvasSingleton.Instance.UIMessageBox.QueueMessage(obj);
+        GlobalCanvasSingleton.Instance.UIMessageBox.QueueMessage(error);
 
-        PlayFabManager.SendMatchmakingInternalErrorEvent(obj, UnityServices.ExternalUserId, ServerConnector.PlayerName);
+        PlayFabManager.SendMatchmakingInternalErrorEvent(error, UnityServices.ExternalUserId, ServerConnector.PlayerName);
     }
 
 
