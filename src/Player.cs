@@ -119,19 +119,19 @@ public class Player : MonoBehaviour
 	internal void LookAt(Vector3 position, bool ignoreY = false, float lerpSpeed = 0f)
 	{
 		Vector3 lookAt = position - this.m_head.transform.position;
-		Vector3 lookAt2 = lookAt;
-		lookAt2.y = 0f;
+		Vector3 flatLookAt = lookAt;
+		flatLookAt.y = 0f;
 		if (ignoreY)
 		{
-			lookAt = lookAt2;
+			lookAt = flatLookAt;
 		}
 		if (lerpSpeed != 0f)
 		{
-			this.xRot.rotation = Quaternion.Lerp(this.xRot.rotation, Quaternion.LookRotation(lookAt2), lerpSpeed);
+			this.xRot.rotation = Quaternion.Lerp(this.xRot.rotation, Quaternion.LookRotation(flatLookAt), lerpSpeed);
 			this.yRot.rotation = Quaternion.Lerp(this.yRot.rotation, Quaternion.LookRotation(lookAt), lerpSpeed);
 			return;
 		}
-		this.xRot.rotation = Quaternion.LookRotation(lookAt2);
+		this.xRot.rotation = Quaternion.LookRotation(flatLookAt);
 		this.yRot.rotation = Quaternion.LookRotation(lookAt);
 	}
 
@@ -182,10 +182,10 @@ public class Player : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		HasControl component = base.GetComponent<HasControl>();
+		HasControl control = base.GetComponent<HasControl>();
 		if (!PhotonServerConnector.IsNetworkMatch && !BossFightHandler.IN_BOSS_FIGHT)
 		{
-			if (component.hasControl)
+			if (control.hasControl)
 				Initialize(true);
 			else
 				Initialize(false);
@@ -472,27 +472,27 @@ public class Player : MonoBehaviour
 		{
 			for (int i = 0; i < CurseDatabase.Instance.BlessingCount; i++)
 			{
-				var id = CurseDatabase.Instance.GetBlessingDataEntry(i);
-				string description = id.curse.curseName;
-				CurseList rarity = id.curse.rarity;
-				List<StatDescription> stats = id.curse.statDescriptions;
-				GameObject.Instantiate(id.curse, localPlayer.footLeft.transform.position, Quaternion.identity, null);
+				var blessing = CurseDatabase.Instance.GetBlessingDataEntry(i);
+				string description = blessing.curse.curseName;
+				CurseList rarity = blessing.curse.rarity;
+				List<StatDescription> stats = blessing.curse.statDescriptions;
+				GameObject.Instantiate(blessing.curse, localPlayer.footLeft.transform.position, Quaternion.identity, null);
 			}
 		}
 		// Spawns every vehicle in a row, 3 units apart, starting 4 units to the right of the hip
 		// (Vector3.left × -4). Errors are logged so the frame continues.
 		if (Input.GetKeyDown(KeyCode.C) && this == localPlayer)
 		{
-			var g = -4f;
+			var offset = -4f;
 			try
 			{
-				foreach (var i in CarDatabase.Instance.items)
+				foreach (var car in CarDatabase.Instance.items)
 				{
-					Debug.Log(i.Value.prefab.name);
-					GameObject.Instantiate(i.Value.prefab,
-						this.Hip.transform.position + Vector3.left * g,
+					Debug.Log(car.Value.prefab.name);
+					GameObject.Instantiate(car.Value.prefab,
+						this.Hip.transform.position + Vector3.left * offset,
 						Quaternion.identity, null);
-					g += 3;
+					offset += 3;
 				}
 			}
 			catch (Exception e)
@@ -537,14 +537,14 @@ public class Player : MonoBehaviour
     /// </summary>
     public IEnumerator SpawnItems()
 	{
-		int a = 0;
-		foreach (var i in LootDatabase.Instance.items)
+		int spawned = 0;
+		foreach (var loot in LootDatabase.Instance.items)
 		{
-			GameObject.Instantiate(i.Value.prefab,
+			GameObject.Instantiate(loot.Value.prefab,
 				this.m_hip.transform.position,
 				Quaternion.identity, null);
-			a++;
-			if (a % 20 == 0)
+			spawned++;
+			if (spawned % 20 == 0)
 			{
 				yield return null;
 			}		
