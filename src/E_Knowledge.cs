@@ -7,20 +7,20 @@ public class E_Knowledge : MonoBehaviour
     public TextMeshProUGUI hpText;
     public TextMeshProUGUI nameText;
     public TextMeshProUGUI levelText;
-    private PlayerDeath dth;
-    private Player pl;
+    private PlayerDeath playerDeath;
+    private Player player;
     private Canvas canvas;
     // Start is called before the first frame update
     void Start()
     {
         canvas = GetComponentInChildren<Canvas>();
-        dth = GetComponentInParent<PlayerDeath>();
-        pl = GetComponentInParent<Player>();
-        NetworkPlayer netP = pl.GetComponent<NetworkPlayer>();
+        playerDeath = GetComponentInParent<PlayerDeath>();
+        player = GetComponentInParent<Player>();
+        NetworkPlayer networkPlayer = player.GetComponent<NetworkPlayer>();
         // A Player without a NetworkPlayer is labelled Enemy.
-        if(netP)
+        if(networkPlayer)
         {
-            nameText.text = netP.m_Player.PlayerName;
+            nameText.text = networkPlayer.m_Player.PlayerName;
 		}
 		else
 		{
@@ -32,14 +32,14 @@ public class E_Knowledge : MonoBehaviour
     // Update is called once per frame
     void LateUpdate()
     {
-        if(dth)
-        hpText.text = (dth.health * pl.stats.Health()).ToString("F0")+ " / " + (100 * pl.stats.Health()).ToString("F0");
-        if(dth && dth.dead)
+        if(playerDeath)
+        hpText.text = (playerDeath.health * player.stats.Health()).ToString("F0")+ " / " + (100 * player.stats.Health()).ToString("F0");
+        if(playerDeath && playerDeath.dead)
         {
             // Only hidden; nothing here shows the canvas again.
             canvas.enabled = false;
 		}
-        if(pl == null)
+        if(player == null)
         {
             Destroy(gameObject);
         }
