@@ -33,25 +33,25 @@ public class FloatyButton : MonoBehaviour
         {
             buttonTarget.position = target.position;
         }
-        Vector3 tz = Vector3.zero;
+        Vector3 targetPos = Vector3.zero;
         if (buttonTarget)
         {
-            tz = buttonTarget.TransformPoint(buttonOffset);
+            targetPos = buttonTarget.TransformPoint(buttonOffset);
         }
         else
         {
-            tz = target.position;
+            targetPos = target.position;
         }
         // The cap is applied in root-local space, so capY is a height relative to the root.
-        Vector3 pos = transform.root.InverseTransformPoint(tz);
+        Vector3 pos = transform.root.InverseTransformPoint(targetPos);
         pos.y = Mathf.Clamp(pos.y, -Mathf.Infinity, capY);
         // Set within 0.1 of the cap and never cleared here.
         if (pos.y > capY - 0.1f)
         {
             isTooHighUp = true;
         }
-        tz = transform.root.TransformPoint(pos);
-        Vector3 dir = tz - button.position;
+        targetPos = transform.root.TransformPoint(pos);
+        Vector3 dir = targetPos - button.position;
         // Damped spring: velocity gains the gap times delta, moves at 50 times that, and loses 20%
         // each frame.
         velocity += dir * delta;
