@@ -9,9 +9,9 @@ public class RigidBodyIndex : MonoBehaviour
     public byte Player { get; private set; }
     public byte Index { get; private set; }
 
-    public void Init(byte p, byte i)
+    public void Init(byte player, byte index)
     {
-        Player = p;
-        Index = i;
+        Player = player;
+        Index = index;
     }
 }
