@@ -25,7 +25,7 @@ public class InternalNetworkOwner
         OwnerPlayer = owner.OwnerPlayer;
 
         // IsMine is compared again against the current local player rather than copied.
-        isMine = (OwnerID == PhotonServerHandler.instance.LocalPlayer.PlayerIndex) ? true : false;
+        isMine = OwnerID == PhotonServerHandler.instance.LocalPlayer.PlayerIndex;
     }
 
     public InternalNetworkOwner(byte owner, Transform ownerRoot = null)
@@ -39,7 +39,7 @@ public class InternalNetworkOwner
             OwnerPlayer = ownerRoot.GetComponent<NetworkPlayer>().m_Player;
         }
 
-        isMine = (OwnerID == PhotonServerHandler.instance.LocalPlayer.PlayerIndex) ? true : false;
+        isMine = OwnerID == PhotonServerHandler.instance.LocalPlayer.PlayerIndex;
     }
 
     public bool IsMine()
