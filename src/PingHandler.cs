@@ -23,8 +23,7 @@ public static class PingHandler
 
     public static void AddPingMessage(int identifier)
     {
-        var msg = new PingMessage(identifier);
-        m_PingMessages.Add(msg);
+        m_PingMessages.Add(new PingMessage(identifier));
     }
 
 
