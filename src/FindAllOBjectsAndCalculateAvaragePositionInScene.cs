@@ -6,15 +6,15 @@ public class FindAllOBjectsAndCalculateAvaragePositionInScene : MonoBehaviour
     public Vector3 avaragePosition;
     private void Update()
     {
-        int i = 0;
+        int searches = 0;
         // Roughly once per 1000 frames, repeats the full-scene search 100 times.
         if (Random.value < 0.001f)
         {
-            i = 100;
+            searches = 100;
         }
-        if (i > 0)
+        if (searches > 0)
         {
-            for (int t = 0; t < i; t++)
+            for (int i = 0; i < searches; i++)
             {
                 allObjects = FindObjectsOfType<GameObject>();
             }
