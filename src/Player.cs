@@ -377,7 +377,7 @@ public class Player : MonoBehaviour
 		{
 			if (changeSize)
 			{
-				GetComponentInChildren<RigidbodyToggler>().ScaleRigs(GetHealth());
+				GetComponentInChildren<RigidbodyToggler>().ScaleRigs(GetRigScale());
 			}
 		}
 
@@ -388,7 +388,7 @@ public class Player : MonoBehaviour
 
 	internal void StatsChanged()
 	{
-		GetComponentInChildren<RigidbodyToggler>().ScaleRigs(GetHealth());
+		GetComponentInChildren<RigidbodyToggler>().ScaleRigs(GetRigScale());
 		stats.selfKnockbackMultiplier = 1 / stats.Health();
 	}
 
@@ -396,7 +396,7 @@ public class Player : MonoBehaviour
 	/// Scale grows more slowly than health. With Health() 4 and size 1: 4^0.7 ≈ 2.64, (2.64 - 1) ×
 	/// 0.5 = 0.82, giving 1.82.
 	/// </summary>
-	private float GetHealth()
+	private float GetRigScale()
 	{
 		float modifier = Mathf.Pow(stats.Health(), 0.7f)-1;
 		modifier *= 0.5f;
