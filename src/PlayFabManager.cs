@@ -482,7 +482,7 @@ public static class PlayFabManager
 								{
 									LandLog.Log($"Leveled up. Fetching rewards for level: {i}   :   {item.ToString()} ");
 
-									PhotonServerConnector.Instance.EnqueRewardUI(item, i, "BATTLEPASS LEVEL UP", (float)4.5);
+									PhotonServerConnector.Instance.EnqueRewardUI(item, i, "BATTLEPASS LEVEL UP", 4.5f);
 								}
 							}
 						}
@@ -523,9 +523,9 @@ public static class PlayFabManager
 		}, OnPlayerGetInventoryError);
 	}
 
-	private static void OnPlayerGetInventoryError(PlayFabError obj)
+	private static void OnPlayerGetInventoryError(PlayFabError error)
 	{
-		LandLog.Log("There was an error loading player inventory data " + obj.ErrorMessage);
+		LandLog.Log("There was an error loading player inventory data " + error.ErrorMessage);
 	}
 
 	private static void OnPlayerGetInventory(GetUserInventoryResult obj)
@@ -615,20 +615,20 @@ public static class PlayFabManager
 
 		PlayFabClientAPI.GetCatalogItems(cRequest, OnCatalogRecieved, OnGetCatalogError);
 	}
-	private static void OnGetCatalogError(PlayFabError obj)
+	private static void OnGetCatalogError(PlayFabError error)
 	{
-		LandLog.LogError("There was an error while retrieving catalog " + obj.ErrorMessage);
+		LandLog.LogError("There was an error while retrieving catalog " + error.ErrorMessage);
 	}
 
 
-	private static void OnStoreRecievedError(PlayFabError obj)
+	private static void OnStoreRecievedError(PlayFabError error)
 	{
-		LandLog.Log("StoreRecievedError: " + obj.ErrorMessage);
+		LandLog.Log("StoreRecievedError: " + error.ErrorMessage);
 	}
 
-	private static void OnFeauturedShopRecieved(GetStoreItemsResult obj)
+	private static void OnFeauturedShopRecieved(GetStoreItemsResult result)
 	{
-		var store = obj.Store;
+		var store = result.Store;
 		List<CatalogItem> items = new List<CatalogItem>();
 
 		foreach (var item in store)
@@ -636,8 +636,8 @@ public static class PlayFabManager
 			var id = item.ItemId;
 			// The catalog dictionary has to be filled first; a store item missing from the catalog
 			// is added as null.
-			var playfanCat = GetCatalogItemFromStoreID(id);
-			items.Add(playfanCat);
+			var catalogItem = GetCatalogItemFromStoreID(id);
+			items.Add(catalogItem);
 		}
 
 		m_TABGStoreWrapper.AddFeauturedShopItems(items);
@@ -648,16 +648,16 @@ public static class PlayFabManager
 	/// <summary>
 	/// Shop Items are defined as content in playfab store
 	/// </summary>
-	/// <param name="obj"></param>
-	private static void OnThriftShopRecieved(GetStoreItemsResult obj)
+	/// <param name="result"></param>
+	private static void OnThriftShopRecieved(GetStoreItemsResult result)
 	{
-		var store = obj.Store;
+		var store = result.Store;
 		List<CatalogItem> items = new List<CatalogItem>();
 		foreach (var item in store)
 		{
 			var id = item.ItemId;
-			var playfanCat = GetCatalogItemFromStoreID(id);
-			items.Add(playfanCat);
+			var catalogItem = GetCatalogItemFromStoreID(id);
+			items.Add(catalogItem);
 		}
 
 		LandLog.Log("Adding: " + items.Count + " Items to the thrift Store");
@@ -697,19 +697,19 @@ public static class PlayFabManager
 	public static void GetShops()
 	{
 
-		GetStoreItemsRequest tRequest = new GetStoreItemsRequest
+		GetStoreItemsRequest thriftShopRequest = new GetStoreItemsRequest
 		{
 			StoreId = PlayfabKeys.THRIFTSHOP_PLAYFAB_STORE_ID_KEY,
 			CatalogVersion = PlayfabKeys.LANDFALL_CATALOG_KEY
 		};
-		PlayFabClientAPI.GetStoreItems(tRequest, OnThriftShopRecieved, OnStoreRecievedError);
+		PlayFabClientAPI.GetStoreItems(thriftShopRequest, OnThriftShopRecieved, OnStoreRecievedError);
 
-		GetStoreItemsRequest tRequest2 = new GetStoreItemsRequest
+		GetStoreItemsRequest featuredShopRequest = new GetStoreItemsRequest
 		{
 			StoreId = PlayfabKeys.FEATURED_PLAYFAB_STORE_ID_KEY,
 			CatalogVersion = PlayfabKeys.LANDFALL_CATALOG_KEY
 		};
-		PlayFabClientAPI.GetStoreItems(tRequest2, OnFeauturedShopRecieved, OnStoreRecievedError);
+		PlayFabClientAPI.GetStoreItems(featuredShopRequest, OnFeauturedShopRecieved, OnStoreRecievedError);
 	}
 
 	public static CatalogItem GetCatalogItemFromStoreID(string id)
@@ -918,12 +918,11 @@ public static class PlayFabManager
 	/// </summary>
 	public static void SetPlayerTitleData(Dictionary<string, string> data)
 	{
-		Dictionary<string, string> updateData = data;
-		SetLocalPlayerTitleData(updateData);
+		SetLocalPlayerTitleData(data);
 
 		PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest()
 		{
-			Data = updateData,
+			Data = data,
 			Permission = UserDataPermission.Public
 		}, (result) =>
 		{
@@ -970,7 +969,7 @@ public static class PlayFabManager
 		PlayFabClientAPI.GetUserReadOnlyData(request, OnPlayerTitleData, OnPlayerTitleDataError);
 	}
 
-	private static void OnPlayerTitleDataError(PlayFabError obj)
+	private static void OnPlayerTitleDataError(PlayFabError error)
 	{
 		LandLog.Log("There was an error loading player title data");
 	}
@@ -1351,18 +1350,18 @@ public static class PlayFabManager
 		PlayFabClientAPI.GetPlayerStatistics(new GetPlayerStatisticsRequest(), OnGetStats, OnGetStatsError);
 	}
 
-	private static void OnGetStatsError(PlayFabError obj)
+	private static void OnGetStatsError(PlayFabError error)
 	{
 		LandLog.Log("Therte was a problem recieving Playfab Stats!");
 	}
 
-	private static void OnGetStats(GetPlayerStatisticsResult obj)
+	private static void OnGetStats(GetPlayerStatisticsResult result)
 	{
 		LandLog.Log("Sucessfully recieved Playfab Stats!");
 		// The table is rebuilt on each load; stat names that are not PlayFabStats members are
 		// skipped, and a name repeated in one result would throw on Add.
 		m_CurrentStats = new Dictionary<PlayFabStats, int>();
-		foreach (var item in obj.Statistics)
+		foreach (var item in result.Statistics)
 		{
 			if (Enum.TryParse(item.StatisticName, out PlayFabStats stat))
 			{
@@ -1503,16 +1502,14 @@ public static class PlayFabManager
 			var itemIndex = dripData[i];
 			var itemColour = dripData[i + 1];
 
-			var ID = "NULL";
+			var itemID = "NULL";
 
 			if (itemIndex >= 0)
 			{
-				ID = GearDatabase.Instance.GetDataEntry(itemIndex).itemID;
+				itemID = GearDatabase.Instance.GetDataEntry(itemIndex).itemID;
 			}
 
-			var str = string.Format("{0}{1}&{2}", i == 0 ? "" : "|", ID, itemColour);
-
-			result += str;
+			result += string.Format("{0}{1}&{2}", i == 0 ? "" : "|", itemID, itemColour);
 		}
 
 		return result;
