@@ -176,12 +176,11 @@ namespace Landfall.Network
 			{
 				return new byte[0];
 			}
-			byte b = 1;
 			byte[] array = new byte[2 * roomName.Length + 1];
 			using (MemoryStream output = new MemoryStream(array))
 			{
 				using BinaryWriter binaryWriter = new BinaryWriter(output);
-				binaryWriter.Write(b);
+				binaryWriter.Write((byte)SteamLobbyMessageType.JoinedRoom);
 				binaryWriter.Write(roomName);
 			}
 			return array;
@@ -585,12 +584,11 @@ namespace Landfall.Network
 			{
 				return new byte[0];
 			}
-			byte b = 5;
 			byte[] array = new byte[2];
 			using (MemoryStream output = new MemoryStream(array))
 			{
 				using BinaryWriter binaryWriter = new BinaryWriter(output);
-				binaryWriter.Write(b);
+				binaryWriter.Write((byte)SteamLobbyMessageType.RequestCancelMatchmaking);
 			}
 			return array;
 		}
@@ -601,12 +599,11 @@ namespace Landfall.Network
 			{
 				return new byte[0];
 			}
-			byte b = 6;
 			byte[] array = new byte[2];
 			using (MemoryStream output = new MemoryStream(array))
 			{
 				using BinaryWriter binaryWriter = new BinaryWriter(output);
-				binaryWriter.Write(b);
+				binaryWriter.Write((byte)SteamLobbyMessageType.CancelMatchmaking);
 			}
 			return array;
 		}
@@ -617,12 +614,11 @@ namespace Landfall.Network
 			{
 				return new byte[0];
 			}
-			byte b = 3;
 			byte[] array = new byte[2];
 			using (MemoryStream output = new MemoryStream(array))
 			{
 				using BinaryWriter binaryWriter = new BinaryWriter(output);
-				binaryWriter.Write(b);
+				binaryWriter.Write((byte)SteamLobbyMessageType.RequestStart);
 				binaryWriter.Write((byte)0);
 			}
 			return array;
@@ -722,9 +718,8 @@ namespace Landfall.Network
 		/// </summary>
 		public void SendSearchStatus()
 		{
-			byte[] array = new byte[1];
-			array[0] = 4;
-			byte[] data = array;
+			byte[] data = new byte[1];
+			data[0] = (byte)SteamLobbyMessageType.Searching;
 			SendDataThroughLobby(data);
 		}
 	}
