@@ -176,20 +176,20 @@ namespace Landfall.Network
 			{
 				return new byte[0];
 			}
-			byte[] array = new byte[2 * roomName.Length + 1];
-			using (MemoryStream output = new MemoryStream(array))
+			byte[] roomData = new byte[2 * roomName.Length + 1];
+			using (MemoryStream output = new MemoryStream(roomData))
 			{
 				using BinaryWriter binaryWriter = new BinaryWriter(output);
 				binaryWriter.Write((byte)SteamLobbyMessageType.JoinedRoom);
 				binaryWriter.Write(roomName);
 			}
-			return array;
+			return roomData;
 		}
 
 		public void InviteFriend(CSteamID id)
 		{
-			bool flag = SteamMatchmaking.InviteUserToLobby(CurrentLobby, id);
-			LandLog.Log("Sent invite to friend: " + id.ToString() + (flag ? " SUCCESS!" : " FAIL"));
+			bool invited = SteamMatchmaking.InviteUserToLobby(CurrentLobby, id);
+			LandLog.Log("Sent invite to friend: " + id.ToString() + (invited ? " SUCCESS!" : " FAIL"));
 		}
 
 		private bool SendDataThroughLobby(byte[] data)
@@ -203,24 +203,24 @@ namespace Landfall.Network
 		/// </summary>
 		public void GetFriendsPlayingTABG(Action<List<CSteamID>> onList)
 		{
-			List<CSteamID> list = new List<CSteamID>();
+			List<CSteamID> lobbyMembers = new List<CSteamID>();
 			for (int i = 0; i < NumberOfMembers; i++)
 			{
-				list.Add(SteamMatchmaking.GetLobbyMemberByIndex(CurrentLobby, i));
+				lobbyMembers.Add(SteamMatchmaking.GetLobbyMemberByIndex(CurrentLobby, i));
 			}
-			List<CSteamID> list2 = new List<CSteamID>();
+			List<CSteamID> friendsPlaying = new List<CSteamID>();
 			int friendCount = SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagImmediate);
 			FriendGameInfo_t pFriendGameInfo = default(FriendGameInfo_t);
 			for (int j = 0; j < friendCount; j++)
 			{
-				CSteamID friendByIndex = SteamFriends.GetFriendByIndex(j, EFriendFlags.k_EFriendFlagImmediate);
-				if (SteamFriends.GetFriendGamePlayed(friendByIndex, out pFriendGameInfo) && pFriendGameInfo.m_gameID.AppID() == TABG_APPID && !list.Contains(friendByIndex))
+				CSteamID friendID = SteamFriends.GetFriendByIndex(j, EFriendFlags.k_EFriendFlagImmediate);
+				if (SteamFriends.GetFriendGamePlayed(friendID, out pFriendGameInfo) && pFriendGameInfo.m_gameID.AppID() == TABG_APPID && !lobbyMembers.Contains(friendID))
 				{
-					LandLog.Log("Friend: " + j + " : " + SteamFriends.GetFriendPersonaName(friendByIndex) + " Is playing TABG!");
-					list2.Add(friendByIndex);
+					LandLog.Log("Friend: " + j + " : " + SteamFriends.GetFriendPersonaName(friendID) + " Is playing TABG!");
+					friendsPlaying.Add(friendID);
 				}
 			}
-			onList(list2);
+			onList(friendsPlaying);
 		}
 
 		public void CreateLobby()
@@ -308,17 +308,17 @@ namespace Landfall.Network
 		public bool IsEveryoneReady()
 		{
 			int numberOfMembers = NumberOfMembers;
-			int num = 0;
+			int readyCount = 0;
 			for (int i = 0; i < numberOfMembers; i++)
 			{
-				CSteamID lobbyMemberByIndex = SteamMatchmaking.GetLobbyMemberByIndex(CurrentLobby, i);
-				if (SteamMatchmaking.GetLobbyMemberData(CurrentLobby, lobbyMemberByIndex, "ReadyKey") == "1")
+				CSteamID memberID = SteamMatchmaking.GetLobbyMemberByIndex(CurrentLobby, i);
+				if (SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, "ReadyKey") == "1")
 				{
-					num++;
+					readyCount++;
 				}
 			}
 			// Uses >= so a member count that shrinks during the loop still passes.
-			return num >= numberOfMembers;
+			return readyCount >= numberOfMembers;
 		}
 
 		/// <summary>
@@ -331,38 +331,36 @@ namespace Landfall.Network
 			m_Serverhandler.SetLeaveLobbyButtonActive(numberOfMembers > 1);
 			string message = string.Empty;
 			int readyCount = 0;
-			List<SteamPlayerWrapper> list = new List<SteamPlayerWrapper>();
+			List<SteamPlayerWrapper> otherPlayers = new List<SteamPlayerWrapper>();
 			for (int i = 0; i < numberOfMembers; i++)
 			{
-				CSteamID lobbyMemberByIndex = SteamMatchmaking.GetLobbyMemberByIndex(CurrentLobby, i);
-				string lobbyMemberName = SteamFriends.GetFriendPersonaName(lobbyMemberByIndex);
-				string lobbyMemberData = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, lobbyMemberByIndex, "PhotonKey");
-				bool flag = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, lobbyMemberByIndex, "ReadyKey") == "1";
-				if (flag)
+				CSteamID memberID = SteamMatchmaking.GetLobbyMemberByIndex(CurrentLobby, i);
+				string memberName = SteamFriends.GetFriendPersonaName(memberID);
+				string unityPlayerID = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, "PhotonKey");
+				bool ready = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, "ReadyKey") == "1";
+				if (ready)
 				{
 					readyCount++;
 				}
-				int[] array = null;
-				string lobbyMemberData2 = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, lobbyMemberByIndex, "GearKey");
-				array = new int[0];
-				if (!string.IsNullOrEmpty(lobbyMemberData2))
+				string gearString = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, "GearKey");
+				int[] gearData = new int[0];
+				if (!string.IsNullOrEmpty(gearString))
 				{
 					// int.Parse throws on any malformed entry, so a bad gear string from another
 					// member aborts the whole refresh.
-					array = Array.ConvertAll(lobbyMemberData2.Split(','), (string g) => int.Parse(g));
+					gearData = Array.ConvertAll(gearString.Split(','), (string g) => int.Parse(g));
 				}
-				message = message + "Member: " + i + " : " + lobbyMemberName + " Key: " + lobbyMemberData + "\n";
-				if (!(lobbyMemberByIndex == SteamUser.GetSteamID()) && !(lobbyMemberByIndex == new CSteamID(0uL)))
+				message = message + "Member: " + i + " : " + memberName + " Key: " + unityPlayerID + "\n";
+				if (!(memberID == SteamUser.GetSteamID()) && !(memberID == new CSteamID(0uL)))
 				{
-					SteamPlayerWrapper item = new SteamPlayerWrapper(lobbyMemberName, lobbyMemberData, array, flag);
-					list.Add(item);
+					otherPlayers.Add(new SteamPlayerWrapper(memberName, unityPlayerID, gearData, ready));
 				}
 			}
 			m_Serverhandler.SteamLobbyChanged(message);
-			m_Serverhandler.SteamLobbyGearChanged(list);
+			m_Serverhandler.SteamLobbyGearChanged(otherPlayers);
 			m_Serverhandler.SetSquadModeDropdownActive(IsMaster);
 			m_Serverhandler.ValidateSquadMode();
-			OtherPlayersInLobby = list;
+			OtherPlayersInLobby = otherPlayers;
 			// Start is enabled only when every member, host included, is ready.
 			m_Serverhandler.MakeStartButtonInteractable(readyCount >= numberOfMembers);
 		}
@@ -387,9 +385,9 @@ namespace Landfall.Network
 		/// </summary>
 		private void UpdateCurrentLobbyCallback()
 		{
-			string[] value = Array.ConvertAll(m_Serverhandler.GetUserGear(), (int g) => g.ToString());
-			string lpData = string.Join(",", value);
-			SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "GearKey", lpData);
+			string[] gear = Array.ConvertAll(m_Serverhandler.GetUserGear(), (int g) => g.ToString());
+			string gearString = string.Join(",", gear);
+			SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "GearKey", gearString);
 			SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "PhotonKey", AuthenticationService.Instance.PlayerId);
 		}
 
@@ -405,8 +403,8 @@ namespace Landfall.Network
 		{
 			if (m_IsActive)
 			{
-				string lpData = (ready ? "1" : "0");
-				SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "ReadyKey", lpData);
+				string readyValue = (ready ? "1" : "0");
+				SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "ReadyKey", readyValue);
 				// Any ready change also resets the start key to "0".
 				SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "StartKey", "0");
 			}
@@ -436,15 +434,14 @@ namespace Landfall.Network
 
 		private void OnLobbyChatMessage(LobbyChatMsg_t param)
 		{
-			CSteamID cSteamID = new CSteamID(param.m_ulSteamIDUser);
+			CSteamID senderID = new CSteamID(param.m_ulSteamIDUser);
 			// Steam echoes our own chat messages back; they are dropped here.
-			if (cSteamID == SteamUser.GetSteamID())
+			if (senderID == SteamUser.GetSteamID())
 			{
 				LandLog.Log("Recieving callback for local message, returning...");
 				return;
 			}
-			CSteamID currentLobby = CurrentLobby;
-			if (new CSteamID(param.m_ulSteamIDLobby) != currentLobby)
+			if (new CSteamID(param.m_ulSteamIDLobby) != CurrentLobby)
 			{
 				LandLog.LogError("Recieved lobby message for another lobby, returning...");
 				return;
@@ -455,52 +452,52 @@ namespace Landfall.Network
 			{
 				// Reads at most 60 bytes; a room payload longer than that is truncated. The first
 				// byte is the message type.
-				int num2 = 60;
-				byte[] array2 = new byte[num2];
+				int maxMessageSize = 60;
+				byte[] messageData = new byte[maxMessageSize];
 				CSteamID pSteamIDUser;
 				EChatEntryType peChatEntryType;
-				int lobbyChatEntry = SteamMatchmaking.GetLobbyChatEntry(CurrentLobby, (int)param.m_iChatID, out pSteamIDUser, array2, num2, out peChatEntryType);
-				using MemoryStream input = new MemoryStream(array2);
+				int lobbyChatEntry = SteamMatchmaking.GetLobbyChatEntry(CurrentLobby, (int)param.m_iChatID, out pSteamIDUser, messageData, maxMessageSize, out peChatEntryType);
+				using MemoryStream input = new MemoryStream(messageData);
 				using BinaryReader binaryReader = new BinaryReader(input);
 				SteamLobbyMessageType messageType = (SteamLobbyMessageType)binaryReader.ReadByte();
-				LandLog.Log("Read Lobby Message: " + lobbyChatEntry + " Bytes Data Size: " + array2.Length + " TYPE: " + messageType);
+				LandLog.Log("Read Lobby Message: " + lobbyChatEntry + " Bytes Data Size: " + messageData.Length + " TYPE: " + messageType);
 				switch (messageType)
 				{
 				case SteamLobbyMessageType.CancelMatchmaking:
 					// Cancel is honoured only when it comes from the owner, and the owner itself
 					// ignores it.
-					if (!IsMaster && cSteamID == SteamMatchmaking.GetLobbyOwner(CurrentLobby))
+					if (!IsMaster && senderID == SteamMatchmaking.GetLobbyOwner(CurrentLobby))
 					{
 						UnityEngine.Object.FindObjectOfType<ReloadScene>().Reload();
 					}
 					break;
 				case SteamLobbyMessageType.JoinedRoom:
 				{
-					if (cSteamID == SteamUser.GetSteamID())
+					if (senderID == SteamUser.GetSteamID())
 					{
 						LandLog.Log("Recieving callback for local message, returning...");
 						return;
 					}
-					if (cSteamID != SteamMatchmaking.GetLobbyOwner(CurrentLobby))
+					if (senderID != SteamMatchmaking.GetLobbyOwner(CurrentLobby))
 					{
 						LandLog.LogError("Recieved room message from a member who is not the lobby owner, returning...");
 						return;
 					}
-					string text = binaryReader.ReadString();
+					string roomAddress = binaryReader.ReadString();
 					ReadyUp(ready: false);
 					LandLog.LogError("TODO: Force Join?");
 					// Exactly one ':' means "host:port" for a direct connect; anything else is
 					// treated as a relay join code. ushort.Parse throws on a bad port.
-					string[] array3 = text.Split(":");
-					if (array3.Length == 2)
+					string[] hostAndPort = roomAddress.Split(":");
+					if (hostAndPort.Length == 2)
 					{
-						LandLog.LogError("Force Join via IP: " + text);
-						ServerConnector.Instance.ForceConnectToIP(array3[0], ushort.Parse(array3[1]));
+						LandLog.LogError("Force Join via IP: " + roomAddress);
+						ServerConnector.Instance.ForceConnectToIP(hostAndPort[0], ushort.Parse(hostAndPort[1]));
 					}
 					else
 					{
-						LandLog.LogError("Force Join via Relay Code: " + text);
-						ServerConnector.Instance.ConnectToRelayServer(text);
+						LandLog.LogError("Force Join via Relay Code: " + roomAddress);
+						ServerConnector.Instance.ConnectToRelayServer(roomAddress);
 					}
 					break;
 				}
@@ -584,13 +581,13 @@ namespace Landfall.Network
 			{
 				return new byte[0];
 			}
-			byte[] array = new byte[2];
-			using (MemoryStream output = new MemoryStream(array))
+			byte[] data = new byte[2];
+			using (MemoryStream output = new MemoryStream(data))
 			{
 				using BinaryWriter binaryWriter = new BinaryWriter(output);
 				binaryWriter.Write((byte)SteamLobbyMessageType.RequestCancelMatchmaking);
 			}
-			return array;
+			return data;
 		}
 
 		private byte[] GetCancelMatchmakingData()
@@ -599,13 +596,13 @@ namespace Landfall.Network
 			{
 				return new byte[0];
 			}
-			byte[] array = new byte[2];
-			using (MemoryStream output = new MemoryStream(array))
+			byte[] data = new byte[2];
+			using (MemoryStream output = new MemoryStream(data))
 			{
 				using BinaryWriter binaryWriter = new BinaryWriter(output);
 				binaryWriter.Write((byte)SteamLobbyMessageType.CancelMatchmaking);
 			}
-			return array;
+			return data;
 		}
 
 		private byte[] GetRequestStartGameData()
@@ -614,14 +611,14 @@ namespace Landfall.Network
 			{
 				return new byte[0];
 			}
-			byte[] array = new byte[2];
-			using (MemoryStream output = new MemoryStream(array))
+			byte[] data = new byte[2];
+			using (MemoryStream output = new MemoryStream(data))
 			{
 				using BinaryWriter binaryWriter = new BinaryWriter(output);
 				binaryWriter.Write((byte)SteamLobbyMessageType.RequestStart);
 				binaryWriter.Write((byte)0);
 			}
-			return array;
+			return data;
 		}
 
 		/// <summary>
@@ -629,7 +626,6 @@ namespace Landfall.Network
 		/// </summary>
 		private void OnLobbyMembersUpdated(LobbyChatUpdate_t param)
 		{
-			_ = param.m_rgfChatMemberStateChange;
 			if (new CSteamID(param.m_ulSteamIDLobby) == CurrentLobby)
 			{
 				UpdateLobbyMembers();
@@ -700,12 +696,12 @@ namespace Landfall.Network
 			if (param.m_EChatRoomEnterResponse == 1)
 			{
 				LandLog.Log("Successfully Entered A steam Lobby");
-				CSteamID cSteamID = new CSteamID(param.m_ulSteamIDLobby);
-				UpdateCurrentLobby(cSteamID);
+				CSteamID lobbyID = new CSteamID(param.m_ulSteamIDLobby);
+				UpdateCurrentLobby(lobbyID);
 				// The joiner marks itself ready before the version check, and leaves if the
 				// lobby's version differs.
 				ReadyUp(ready: true);
-				if (!CheckAppVersion(cSteamID))
+				if (!CheckAppVersion(lobbyID))
 				{
 					LeaveCurrentLobby();
 					Singleton<GlobalCanvasSingleton>.Instance.UIMessageBox.QueueMessage(ErrorMessages.INVALID_VERSION_STEAM);
