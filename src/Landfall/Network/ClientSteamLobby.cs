@@ -49,7 +49,7 @@ namespace Landfall.Network
 
 		private Callback<LobbyChatMsg_t> m_OnLobbyChatMessage;
 
-		private PhotonServerConnector m_Serverhandler;
+		private PhotonServerConnector m_ServerConnector;
 
 		private bool m_IsActive;
 
@@ -114,10 +114,10 @@ namespace Landfall.Network
 		/// Callbacks are registered only when Steam is up at construction; setting IsActive later
 		/// does not create them.
 		/// </summary>
-		public ClientSteamLobby(PhotonServerConnector serverHandler)
+		public ClientSteamLobby(PhotonServerConnector serverConnector)
 		{
 			m_IsActive = SteamManager.Initialized;
-			m_Serverhandler = serverHandler;
+			m_ServerConnector = serverConnector;
 			if (m_IsActive)
 			{
 				CreateCallbacks();
@@ -135,9 +135,9 @@ namespace Landfall.Network
 			m_OnInviteCallBack = Callback<LobbyInvite_t>.Create(OnInviteToLobby);
 		}
 
-		public void AssignNewServerHandler(PhotonServerConnector serverHandler)
+		public void AssignNewServerConnector(PhotonServerConnector serverConnector)
 		{
-			m_Serverhandler = serverHandler;
+			m_ServerConnector = serverConnector;
 		}
 
 		/// <summary>
@@ -328,7 +328,7 @@ namespace Landfall.Network
 		public void Refresh()
 		{
 			int numberOfMembers = NumberOfMembers;
-			m_Serverhandler.SetLeaveLobbyButtonActive(numberOfMembers > 1);
+			m_ServerConnector.SetLeaveLobbyButtonActive(numberOfMembers > 1);
 			string message = string.Empty;
 			int readyCount = 0;
 			List<SteamPlayerWrapper> otherPlayers = new List<SteamPlayerWrapper>();
@@ -356,13 +356,13 @@ namespace Landfall.Network
 					otherPlayers.Add(new SteamPlayerWrapper(memberName, unityPlayerID, gearData, ready));
 				}
 			}
-			m_Serverhandler.SteamLobbyChanged(message);
-			m_Serverhandler.SteamLobbyGearChanged(otherPlayers);
-			m_Serverhandler.SetSquadModeDropdownActive(IsMaster);
-			m_Serverhandler.ValidateSquadMode();
+			m_ServerConnector.SteamLobbyChanged(message);
+			m_ServerConnector.SteamLobbyGearChanged(otherPlayers);
+			m_ServerConnector.SetSquadModeDropdownActive(IsMaster);
+			m_ServerConnector.ValidateSquadMode();
 			OtherPlayersInLobby = otherPlayers;
 			// Start is enabled only when every member, host included, is ready.
-			m_Serverhandler.MakeStartButtonInteractable(readyCount >= numberOfMembers);
+			m_ServerConnector.MakeStartButtonInteractable(readyCount >= numberOfMembers);
 		}
 
 		private void UpdateCurrentLobby(CSteamID lobbyID)
@@ -373,7 +373,7 @@ namespace Landfall.Network
 				if (!IsMaster)
 				{
 					SteamMatchmaking.GetLobbyData(CurrentLobby, "MatchModeKey");
-					m_Serverhandler.ValidateSquadMode();
+					m_ServerConnector.ValidateSquadMode();
 				}
 				UpdateCurrentLobbyCallback();
 			}
@@ -385,7 +385,7 @@ namespace Landfall.Network
 		/// </summary>
 		private void UpdateCurrentLobbyCallback()
 		{
-			string[] gear = Array.ConvertAll(m_Serverhandler.GetUserGear(), (int g) => g.ToString());
+			string[] gear = Array.ConvertAll(m_ServerConnector.GetUserGear(), (int g) => g.ToString());
 			string gearString = string.Join(",", gear);
 			SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "GearKey", gearString);
 			SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "PhotonKey", AuthenticationService.Instance.PlayerId);
@@ -646,7 +646,7 @@ namespace Landfall.Network
 			{
 				UpdateLobbyMembers();
 				UpdateLobbyData();
-				m_Serverhandler.ValidateSquadMode();
+				m_ServerConnector.ValidateSquadMode();
 			}
 			else
 			{

@@ -215,7 +215,7 @@ public class PhotonServerConnector : MonoBehaviour
         if (m_SteamLobby != null)
         {
             m_SteamLobby.IsActive = true;
-            m_SteamLobby.AssignNewServerHandler(this);
+            m_SteamLobby.AssignNewServerConnector(this);
             m_LeaveGroupButton.gameObject.SetActive(m_SteamLobby.NumberOfMembers > 1);
         }
     }
