@@ -261,7 +261,7 @@ namespace Landfall.Network
 
 		private bool CheckAppVersion(CSteamID lobbyID)
 		{
-			string lobbyData = SteamMatchmaking.GetLobbyData(lobbyID, "TabgVersionKey");
+			string lobbyData = SteamMatchmaking.GetLobbyData(lobbyID, TABG_VERSION_KEY);
 			LandLog.Log("Checking app version: " + lobbyData + " :  Current" + PhotonLoadBalancingClient.APP_VERSION);
 			return lobbyData == PhotonLoadBalancingClient.APP_VERSION;
 		}
@@ -312,7 +312,7 @@ namespace Landfall.Network
 			for (int i = 0; i < numberOfMembers; i++)
 			{
 				CSteamID memberID = SteamMatchmaking.GetLobbyMemberByIndex(CurrentLobby, i);
-				if (SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, "ReadyKey") == "1")
+				if (SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, READY_KEY) == "1")
 				{
 					readyCount++;
 				}
@@ -336,13 +336,13 @@ namespace Landfall.Network
 			{
 				CSteamID memberID = SteamMatchmaking.GetLobbyMemberByIndex(CurrentLobby, i);
 				string memberName = SteamFriends.GetFriendPersonaName(memberID);
-				string unityPlayerID = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, "PhotonKey");
-				bool ready = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, "ReadyKey") == "1";
+				string unityPlayerID = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, UNITY_USER_KEY);
+				bool ready = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, READY_KEY) == "1";
 				if (ready)
 				{
 					readyCount++;
 				}
-				string gearString = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, "GearKey");
+				string gearString = SteamMatchmaking.GetLobbyMemberData(CurrentLobby, memberID, TABG_GEAR_KEY);
 				int[] gearData = new int[0];
 				if (!string.IsNullOrEmpty(gearString))
 				{
@@ -372,7 +372,7 @@ namespace Landfall.Network
 				CurrentLobby = lobbyID;
 				if (!IsMaster)
 				{
-					SteamMatchmaking.GetLobbyData(CurrentLobby, "MatchModeKey");
+					SteamMatchmaking.GetLobbyData(CurrentLobby, MATCHMODE_KEY);
 					m_ServerConnector.ValidateSquadMode();
 				}
 				UpdateCurrentLobbyCallback();
@@ -387,15 +387,15 @@ namespace Landfall.Network
 		{
 			string[] gear = Array.ConvertAll(m_ServerConnector.GetUserGear(), (int g) => g.ToString());
 			string gearString = string.Join(",", gear);
-			SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "GearKey", gearString);
-			SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "PhotonKey", AuthenticationService.Instance.PlayerId);
+			SteamMatchmaking.SetLobbyMemberData(CurrentLobby, TABG_GEAR_KEY, gearString);
+			SteamMatchmaking.SetLobbyMemberData(CurrentLobby, UNITY_USER_KEY, AuthenticationService.Instance.PlayerId);
 		}
 
 		public void UpdateGear(string gearString)
 		{
 			if (m_IsActive)
 			{
-				SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "GearKey", gearString);
+				SteamMatchmaking.SetLobbyMemberData(CurrentLobby, TABG_GEAR_KEY, gearString);
 			}
 		}
 
@@ -404,9 +404,9 @@ namespace Landfall.Network
 			if (m_IsActive)
 			{
 				string readyValue = (ready ? "1" : "0");
-				SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "ReadyKey", readyValue);
+				SteamMatchmaking.SetLobbyMemberData(CurrentLobby, READY_KEY, readyValue);
 				// Any ready change also resets the start key to "0".
-				SteamMatchmaking.SetLobbyMemberData(CurrentLobby, "StartKey", "0");
+				SteamMatchmaking.SetLobbyMemberData(CurrentLobby, START_KEY, "0");
 			}
 		}
 
@@ -676,7 +676,7 @@ namespace Landfall.Network
 				LandLog.Log("Successfully created A steam Lobby");
 				CSteamID lobbyID = new CSteamID(param.m_ulSteamIDLobby);
 				UpdateCurrentLobby(lobbyID);
-				SteamMatchmaking.SetLobbyData(CurrentLobby, "TabgVersionKey", PhotonLoadBalancingClient.APP_VERSION);
+				SteamMatchmaking.SetLobbyData(CurrentLobby, TABG_VERSION_KEY, PhotonLoadBalancingClient.APP_VERSION);
 				ReadyUp(ready: true);
 			}
 			else
