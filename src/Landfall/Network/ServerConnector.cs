@@ -258,8 +258,7 @@ namespace Landfall.Network
                 this.OnMainMenu();
                 return;
             }
-            byte[] epicToken = new byte[1];
-            epicToken = userToken.Value.JsonWebToken.Bytes;
+            byte[] epicToken = userToken.Value.JsonWebToken.Bytes;
             byte squadMembers = PhotonServerConnector.Instance.GetSquadMembers;
             bool squadHost = PhotonServerConnector.Instance.GetSquadHost;
             ulong loginKey = PhotonServerConnector.Instance.GetLoginKey;
@@ -268,8 +267,7 @@ namespace Landfall.Network
                 Debug.LogError("Cant convert productid to utf8string");
                 return;
             }
-            byte[] epicProductUserId = new byte[1];
-            epicProductUserId = outString.Bytes;
+            byte[] epicProductUserId = outString.Bytes;
             m_MatchModeHandler = MatchModeUIHandler.Instance;
             MatchmakingSettings matchmakingSettings = m_MatchModeHandler.GetMatchmakingSettings();
             PhotonServerConnector.Instance.OnAddedGear();
@@ -727,8 +725,8 @@ namespace Landfall.Network
             }
 
             ENet.Event netEvent;
-            bool flag = false;
-            while (!flag)
+            bool polled = false;
+            while (!polled)
             {
                 if (m_host.CheckEvents(out netEvent) <= 0)
                 {
@@ -736,7 +734,7 @@ namespace Landfall.Network
                     {
                         break;
                     }
-                    flag = true;
+                    polled = true;
                 }
 
                 switch (netEvent.Type)
@@ -781,7 +779,7 @@ namespace Landfall.Network
             data[0] = (byte)code;
             Array.Copy(buffer, 0, data, 1, buffer.Length);
             packet.Create(data, reliable ? PacketFlags.Reliable : PacketFlags.None);
-            this.m_peer.Send((byte)0, ref packet);
+            this.m_peer.Send(0, ref packet);
         }
 
         public override string GetServerIdentifier()
