@@ -33,7 +33,7 @@ namespace Landfall.Network
 			m_MsgQueue.Enqueue(data);
 			// Once five packages are pending the whole queue is dropped, so at most four are ever
 			// delivered per Run.
-			if (m_MsgQueue.Count >= 5)
+			if (m_MsgQueue.Count >= THRESHOLD_VALUE)
 			{
 				m_MsgQueue.Clear();
 			}
@@ -43,8 +43,8 @@ namespace Landfall.Network
 		{
 			while (m_MsgQueue.Count > 0)
 			{
-				ClientPackage obj = m_MsgQueue.Dequeue();
-				m_HandleAction(obj);
+				ClientPackage package = m_MsgQueue.Dequeue();
+				m_HandleAction(package);
 			}
 		}
 	}
