@@ -36,7 +36,6 @@ namespace Landfall.Network
             {
                 GameObject go = m_Podiums[i];
                 TABGPlayerClient p = players[i];
-                p = players[i];
                 go.GetComponentInChildren<TextMeshPro>(true).text = p.PlayerName.ToUpper();
                 go.SetActive(true);
                 SpawnPodiumPlayer(m_ServerHandler, players[i], go.transform.position, go.transform.rotation);
@@ -45,23 +44,23 @@ namespace Landfall.Network
 
         private GameObject SpawnPodiumPlayer(PhotonServerHandler serverHandler, TABGPlayerClient player, Vector3 pos, Quaternion rot)
         {
-            GameObject gameObject = Object.Instantiate(serverHandler.PlayerObject, pos, rot);
-            gameObject.FetchComponent<NetworkPlayer>().GetControl(serverHandler, isMine: false, player);
+            GameObject playerObject = Object.Instantiate(serverHandler.PlayerObject, pos, rot);
+            playerObject.FetchComponent<NetworkPlayer>().GetControl(serverHandler, isMine: false, player);
             // Players outside the local player's group get the enemy material and are marked not
             // friendly.
             if (player.GroupIndex != serverHandler.LocalPlayer.GroupIndex)
             {
-                gameObject.GetComponent<PlayerMaterialSwapper>().SetMaterial(serverHandler.EnemyMaterial);
-                gameObject.GetComponent<Player>().isFriendly = false;
+                playerObject.GetComponent<PlayerMaterialSwapper>().SetMaterial(serverHandler.EnemyMaterial);
+                playerObject.GetComponent<Player>().isFriendly = false;
             }
-            CharacterGearHandler component = gameObject.GetComponent<CharacterGearHandler>();
-            if (component == null)
+            CharacterGearHandler gearHandler = playerObject.GetComponent<CharacterGearHandler>();
+            if (gearHandler == null)
             {
-                LandLog.LogError("No GearHandler can be found on player: " + player.PlayerName, gameObject);
+                LandLog.LogError("No GearHandler can be found on player: " + player.PlayerName, playerObject);
                 return null;
             }
-            component.RemoveAllGear();
-            component.AttachGear(player.GearData);
+            gearHandler.RemoveAllGear();
+            gearHandler.AttachGear(player.GearData);
 
             // int.MaxValue means no weapon; the database is also checked so an unknown id spawns
             // nothing.
@@ -70,11 +69,11 @@ namespace Landfall.Network
                 GameObject gunObject = Object.Instantiate(LootDatabase.Instance.GetDataEntry(player.WeaponType).prefab);
                 // The gun is handed over with a pickup delay of 2 instead of being attached
                 // straight away.
-                gameObject.GetComponent<InteractionHandler>().NetworkPickUpWIthDelay(2, gunObject.GetComponent<Pickup>());
+                playerObject.GetComponent<InteractionHandler>().NetworkPickUpWIthDelay(2, gunObject.GetComponent<Pickup>());
             }
 
 
-            return gameObject;
+            return playerObject;
         }
     }
 }
