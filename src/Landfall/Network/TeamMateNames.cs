@@ -82,10 +82,10 @@ namespace Landfall.Network
         {
             // In WaitingForPlayers and CountDown, every other player within 50 units gets a tag.
             // In all other states only the inspector transforms and squad mates do.
-            bool isInGame = ClientGameHandler.CurrentGameState == GameState.WaitingForPlayers || ClientGameHandler.CurrentGameState == GameState.CountDown;
+            bool isInLobby = ClientGameHandler.CurrentGameState == GameState.WaitingForPlayers || ClientGameHandler.CurrentGameState == GameState.CountDown;
             List<PlayerNameSpot> teamMates = new List<PlayerNameSpot>();
 
-            if (!isInGame)
+            if (!isInLobby)
             {
                 for (int i = 0; i < debugTeammates.Length; i++)
                 {
@@ -129,22 +129,22 @@ namespace Landfall.Network
                 HasDropped = true;
             }
 
-            public PlayerNameSpot(TABGPlayerClient tABGPlayerClient)
+            public PlayerNameSpot(TABGPlayerClient player)
             {
                 // With a handler, the tag sits 0.4 above the head. Without one it uses the raw
                 // player position with no offset.
-                if (tABGPlayerClient.NetworkPlayerHandler)
+                if (player.NetworkPlayerHandler)
                 {
-                    posistion = tABGPlayerClient.NetworkPlayerHandler.m_Head.position + Vector3.up * 0.4f;
+                    posistion = player.NetworkPlayerHandler.m_Head.position + Vector3.up * 0.4f;
                 }
                 else
                 {
-                    posistion = tABGPlayerClient.PlayerPosition;
+                    posistion = player.PlayerPosition;
                 }
 
-                name = tABGPlayerClient.PlayerName;
-                IsDead = tABGPlayerClient.IsDead;
-                HasDropped = tABGPlayerClient.HasDropped;
+                name = player.PlayerName;
+                IsDead = player.IsDead;
+                HasDropped = player.HasDropped;
             }
 
             public Vector3 posistion;
