@@ -41,22 +41,22 @@ namespace Landfall.Network
 		/// <summary>
 		/// Returns the existing team for a repeated index, so indices stay unique.
 		/// </summary>
-		public TeamWrapper AddTeam(byte t)
+		public TeamWrapper AddTeam(byte teamIndex)
 		{
-			TeamWrapper teamRef = GetTeamWithIndex(t);
+			TeamWrapper teamRef = GetTeamWithIndex(teamIndex);
 			if (teamRef != null)
 			{
 				return teamRef;
 			}
 
-			teamRef = new TeamWrapper(t);
+			teamRef = new TeamWrapper(teamIndex);
 			teams.Add(teamRef);
 			return teamRef;
 		}
 
-		public void RemoveTeam(byte t)
+		public void RemoveTeam(byte teamIndex)
 		{
-			TeamWrapper teamRef = GetTeamWithIndex(t);
+			TeamWrapper teamRef = GetTeamWithIndex(teamIndex);
 			if (teamRef != null)
 			{
 				teams.Remove(teamRef);
@@ -74,26 +74,26 @@ namespace Landfall.Network
         }
 
 		/// <summary>
-		/// localTeam is a 1-based rank by kills; if the local team is absent it equals the team
+		/// localTeamRank is a 1-based rank by kills; if the local team is absent it equals the team
 		/// count. Ties keep list order because OrderByDescending is stable.
 		/// </summary>
-		public List<TeamWrapper> GetTopTeams(int nrOfTopTeams, int localTeamIndex, out int localTeam)
+		public List<TeamWrapper> GetTopTeams(int nrOfTopTeams, int localTeamIndex, out int localTeamRank)
 		{
 			// Arrange the teams in Kill order
 			List<TeamWrapper> orderedTeams = teams.OrderByDescending((TeamWrapper t) => t.Kills).ToList();
 
 			int orderedTeamCount = orderedTeams.Count;
-			localTeam = orderedTeams.Count;
+			localTeamRank = orderedTeams.Count;
 			for (int i = 0; i < orderedTeamCount; i++)
 			{
 				if (orderedTeams[i].TeamIndex == localTeamIndex)
 				{
-					localTeam = i + 1;
+					localTeamRank = i + 1;
 					break;
 				}
 			}
 
-			List<TeamWrapper> teamDuo = new List<TeamWrapper>();
+			List<TeamWrapper> topTeams = new List<TeamWrapper>();
 			int nrOfTeamsToCollect = nrOfTopTeams;
 			// Asks for more teams than exist are capped, e.g. 5 requested from 3 teams returns 3.
 			if (nrOfTeamsToCollect >= orderedTeamCount)
@@ -102,9 +102,9 @@ namespace Landfall.Network
 			}
 			for (int j = 0; j < nrOfTeamsToCollect; j++)
 			{
-				teamDuo.Add(orderedTeams[j]);
+				topTeams.Add(orderedTeams[j]);
 			}
-			return teamDuo;
+			return topTeams;
 		}
 	}
 }
