@@ -567,12 +567,12 @@ public class PhotonServerConnector : MonoBehaviour
     /// </summary>
     private bool ToggleReadyImage()
     {
-        Image m_ReadyImage = m_StartButton.transform.Find("ReadyImage").GetComponent<Image>();
+        Image readyImage = m_StartButton.transform.Find("ReadyImage").GetComponent<Image>();
 
-        var r = m_ReadyImage.enabled;
-        m_ReadyImage.enabled = !r;
+        var wasEnabled = readyImage.enabled;
+        readyImage.enabled = !wasEnabled;
 
-        return !r;
+        return !wasEnabled;
     }
 
     private void OpenGameModeSelectorScreen()
@@ -661,8 +661,8 @@ public class PhotonServerConnector : MonoBehaviour
     {
         LandLog.Log("Connection fail: " + error);
 
-        string m_Message = GetErrorMesssage(error);
-        Singleton<GlobalCanvasSingleton>.Instance.UIMessageBox.QueueMessage(m_Message, null);
+        string message = GetErrorMesssage(error);
+        Singleton<GlobalCanvasSingleton>.Instance.UIMessageBox.QueueMessage(message, null);
 
         if (m_SteamLobby != null)
         {
@@ -735,9 +735,9 @@ public class PhotonServerConnector : MonoBehaviour
     public void EnqueRewardUI(BattlePassLevel battlepassRewardsLevel, uint level, string header = "BATTLEPASS LEVEL UP", float delay = 4.5f)
     {
         //popup the ui after the other
-        StartCoroutine(kv());
+        StartCoroutine(ShowRewardPopup());
 
-        IEnumerator kv()
+        IEnumerator ShowRewardPopup()
         {
             yield return new WaitForSecondsRealtime(delay);
             // Yielding a non-yield-instruction value waits one frame in a Unity coroutine.
