@@ -88,7 +88,7 @@ namespace Landfall.Network
                     {
                         // Assumes the enum values run 0,1,2... in declaration order, so a name's
                         // index in GetNames equals its numeric value and its dropdown index.
-                        m_MatchmakingSettings.MatchMode = (MatchMode)(byte)i;
+                        m_MatchmakingSettings.MatchMode = (MatchMode)i;
                         // The dropdown index matches the enum index only while no modes are
                         // excluded.
                         m_MatchModeDropdown.value = i;
@@ -199,10 +199,10 @@ namespace Landfall.Network
 
         void RefreshMatchModeDropdown()
         {
-            var matchModeNames = System.Enum.GetValues(typeof(MatchMode));
+            var matchModes = System.Enum.GetValues(typeof(MatchMode));
 
             System.Collections.Generic.List<string> newMatchModeOptions = new System.Collections.Generic.List<string>();
-            foreach (MatchMode mode in matchModeNames)
+            foreach (MatchMode mode in matchModes)
             {
                 if (!m_ExcludedMatchModes.Contains(mode))
                 {
