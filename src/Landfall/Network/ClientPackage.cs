@@ -1,7 +1,5 @@
 using System;
 using ENet;
-using SystemByte = System.Byte;
-using SystemByteArray = System.Byte[];
 
 namespace Landfall.Network
 {
@@ -13,30 +11,30 @@ namespace Landfall.Network
         // Event received from server
         public EventCode Code;
         // Optional buffer with event data
-        public SystemByteArray Buffer;
+        public byte[] Buffer;
 
         /// <summary>
         /// Copies out of the ENet packet so the data stays valid after the packet is released.
         /// </summary>
         public ClientPackage(Event enetEvent)
         {
-            SystemByteArray packet = new SystemByte[enetEvent.Packet.Length];
+            byte[] packet = new byte[enetEvent.Packet.Length];
             enetEvent.Packet.CopyTo(packet);
             // Get message type
             Code = (EventCode)packet[0];
             // Initialize and set buffer if there is one inside the package
-            Buffer = new SystemByte[packet.Length - 1];
+            Buffer = new byte[packet.Length - 1];
             // A one-byte packet gives an empty buffer; an empty packet would fail at the code
             // read.
             Array.Copy(packet, 1, Buffer, 0, Buffer.Length);
         }
 
-        public ClientPackage(SystemByteArray buffer)
+        public ClientPackage(byte[] buffer)
         {
             // Get message type
             Code = (EventCode)buffer[0];
             // Initialize and set buffer if there is one inside the package
-            Buffer = new SystemByte[buffer.Length - 1];
+            Buffer = new byte[buffer.Length - 1];
             Array.Copy(buffer, 1, Buffer, 0, Buffer.Length);
         }
 
