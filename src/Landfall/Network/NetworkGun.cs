@@ -22,11 +22,11 @@ namespace Landfall.Network
 
         public int GunUniqueIdentifier { get; private set; }
 
-        public NetworkGun(Pickup p, int i, int u)
+        public NetworkGun(Pickup pickUpGun, int gunIndex, int gunUniqueIdentifier)
         {
-            this.PickUpGun = p;
-            this.GunIndex = i;
-            this.GunUniqueIdentifier = u;
+            this.PickUpGun = pickUpGun;
+            this.GunIndex = gunIndex;
+            this.GunUniqueIdentifier = gunUniqueIdentifier;
         }
     }
 }
