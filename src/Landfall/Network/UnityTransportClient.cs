@@ -327,7 +327,6 @@ namespace Landfall.Network
                 weaponEntry = null;
                 // Timestamp is set when the entry is passed to AddKill or AddDeath.
                 Timestamp = float.MinValue;
-                weaponEntry = null;
 
                 this.epicID = epicID;
                 this.PlayerName = playerName;
