@@ -65,9 +65,9 @@ namespace Landfall.Network
 			}
 
 			// Control is taken from the HasControl component on the root object.
-			HasControl navigator = transform.root.GetComponent<HasControl>();
+			HasControl rootControl = transform.root.GetComponent<HasControl>();
 
-			Init(index, navigator.hasControl);
+			Init(index, rootControl.hasControl);
         }
 
         private void InitReferences()
