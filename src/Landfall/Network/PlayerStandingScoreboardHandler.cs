@@ -67,11 +67,11 @@ namespace Landfall.Network
             // The local player is matched by PlayerIndex, not by object reference.
             if (m_Local)
             {
-                Color temp;
-                // If parsing fails, temp is left at its default value.
-                ColorUtility.TryParseHtmlString(m_LocalColorHEX, out temp);
-                temp.a = 1.0f;
-                m_Image.color = temp;
+                Color localColor;
+                // If parsing fails, localColor is left at its default value.
+                ColorUtility.TryParseHtmlString(m_LocalColorHEX, out localColor);
+                localColor.a = 1.0f;
+                m_Image.color = localColor;
             }
             else
             {

@@ -137,12 +137,12 @@ namespace Landfall.Network
 
             for (int i = 0; i < currentPlayerCount; i++)
             {
-                GameObject obj = Instantiate(portraitPrefab);
+                GameObject portrait = Instantiate(portraitPrefab);
                 // Passing false keeps the prefab's local layout under the UI parent.
-                obj.transform.SetParent(this.transform.GetChild(0), false);
-                hpBars[i] = obj.GetComponentInChildren<HealthBarHandler>();
+                portrait.transform.SetParent(this.transform.GetChild(0), false);
+                hpBars[i] = portrait.GetComponentInChildren<HealthBarHandler>();
                 hpBars[i].specificHP = true;
-                names[i] = obj.GetComponentInChildren<TextMeshProUGUI>();
+                names[i] = portrait.GetComponentInChildren<TextMeshProUGUI>();
                 names[i].text = m_TeamMates[i].PlayerName;
 
                 // colors only decides whether the name gets tinted. The tint itself comes from the
@@ -152,9 +152,9 @@ namespace Landfall.Network
                     names[i].color = m_ColourDatabase.GetColourByIndex(m_TeamMates[i].ColourIndex);
                 }
 
-                obj.transform.localScale = Vector3.one;
+                portrait.transform.localScale = Vector3.one;
 
-                Transform deathParticles = obj.transform.FindChildRecursively("Death");
+                Transform deathParticles = portrait.transform.FindChildRecursively("Death");
 
                 if (deathParticles == null)
                 {
